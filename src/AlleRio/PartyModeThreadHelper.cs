@@ -1,0 +1,340 @@
+using System;
+using System.Collections.Generic;
+using GALVONEXLib;
+using LitJson;
+using UnityEngine;
+
+namespace AlleRio
+{
+	/// <summary>
+	/// Receives party-room server replies and notices, and applies them to the current room and
+	/// game held by GameManager.
+	/// </summary>
+	public class PartyModeThreadHelper : Singleton<PartyModeThreadHelper>
+	{
+		private static NotifyButtonFunc pf;
+
+		public PartyModeThreadHelper()
+		{
+		}
+
+		/// <summary>
+		/// Each server command name is bound to its handler. Only "connectScreen" also gets an
+		/// error handler, so a failed reply to any other command reaches none of these handlers.
+		/// </summary>
+		public void Init()
+		{
+			Singleton<ThreadHelper>.GetInstance().Init();
+			ThreadHelperBase instance = Singleton<ThreadHelperBase>.GetInstance();
+			instance.RegisterResponse("selectSong", new ThreadHelperBase.ResponseFunc(this.OnResponseSelectSong), null);
+			instance.RegisterResponse("createRoom", new ThreadHelperBase.ResponseFunc(this.OnResponseCreateRoom), null);
+			instance.RegisterResponse("closeRoom", new ThreadHelperBase.ResponseFunc(this.onResponseCloseRoom), null);
+			instance.RegisterResponse("setCoach", new ThreadHelperBase.ResponseFunc(this.OnResponseSetCoach), null);
+			instance.RegisterResponse("connectScreen", new ThreadHelperBase.ResponseFunc(this.OnResponseLinkScreen), new ThreadHelperBase.ResponseFunc(this.OnResponseLinkScreenError));
+			instance.RegisterResponse("joinRoom", new ThreadHelperBase.ResponseFunc(this.OnResponseJoinRoom), null);
+			instance.RegisterResponse("leaveRoom", new ThreadHelperBase.ResponseFunc(this.OnResponseLeaveRoom), null);
+			instance.RegisterResponse("notifyJoinRoom", new ThreadHelperBase.ResponseFunc(this.OnNotifyJoinRoom), null);
+			instance.RegisterResponse("notifyRoomClose", new ThreadHelperBase.ResponseFunc(this.OnNotifyCloseRoom), null);
+			instance.RegisterResponse("notifyLeaveRoom", new ThreadHelperBase.ResponseFunc(this.OnNotifyLeaveRoom), null);
+			instance.RegisterResponse("notifyOwner", new ThreadHelperBase.ResponseFunc(this.OnNotifyOwner), null);
+			instance.RegisterResponse("notifySelectSong", new ThreadHelperBase.ResponseFunc(this.OnNotifySelectSong), null);
+			instance.RegisterResponse("notifyStartDance", new ThreadHelperBase.ResponseFunc(this.OnNotifyStartDance), null);
+			instance.RegisterResponse("notifyDanceEnd", new ThreadHelperBase.ResponseFunc(this.OnNotifyDanceEnd), null);
+			instance.RegisterResponse("notifyUnlockedSongs", new ThreadHelperBase.ResponseFunc(this.OnNotifyUnlockedSongs), null);
+		}
+
+		/// <summary>
+		/// The song name comes from the request that was sent, not from the reply. An empty name
+		/// means unselect, which leaves the room status unchanged.
+		/// </summary>
+		private void OnResponseSelectSong(JsonData data, JsonData send)
+		{
+			string text = data["status"].ToString();
+			if (text == "OK")
+			{
+				string text2 = send["song"].ToString();
+				if (text2 == string.Empty)
+				{
+					Debug.Log("unselect song");
+					return;
+				}
+				GameManager.GetInstance().SelectSong(text2);
+				TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().GetRoom() as TelsaNor.PartyModeRoom;
+				// Status 1 is used as "song selected". Status 2 is set once dance starts.
+				// Creating, joining and linking also check for status 2 to rebuild a dance already
+				// in progress.
+				partyModeRoom.AdvanceStatusTo(1);
+			}
+		}
+
+		/// <summary>
+		/// A room already dancing when it is opened gets its game rebuilt from the server's
+		/// startTime and song before the UI is switched. This lets a late arrival enter the running
+		/// dance.
+		/// </summary>
+		private void OnResponseCreateRoom(JsonData data, JsonData send)
+		{
+			int num = int.Parse(data["_id"].ToString());
+			// This handler and the link and join reply handlers share the same steps. A change to
+			// one should be made in all three.
+			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().OpenRoom(num) as TelsaNor.PartyModeRoom;
+			partyModeRoom.updateRoomInfosByJson(data);
+			int status = partyModeRoom.status;
+			if (status == 2)
+			{
+				TelsaNor.PartyModeGame partyModeGame = new TelsaNor.PartyModeGame();
+				partyModeGame.Init(long.Parse(data["startTime"].ToString()), data["song"].ToString(), partyModeRoom);
+				GameManager.GetInstance().GameReady(partyModeGame);
+			}
+			partyModeRoom.transferUIAccoudingToStatus();
+		}
+
+		private void onResponseCloseRoom(JsonData data, JsonData send)
+		{
+			string text = data["status"].ToString();
+			if (text == "OK")
+			{
+				GameManager.GetInstance().CloseRoom();
+				DanceGlobal.GetInstance().TransferPageWhenLeavingRoom();
+			}
+		}
+
+		private void OnResponseSetCoach(JsonData data, JsonData send)
+		{
+			string text = data["status"].ToString();
+			if (text == "OK")
+			{
+				int num = int.Parse(send["coach"].ToString());
+				TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().GetRoom() as TelsaNor.PartyModeRoom;
+				if (partyModeRoom != null)
+				{
+					partyModeRoom.SetPlayerCoach(Singleton<UserManager>.GetInstance().GetID(), num);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Only the unknown connection ID error is handled. Its dialog shows the ID from the
+		/// request, and OK raises QRScanLinkError so the scan screen can respond.
+		/// </summary>
+		private void OnResponseLinkScreenError(JsonData data, JsonData send)
+		{
+			string errorType = ThreadHelperBase.GetErrorType(data);
+			if (errorType == "invalid.connection_id")
+			{
+				string text = BasicFunc.readAsString(send, "connectionID", string.Empty);
+				NotifyPanel.SendNotify("房间[" + text + "]不存在", -1f, null).AddOKButton(delegate
+				{
+					Singleton<EventManager>.GetInstance().SendEvent(EventSignal.QRScanLinkError, null, false);
+				});
+			}
+		}
+
+		private void OnResponseLinkScreen(JsonData data, JsonData send)
+		{
+			int num = int.Parse(data["_id"].ToString());
+			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().OpenRoom(num) as TelsaNor.PartyModeRoom;
+			partyModeRoom.updateRoomInfosByJson(data);
+			int status = partyModeRoom.status;
+			if (status == 2)
+			{
+				TelsaNor.PartyModeGame partyModeGame = new TelsaNor.PartyModeGame();
+				partyModeGame.Init(long.Parse(data["startTime"].ToString()), data["song"].ToString(), partyModeRoom);
+				GameManager.GetInstance().GameReady(partyModeGame);
+			}
+			partyModeRoom.transferUIAccoudingToStatus();
+		}
+
+		private void OnResponseJoinRoom(JsonData data, JsonData send)
+		{
+			int num = int.Parse(data["_id"].ToString());
+			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().OpenRoom(num) as TelsaNor.PartyModeRoom;
+			partyModeRoom.updateRoomInfosByJson(data);
+			int status = partyModeRoom.status;
+			if (status == 2)
+			{
+				TelsaNor.PartyModeGame partyModeGame = new TelsaNor.PartyModeGame();
+				partyModeGame.Init(long.Parse(data["startTime"].ToString()), data["song"].ToString(), partyModeRoom);
+				GameManager.GetInstance().GameReady(partyModeGame);
+			}
+			partyModeRoom.transferUIAccoudingToStatus();
+		}
+
+		private void OnResponseLeaveRoom(JsonData data, JsonData send)
+		{
+			string text = data["status"].ToString();
+			if (text == "OK")
+			{
+				GameManager.GetInstance().CloseRoom();
+				DanceGlobal.GetInstance().TransferPageWhenLeavingRoom();
+			}
+		}
+
+		private void onResponseStartDance(JsonData data, JsonData send)
+		{
+		}
+
+		private void OnResponseDanceEnd(JsonData data, JsonData send)
+		{
+		}
+
+		private void OnNotifyJoinRoom(JsonData data, JsonData send)
+		{
+			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().GetRoom() as TelsaNor.PartyModeRoom;
+			if (partyModeRoom == null)
+			{
+				Debug.LogWarning("no room");
+				return;
+			}
+			bool flag = false;
+			// Unlocked songs are only replaced when the notice carries them, and the player list
+			// likewise. flag, num and hashSet are computed but not used here.
+			if (data.Keys.Contains("unlockedSongs"))
+			{
+				partyModeRoom.SetRoomUnlockedSongs(BasicFunc.readJson(data, "unlockedSongs"));
+				flag = true;
+			}
+			int num = int.Parse(BasicFunc.readAsString(data, "dancerCount", "0"));
+			if (data.Keys.Contains("players"))
+			{
+				HashSet<string> hashSet = new HashSet<string>();
+				JsonData jsonData = BasicFunc.readJson(data, "players");
+				partyModeRoom.SetPlayers(jsonData);
+			}
+		}
+
+		private void OnNotifyCloseRoom(JsonData data, JsonData send)
+		{
+			// The room ID is parsed but not compared with the open room, so any close notice
+			// closes whatever room is open.
+			int num = int.Parse(data["roomID"].ToString());
+			GameManager.GetInstance().CloseRoom();
+			DanceGlobal.GetInstance().TransferPageWhenLeavingRoom();
+		}
+
+		private void OnNotifyLeaveRoom(JsonData data, JsonData send)
+		{
+			// If the leaver is the local user, the whole room is closed. Otherwise only that
+			// player is removed.
+			string text = data["sender"].ToString();
+			JsonData unlockedSongs = BasicFunc.readJson(data, "unlockedSongs");
+			if (text == Singleton<UserManager>.GetInstance().GetID())
+			{
+				GameManager.GetInstance().CloseRoom();
+				DanceGlobal.GetInstance().TransferPageWhenLeavingRoom();
+			}
+			else
+			{
+				GameManager.GetInstance().PlayerLeft(text);
+			}
+			// The room is fetched again after the leave step. After the local user leaves it may
+			// be gone, and then the unlocked songs are not applied.
+			RoomBase room = GameManager.GetInstance().GetRoom();
+			if (room != null)
+			{
+				room.SetRoomUnlockedSongs(unlockedSongs);
+			}
+		}
+
+		private void OnNotifyOwner(JsonData data, JsonData send)
+		{
+			string text = data["roomOwner"].ToString();
+			JsonData unlockedSongs = BasicFunc.readJson(data, "unlockedSongs");
+			// The server time is parsed but not used. A missing "_serverTime" still throws.
+			float num = float.Parse(data["_serverTime"].ToString());
+			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().GetRoom() as TelsaNor.PartyModeRoom;
+			// No null check is done here, so an owner notice that arrives with no party room open
+			// throws.
+			partyModeRoom.SetControllerID(text);
+			partyModeRoom.SetRoomUnlockedSongs(unlockedSongs);
+		}
+
+		private void OnNotifySelectSong(JsonData data, JsonData send)
+		{
+			string text = data["song"].ToString();
+			if (text == string.Empty)
+			{
+				Debug.Log("unselect song");
+				return;
+			}
+			// The coach falls back to 1 when the notice does not include it.
+			int num = BasicFunc.readAsInt(data, "coach", 1);
+			GameManager.GetInstance().SelectSong(text);
+			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().GetRoom() as TelsaNor.PartyModeRoom;
+			partyModeRoom.InitPlayerCoachByServer(Singleton<UserManager>.GetInstance().GetID(), text, num);
+			partyModeRoom.AdvanceStatusTo(1);
+		}
+
+		private void OnNotifyStartDance(JsonData data, JsonData send)
+		{
+			long num = long.Parse(data["startTime"].ToString());
+			string text = data["song"].ToString();
+			TelsaNor.PartyModeGame partyModeGame = new TelsaNor.PartyModeGame();
+			// The game is built and made ready before the status becomes 2, so code reacting to
+			// the status change can already find the game.
+			partyModeGame.Init(num, text, GameManager.GetInstance().GetRoom());
+			GameManager.GetInstance().GameReady(partyModeGame);
+			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().GetRoom() as TelsaNor.PartyModeRoom;
+			partyModeRoom.AdvanceStatusTo(2);
+		}
+
+		private void OnNotifyDanceEnd(JsonData data, JsonData send)
+		{
+			JsonData jsonData = data["leaderboard"];
+			GameManager instance = GameManager.GetInstance();
+			// This assumes the latest game is a PartyModeGame started by notifyStartDance. Any
+			// other game type makes the cast null and AddResult throws.
+			TelsaNor.PartyModeGame partyModeGame = instance.GetLatestGame() as TelsaNor.PartyModeGame;
+			string text = Singleton<UserManager>.GetInstance().GetID();
+			int num5 = -1;
+			// The rank is the 1-based position in the server's leaderboard order. The list is not
+			// sorted here. If the local player is third, num5 is 3. If the player is absent, the
+			// rank stays -1.
+			for (int i = 0; i < jsonData.Count; i++)
+			{
+				string text2 = BasicFunc.readString(jsonData[i], "playerID", string.Empty);
+				int num6 = BasicFunc.readAsInt(jsonData[i], "totalScore", 0);
+				if (text2 == text)
+				{
+					num5 = i + 1;
+				}
+				partyModeGame.AddResult(text2, num6);
+				// The same total is passed as both score values of GameEndScoreInfo.
+				instance.PlayerGameEnd(text2, new GameEndScoreInfo(num6, num6));
+			}
+			int num7 = BasicFunc.readAsInt(data, "rewardCoin", 0);
+			// num8 and num9 are read but not used anywhere in this method.
+			int num8 = BasicFunc.readAsInt(data, "Energy", 0);
+			int num9 = BasicFunc.readAsInt(data, "EnergyDanceReward", 0);
+			int num10 = BasicFunc.readAsInt(data, "EnergyAdded", 0);
+			// Only the coin reward is added to the local currency here. Energy is only recorded as
+			// a reward result, and the stamina state is reloaded from the same notice at the end.
+			Singleton<UserManager>.GetInstance().CurrentUserPlayer.AddCurrency(CurrencyType.Coin, num7);
+			partyModeGame.AddRewardResult(text, ItemType.Currency, num7, CurrencyType.Coin);
+			partyModeGame.AddRewardResult(text, ItemType.Energy, num10, CurrencyType.NULL);
+			DanceGameStatistic gameStatistic = instance.GetGameStatistic();
+			if (gameStatistic == null)
+			{
+				Debug.LogWarning("statistic doesn't exist");
+			}
+			else
+			{
+				gameStatistic.rank = num5;
+			}
+			// The event is sent even when the statistic is missing, in which case it carries null.
+			Singleton<EventManager>.GetInstance().SendEvent(EventSignal.DanceGameStatistic, instance.GetGameStatistic(), false);
+			Singleton<StaminaManager>.GetInstance().RefreshStaminaInfo(data);
+		}
+
+		private void OnNotifyUnlockedSongs(JsonData data, JsonData send)
+		{
+			RoomBase room = GameManager.GetInstance().GetRoom();
+			if (room == null)
+			{
+				Debug.LogWarning("no room");
+				return;
+			}
+			room.SetRoomUnlockedSongs(BasicFunc.readJson(data, "unlockedSongs"));
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace JalveVia.Mobile
+{
+	using LitJson;
+
+	/// <summary>
+	/// Carries no fields; the message type alone identifies the request.
+	/// </summary>
+	class MsgGetCurPlayerReq : MessageSend {
+
+	}
+}

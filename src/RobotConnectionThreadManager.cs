@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using UnityEngine;
+
+public class RobotConnectionThreadManager : Singleton<RobotConnectionThreadManager>
+{
+    private Thread receiveThread = null;
+    private List<RobotConnection> rcms = new List<RobotConnection>();
+
+    public int GetCount()
+    {
+        return rcms.Count;
+    }
+
+    ~RobotConnectionThreadManager()
+    {
+        StopThread();
+    }
+
+    public void StopThread()
+    {
+        Debug.Log("stop thread");
+        if (receiveThread!= null)
+        {
+            if (receiveThread.IsAlive)
+            {
+                // Join waits for a loop that never exits on its own, so it returns only after the
+                // thread has already died.
+                receiveThread.Join();
+            }
+            receiveThread = null;
+        }
+    }
+
+    public void AddRobot(RobotConnection rcm)
+    {
+        rcms.Add(rcm);
+        CreateThread();
+    }
+
+    public void RemoveRobot(RobotConnection rcm)
+    {
+        rcms.Remove(rcm);
+    }
+
+    private void CreateThread()
+    {
+        if (receiveThread != null)
+        {
+            return;
+        }
+        Debug.Log("Create thread");
+        receiveThread = new Thread(ReceiveDataThread);
+        receiveThread.Start();
+    }
+
+    //不需要同步Robot状态，断开后还没读取可以认为是意外掉线
+    void ReceiveDataThread()
+    {
+        // A single thread polls the robots round-robin, one Read per pass. The sleep is 8 ms after
+        // data arrived and 500 ms otherwise.
+        try
+        {
+            int i = 0;
+            bool has_received = false;
+            while (true)
+            {
+                if (!has_received)
+                {
+                    Thread.Sleep(500);
+                }
+                else
+                {
+                    Thread.Sleep(8);
+                }
+                has_received = false;
+                // rcms is changed from other threads without a lock; the index is re-clamped each
+                // pass because the list can shrink.
+                if (rcms.Count == 0)
+                {
+                    continue;
+                }
+                if (i >= rcms.Count)
+                {
+                    i = 0;
+                }
+
+                RobotConnection rcm = rcms[i];
+
+                has_received = rcm.Read();
+
+                ++i;
+            }
+        }
+        catch (System.Exception e)
+        {
+            Debug.LogException(e);
+            StopThread();
+        }
+        Debug.Log("thread over");
+    }
+
+
+
+
+}

@@ -1,0 +1,11 @@
+using LitJson;
+
+namespace SolnoNor {
+/// <summary>
+/// Chosen by MessageHelper.GetInstance in CASUAL mode; so far it adds nothing to the base helper.
+/// </summary>
+public class MultiModeMessageHelper : MessageHelper {
+    public MultiModeMessageHelper() {
+    }
+}
+}

@@ -1,0 +1,37 @@
+using System;
+using JalveVia;
+using LitJson;
+
+namespace TelbeLia
+{
+	public class BoosterImp12 : BoosterBase
+	{
+		private float percent;
+
+		public BoosterImp12()
+		{
+		}
+
+		protected override bool Excute(object obj)
+		{
+			object obj2;
+			try
+			{
+				obj2 = (ScoringParams)obj;
+			}
+			catch (Exception ex)
+			{
+				return false;
+			}
+			ScoringParams scoringParams = (ScoringParams)obj2;
+			// Adds Percent to the HP gain multiplier on every run.
+			scoringParams.HpAddMultiply += this.percent;
+			return true;
+		}
+
+		public override void InitInternal(JsonData arguments)
+		{
+			this.percent = float.Parse(arguments["Percent"].ToString());
+		}
+	}
+}

@@ -1,0 +1,37 @@
+using System;
+using JalveVia;
+using LitJson;
+
+namespace TelbeLia
+{
+	public class BoosterImp8 : BoosterBase
+	{
+		private float additionTime;
+
+		public BoosterImp8()
+		{
+		}
+
+		protected override bool Excute(object obj)
+		{
+			object obj2;
+			try
+			{
+				obj2 = (ScoringParams)obj;
+			}
+			catch (Exception ex)
+			{
+				return false;
+			}
+			ScoringParams scoringParams = (ScoringParams)obj2;
+			// Replaces FeverTimeAddition with the AddTime value. It does not stack.
+			scoringParams.FeverTimeAddition = this.additionTime;
+			return true;
+		}
+
+		public override void InitInternal(JsonData arguments)
+		{
+			this.additionTime = float.Parse(arguments["AddTime"].ToString());
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using System.Threading;
+
+namespace UnityThreading
+{
+	public static class WaitOneExtension 
+    {
+        /// <summary>
+        /// Waits with exitContext false; true means the event was signalled within the timeout.
+        /// </summary>
+        public static bool InterWaitOne(this ManualResetEvent that, int ms)
+        {
+            return that.WaitOne(ms, false);
+        }
+
+        public static bool InterWaitOne(this ManualResetEvent that, System.TimeSpan duration)
+        {
+            return that.WaitOne(duration, false);
+        }
+	}
+}
