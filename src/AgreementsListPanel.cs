@@ -17,7 +17,7 @@ public class AgreementsListPanel : MonoBehaviourPopupPanel {
 		m_agreementList.setDataList(Singleton<AgreementsManager>.GetInstance().agreements);
 	}
 
-	protected override JalveVia.MonoBehaviourUICheckable.UICheck checkUIValidation(JalveVia.MonoBehaviourUICheckable.UICheck uiCheck)
+	protected override MonoBehaviourUICheckable.UICheck checkUIValidation(MonoBehaviourUICheckable.UICheck uiCheck)
 	{
 		// The list prefab must carry a Button, since item setup reads the title Text from under
 		// that Button.

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Manager;
 using Network;
 using LitJson;
 using UnityEngine;

@@ -27,7 +27,7 @@ public class AgreementsPanel : MonoBehaviourPopupPanel {
 
 	string agreementID;
 
-	protected override JalveVia.MonoBehaviourUICheckable.UICheck checkUIValidation(JalveVia.MonoBehaviourUICheckable.UICheck uiCheck)
+	protected override MonoBehaviourUICheckable.UICheck checkUIValidation(MonoBehaviourUICheckable.UICheck uiCheck)
 	{
 		return base.checkUIValidation(uiCheck).contains("ButtonAccept", m_buttonAceept)
 			.contains("ButtonDecline", m_buttonDecline)

@@ -249,14 +249,15 @@ public class AppModeManager : Singleton<AppModeManager>
                 {
                     {
                         // A failed connect still goes on to the scene change without downloading
-                        // in two cases: Entry on first start (curMode NULL), and App while its
-                        // slot is still empty. In the App case, m_validModes is never null here
+                        // in two cases: Entry (on first start too, when curMode is NULL), and App
+                        // once its slot has been filled. In the App case, m_validModes is never null here
                         // because isModeDataValid has just filled it.
                         if (nextMode == AppMode.Entry)
                         {
                             if (curMode == AppMode.NULL)
                             {
                                 //没有登陆成功，可以进主页面，但其他模式均不能进入。
+                                goto fail;
                             }
                             else
                             {

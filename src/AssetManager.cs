@@ -116,6 +116,40 @@ public class AssetManager : Singleton<AssetManager>
         return key;
     }
 
+    /// <summary>
+    /// The synchronous twin of LoadingAssetAsync: null when the asset's bundle or the asset is
+    /// missing (ResourceManager then falls back to Resources, so no error is logged).
+    /// </summary>
+    public T LoadAsset<T>(string relativePath) where T : UnityEngine.Object
+    {
+        var assetName = AssetBundleHelper.GetAssetFileNameByAssetPath(relativePath);
+        var bundleName = RemapVariantName(AssetBundleHelper.GetBundleNameByAssetPath(relativePath));
+        var key = GetAssetKey(bundleName, assetName);
+
+        T ret = GetAsset(key) as T;
+        if (ret != null)
+        {
+            return ret;
+        }
+
+        LoadedAssetBundle bundle = loadBundleInternal(bundleName);
+        if (bundle == null)
+        {
+            return null;
+        }
+        ret = bundle.assetbundle.LoadAsset<T>(assetName);
+
+        if (dependencedBundles.Contains(bundleName))
+        {
+            unloadingAllowedBundles.Add(bundleName);
+        }
+        if (ret != null)
+        {
+            addAssetDataToDic(key, assetName, bundleName, ret);
+        }
+        return ret;
+    }
+
     public void startLoadAssetAsync<T>(string relativePath, AssetLoadDelegate func) where T : UnityEngine.Object
     {
         GlobalBehaviour.GetInstance().StartCoroutine(LoadingAssetAsync<T>(relativePath, func));

@@ -24,9 +24,9 @@ public class CommonWebView : MonoBehaviourPanel {
 
 	UniWebView m_uniWebView;
 
-	protected override JalveVia.MonoBehaviourUICheckable.UICheck checkUIValidation(JalveVia.MonoBehaviourUICheckable.UICheck uiCheck)
+	protected override MonoBehaviourUICheckable.UICheck checkUIValidation(MonoBehaviourUICheckable.UICheck uiCheck)
 	{
-		return base.checkUIValidation(uiCheck).contains("Frame", JalveVia.MonoBehaviourUICheckable.checkUI(frame).contains("webViewRect", webViewRect));
+		return base.checkUIValidation(uiCheck).contains("Frame", MonoBehaviourUICheckable.checkUI(frame).contains("webViewRect", webViewRect));
 	}
 
 	protected override void Awake()

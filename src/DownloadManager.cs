@@ -18,7 +18,8 @@ public enum DownloadState {
 	UnzipStart,
 	End,
 	Error,
-	Canceled
+	Canceled,
+	AlreadyExisted
 }
 
 public class DownloadFileData : LocalDataObject {

@@ -1,5 +1,6 @@
 using System.Runtime.InteropServices;
 using UnityEngine;
+using AlleRio;
 public class GALVONEXScoringWrapper
 {
 	/// <summary>
@@ -47,7 +48,7 @@ public class GALVONEXScoringWrapper
 		{
 			string text = "Move file [" + moveName + "] of song [" + songName + "] doesn't exist";
 			Debug.LogError(text);
-			NotifyPanel notify = NotifyPanel.SendTestNotify(text, -1f, null);
+			NotifyView notify = NotifyPanel.SendTestNotify(text, -1f, null);
 			notify.AddOKButton(null);
 			return;
 		}

@@ -106,7 +106,7 @@ using UnityEngine;
 			if (videoPreload)
 				return;
 
-			binkWrapper.load(Singleton<VideoDownloadHelper>.GetInstance().GetVideoAbsolutePlayPath(songID, GameType.DANCE));
+			binkWrapper.load(Singleton<VideoDownloadHelper>.GetInstance().GetVideoAbsolutePlayPath(songID, GameType.DANCE), false);
 			Singleton<VideoPreloadManager>.GetInstance().StoreVideo(binkWrapper.gameObject);
 			videoPreload = true;
 		}

@@ -103,6 +103,14 @@ public abstract class MonoBaseManager : MonoBehaviourExtend{
 		});
 	}
 
+	/// <summary>
+	/// Ends a pending task as failed with no error id, so no notice is shown; no task, no effect.
+	/// </summary>
+	protected void finishTask<T, U>(ref U task, T result) where T : BaseTaskResult where U : ManagedTask<T>
+	{
+		finishTask(ref task, result, false, string.Empty);
+	}
+
 	protected void handleNoCurrencyError(BaseTaskResult result) {
 		// "no_currency_coin" opens the coin shop. Ids ending in "diamond", or exactly
 		// "no_currency", open the diamond shop. Other suffixes stay unhandled.

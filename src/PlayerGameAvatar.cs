@@ -356,7 +356,7 @@ public class PlayerGameAvatar : MonoBehaviourExtend {
 		}
 		crown.SetActive (check);
 		if (check) {
-			SoundManager.GetInstance ().PlayBGM (AudioPathHelper.GetInstance ().GetGALVONEXMcmUiCrownOs());
+			SoundManager.GetInstance ().PlayBGM (AudioPathHelper.GetInstance ().GetJDCMcmUiCrownOs());
 		}
 	}
 

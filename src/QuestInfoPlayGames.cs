@@ -1,5 +1,5 @@
 using TelbeLia;
-using TelbeLia.Scores;
+using static TelbeLia.Scores;
 using UnityEngine;
 
 /// <summary>

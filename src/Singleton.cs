@@ -16,9 +16,9 @@ public abstract class Singleton<T> : ISingleton where T : class
                 if (instance == null)
                 {
                     Type typeFromHandle = typeof(T);
-                    // Finds a non-public parameterless constructor too, so T can keep its
+                    // Finds a public or non-public parameterless constructor, so T can keep its
                     // constructor private; with none, info is null and Invoke throws.
-                    ConstructorInfo info = typeFromHandle.GetConstructor(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[0], new ParameterModifier[0]);
+                    ConstructorInfo info = typeFromHandle.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[0], new ParameterModifier[0]);
                     instance = info.Invoke(new object[0]) as T;
                 }
             }

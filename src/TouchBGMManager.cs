@@ -3,7 +3,7 @@
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using Config;
+using static Config;
 
 #endregion
 

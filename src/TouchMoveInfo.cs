@@ -1,4 +1,4 @@
-using TelbeLia.Scores;
+using static TelbeLia.Scores;
 
 /// <summary>
 /// Touch-mode move result; its rating is a ScoreResult, not a DanceRatingType.
@@ -6,7 +6,7 @@ using TelbeLia.Scores;
 public class TouchMoveInfo : DataObject
 {
     public int moveNumber;
-    public ScoreResult rating;
+    public TelbeLia.Scores.ScoreResult rating;
     public int addScore;
     public float multiply;
 }

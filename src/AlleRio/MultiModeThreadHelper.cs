@@ -75,7 +75,7 @@ namespace AlleRio
             case GameMode.CASUAL:
                 {
                     string setReadyMsg = MessageHelper.GetInstance().createSetReadyObject(true, 1);
-                    Singleton<ConnectionManager>.GetInstance().SendMsg(setReadyMsg);
+                    ConnectionManager.GetInstance().SendMsg(setReadyMsg);
                 }
                 break;
             }

@@ -15,9 +15,9 @@ public class AvatarBodyPanel : MonoBehaviourUICheckable
     protected string m_lastModelPath = string.Empty;
     protected string m_avatarPath = string.Empty;
 
-    protected override JalveVia.MonoBehaviourUICheckable.UICheck checkUIValidation(JalveVia.MonoBehaviourUICheckable.UICheck uiCheck)
+    protected override MonoBehaviourUICheckable.UICheck checkUIValidation(MonoBehaviourUICheckable.UICheck uiCheck)
     {
-        return uiCheck.contains(JalveVia.MonoBehaviourUICheckable.checkUI(Live2dAppModel)
+        return uiCheck.contains(MonoBehaviourUICheckable.checkUI(Live2dAppModel)
             .hasComponent<MeshRenderer>("MeshRenderer"), "checkName");
     }
 

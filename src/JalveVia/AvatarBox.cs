@@ -33,12 +33,12 @@ public class AvatarBox : MonoBehaviourUICheckable
 		}
 	}
 
-    protected override JalveVia.MonoBehaviourUICheckable.UICheck checkUIValidation(JalveVia.MonoBehaviourUICheckable.UICheck uiCheck)
+    protected override MonoBehaviourUICheckable.UICheck checkUIValidation(MonoBehaviourUICheckable.UICheck uiCheck)
     {
-        return uiCheck.contains(JalveVia.MonoBehaviourUICheckable.checkUI(HeadIconContainer).contains(HeadIcon, "HeadIcon"), "headIconContainer")
+        return uiCheck.contains(MonoBehaviourUICheckable.checkUI(HeadIconContainer).contains(HeadIcon, "HeadIcon"), "headIconContainer")
             .contains(InUseTag, "InUseTag")
-            .contains(JalveVia.MonoBehaviourUICheckable.checkUI(NormalBG).hasComponent<Image>(string.Empty), "NormalGroup")
-            .contains(JalveVia.MonoBehaviourUICheckable.checkUI(SelectBG).hasComponent<Image>(string.Empty), "SelectGroup")
+            .contains(MonoBehaviourUICheckable.checkUI(NormalBG).hasComponent<Image>(string.Empty), "NormalGroup")
+            .contains(MonoBehaviourUICheckable.checkUI(SelectBG).hasComponent<Image>(string.Empty), "SelectGroup")
             .and(NormalBgs != null && NormalBgs.Length >=7, "NormalBg should have 6 quality, element 0 for Locked")
             .and(SelectBgs != null && SelectBgs.Length >=7, "SelectBg should have 6 quality, element 0 for Locked");
     }

@@ -21,7 +21,7 @@ public class AvatarInfoComponent : MonoBehaviourUICheckable
 	PlayerAvatar m_currentSelectAvatar;
     [SerializeField]
     private bool hasSkill = true;
-	protected override JalveVia.MonoBehaviourUICheckable.UICheck checkUIValidation(JalveVia.MonoBehaviourUICheckable.UICheck uiCheck)
+	protected override MonoBehaviourUICheckable.UICheck checkUIValidation(MonoBehaviourUICheckable.UICheck uiCheck)
     {
 		base.checkUIValidation(uiCheck).contains(avatarName, "Avatar Name")
 			.contains(starComponent, "Star Component")

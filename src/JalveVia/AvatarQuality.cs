@@ -16,7 +16,7 @@ namespace JalveVia
         [SerializeField]
         protected Sprite[] m_qualitySprites;
 
-        protected override JalveVia.MonoBehaviourUICheckable.UICheck checkUIValidation(JalveVia.MonoBehaviourUICheckable.UICheck uiCheck)
+        protected override MonoBehaviourUICheckable.UICheck checkUIValidation(MonoBehaviourUICheckable.UICheck uiCheck)
         {
             uiCheck.containsOrSelf("QualityImage", qualityImage)
                 .and(m_qualitySprites != null && m_qualitySprites.Length >= 6, "QualitySprites Needs 6 more sprites");

@@ -52,9 +52,9 @@ namespace JalveVia
             m_SelectBG.gameObject.SetActive(option2);
         }
 
-        protected override JalveVia.MonoBehaviourUICheckable.UICheck checkUIValidation(JalveVia.MonoBehaviourUICheckable.UICheck uiCheck)
+        protected override MonoBehaviourUICheckable.UICheck checkUIValidation(MonoBehaviourUICheckable.UICheck uiCheck)
         {
-            return uiCheck.contains(JalveVia.MonoBehaviourUICheckable.checkUI(m_HeadIconContainer)
+            return uiCheck.contains(MonoBehaviourUICheckable.checkUI(m_HeadIconContainer)
                 .contains(m_HeadIcon, "headIcon"), "HeadIconContainer")
                 .contains(m_InUseTag, "InUseTag")
                 .contains(m_NormalBG, "NormalBG")

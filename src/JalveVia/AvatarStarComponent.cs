@@ -38,7 +38,7 @@ namespace JalveVia
         [SerializeField]
         protected Image maxStar5;
 
-        protected override JalveVia.MonoBehaviourUICheckable.UICheck checkUIValidation(JalveVia.MonoBehaviourUICheckable.UICheck uiCheck)
+        protected override MonoBehaviourUICheckable.UICheck checkUIValidation(MonoBehaviourUICheckable.UICheck uiCheck)
         {
             uiCheck.contains(star1, "MonoBehaviourName")
                 .contains(star2, "MonoBehaviourName")

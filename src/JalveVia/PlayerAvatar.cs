@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using LitJson;
+using Buffs = JalveVia;
 
 namespace JalveVia
 {

@@ -3,8 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 using TelbeLia;
-using TopBarAnimation;
-using Manager;
+using static TopBarAnimation;
 
 namespace JalveVia
 {
@@ -231,11 +230,11 @@ namespace JalveVia
                         switch (currencyType)
                         {
                             case CurrencyType.Coin:
-                                Singleton<Manager.EventManager>.GetInstance().SendEvent(EventSignal.CurrencyAddEnd, new SimpleObject<TopBarAnimation.TargetType, int>(TargetType.Coin, intAmount));
+                                Singleton<EventManager>.GetInstance().SendEvent(EventSignal.CurrencyAddEnd, new SimpleObject<TopBarAnimation.TargetType, int>(TargetType.Coin, intAmount));
 
                                 break;
                             case CurrencyType.Diamond:
-                                Singleton<Manager.EventManager>.GetInstance().SendEvent(EventSignal.CurrencyAddEnd, new SimpleObject<TopBarAnimation.TargetType, int>(TargetType.Diamond, intAmount));
+                                Singleton<EventManager>.GetInstance().SendEvent(EventSignal.CurrencyAddEnd, new SimpleObject<TopBarAnimation.TargetType, int>(TargetType.Diamond, intAmount));
 
                                 break;
                             default:
@@ -267,7 +266,7 @@ namespace JalveVia
 
             m_owned_items[itemID] = curItemCount;
 
-            Singleton<Manager.EventManager>.GetInstance().SendEvent(EventSignal.ItemCountChanged, new SimpleObject<string, DataChangedObject<int>>(itemID, new DataChangedObject<int>(curItemCount, addCount)));
+            Singleton<EventManager>.GetInstance().SendEvent(EventSignal.ItemCountChanged, new SimpleObject<string, DataChangedObject<int>>(itemID, new DataChangedObject<int>(curItemCount, addCount)));
         }
 
         /// <summary>
@@ -279,7 +278,7 @@ namespace JalveVia
             long energyDelta = m_playerInfo.RealEnergy;
 
             m_playerInfo.RealEnergy = amount;
-            Singleton<Manager.EventManager>.GetInstance().SendEvent(EventSignal.CurrencyAddEnd, new SimpleObject<TopBarAnimation.TargetType, int>(TargetType.Energy, (int)(amount - energyDelta)));
+            Singleton<EventManager>.GetInstance().SendEvent(EventSignal.CurrencyAddEnd, new SimpleObject<TopBarAnimation.TargetType, int>(TargetType.Energy, (int)(amount - energyDelta)));
             if(m_playerInfo.RealEnergy < m_playerInfo.EnergyCap)
             {
                 int refreshStaminaIntervalSeconds = Singleton<StaminaManager>.GetInstance().Setting.DeltaIntervalSec;
@@ -343,7 +342,7 @@ namespace JalveVia
             m_curAvatarID = avarId;
             m_playerInfo.avatar = m_curAvatarID;
             m_playerInfo.avatarSkin = this.CurrentAvatar.CurrentSkinID;
-            Singleton<Manager.EventManager>.GetInstance().SendEvent(EventSignal.PlayerAvatarChanged, null);
+            Singleton<EventManager>.GetInstance().SendEvent(EventSignal.PlayerAvatarChanged, null);
         }
 
         public void SetCurrentSkin(int avatarID, int skin)
@@ -358,7 +357,7 @@ namespace JalveVia
                 }
             }
             // This event is sent even when the avatar is not found and nothing changed.
-            Singleton<Manager.EventManager>.GetInstance().SendEvent(EventSignal.PlayerAvatarChanged, null);
+            Singleton<EventManager>.GetInstance().SendEvent(EventSignal.PlayerAvatarChanged, null);
         }
 
         public PlayerAvatar CurrentAvatar

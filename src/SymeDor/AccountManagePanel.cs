@@ -219,7 +219,7 @@ public class AccountManagePanel : MonoBehaviourUICheckable {
 						NotifyPanel.SendNotify("登录该账号后，本地娱乐进度将丢失，是否继续？", -1, null)
 						.AddButton( "继续", ()=> {
 							ToLoginNewAccount(zenvalor.sdkData.userProfileID, ELoginAccountType.SOCIAL_ACCOUNT_START);
-						}).AddButton( "取消", null, null, isClose:true);
+						}).AddButton( "取消", null, null, isCancelButton:true);
 						busy = false;
 						yield break;
 					}else {

@@ -1,7 +1,7 @@
 #region
 
 using System.Collections.Generic;
-using Config;
+using static Config;
 using DG.Tweening;
 using Facebook.Unity;
 using UnityEngine;

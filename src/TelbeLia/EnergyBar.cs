@@ -232,7 +232,7 @@ namespace TelbeLia
                         // Set to 100 here so bonusEndCoroutine's loop runs once the bonus starts.
                         m_BounsTimeLong = 100f;
                         m_FeverBarFullFx.gameObject.SetActive(true);
-                        SoundManager.GetInstance().PlayBGM(AudioPathHelper.GetInstance().GetGALVONEXHudGoldMoveIntro());         // no loop
+                        SoundManager.GetInstance().PlayBGM(AudioPathHelper.GetInstance().GetJDCHudGoldMoveIntro());         // no loop
                         break;
                     }
                 case EnergyState.Bonus:
@@ -256,7 +256,7 @@ namespace TelbeLia
                         m_EnergyFxYellow.SetActive(true);
                         StartCoroutine("bonusEndCoroutine");
 	    				EventManager.GetInstance().SendEvent(EventSignal.TouchFever, null);
-                        SoundManager.GetInstance().PlayBGM(AudioPathHelper.GetInstance().GetGALVONEXHudGoldMove());      // no loop
+                        SoundManager.GetInstance().PlayBGM(AudioPathHelper.GetInstance().GetJDCHudGoldMove());      // no loop
 
                         break;
                     }

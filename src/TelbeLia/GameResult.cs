@@ -3,7 +3,7 @@ using System.Collections;
 using JalveVia;
 using UnityEngine;
 using UnityEngine.UI;
-using Scores;
+using static TelbeLia.Scores;
 
 namespace TelbeLia
 {
@@ -177,13 +177,13 @@ namespace TelbeLia
 
             yield return new WaitForSeconds(m_scoreAnimInterval);
             m_ScoreInfoAnimator.SetTrigger("scoredetailflyin");
-            StartCoroutine(NumberAnimation(m_yeah, gameStatistic.GetRatingCount(ScoreResult.YEAH), 3.0f));
-            StartCoroutine(NumberAnimation(m_perfect, gameStatistic.GetRatingCount(ScoreResult.PERFECT), 3.0f));
+            StartCoroutine(NumberAnimation(m_yeah, gameStatistic.GetRatingCount(Scores.ScoreResult.YEAH), 3.0f));
+            StartCoroutine(NumberAnimation(m_perfect, gameStatistic.GetRatingCount(Scores.ScoreResult.PERFECT), 3.0f));
             // The yeah count is started twice on the same text; both runs write the same values.
-            StartCoroutine(NumberAnimation(m_yeah, gameStatistic.GetRatingCount(ScoreResult.YEAH), 3.0f));
-            StartCoroutine(NumberAnimation(m_good, gameStatistic.GetRatingCount(ScoreResult.GOOD), 3.0f));
-            StartCoroutine(NumberAnimation(m_ok, gameStatistic.GetRatingCount(ScoreResult.OK), 3.0f));
-            StartCoroutine(NumberAnimation(m_miss, gameStatistic.GetRatingCount(ScoreResult.MISS), 3.0f));
+            StartCoroutine(NumberAnimation(m_yeah, gameStatistic.GetRatingCount(Scores.ScoreResult.YEAH), 3.0f));
+            StartCoroutine(NumberAnimation(m_good, gameStatistic.GetRatingCount(Scores.ScoreResult.GOOD), 3.0f));
+            StartCoroutine(NumberAnimation(m_ok, gameStatistic.GetRatingCount(Scores.ScoreResult.OK), 3.0f));
+            StartCoroutine(NumberAnimation(m_miss, gameStatistic.GetRatingCount(Scores.ScoreResult.MISS), 3.0f));
 
             m_rewardDiamand.text = "+" + gameStatistic.rewardDiamond;
             var songID = NavigationController.GetInstance().SongID;

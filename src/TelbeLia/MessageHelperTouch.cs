@@ -5,7 +5,7 @@ using System.IO;
 using UnityEngine;
 using LitJson;
 using TelsaNor;
-using Scores;
+using static TelbeLia.Scores;
 using JalveVia;
 using JalveVia.Mobile;
 
@@ -51,7 +51,7 @@ namespace TelbeLia
             msg.isWin = !statistic.isDead;
             msg.star = 0;
             msg.maxCombo = statistic.maxCombo;
-            msg.perfect = statistic.GetRatingCount(ScoreResult.PERFECT) + statistic.GetRatingCount(ScoreResult.YEAH);
+            msg.perfect = statistic.GetRatingCount(Scores.ScoreResult.PERFECT) + statistic.GetRatingCount(Scores.ScoreResult.YEAH);
             msg.fever = statistic.fever;
             msg.isTutorial = statistic.isTutorial;
 
@@ -66,8 +66,8 @@ namespace TelbeLia
             }
             // All combo means there are no MISS ratings. All perfect also allows no OK or GOOD
             // ratings; for example, 0 MISS with 2 GOOD is a combo but not all perfect.
-            msg.allCombo = statistic.GetRatingCount(ScoreResult.MISS) == 0;
-            msg.allPerfect = statistic.GetRatingCount(ScoreResult.MISS) + statistic.GetRatingCount(ScoreResult.OK) + statistic.GetRatingCount(ScoreResult.GOOD) == 0;
+            msg.allCombo = statistic.GetRatingCount(Scores.ScoreResult.MISS) == 0;
+            msg.allPerfect = statistic.GetRatingCount(Scores.ScoreResult.MISS) + statistic.GetRatingCount(Scores.ScoreResult.OK) + statistic.GetRatingCount(Scores.ScoreResult.GOOD) == 0;
             msg.validateData.hp = statistic.hp;
             msg.validateData.moveCount = statistic.totalMoveCount;
             msg.validateData.feverCount = statistic.fever;

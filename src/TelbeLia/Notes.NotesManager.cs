@@ -173,7 +173,7 @@ namespace TelbeLia
             if (((totalTime - videotime) < this.Params.AllcomboPreTime) && !this.allComboChecked)
             {
                 this.allComboChecked = true;
-                Singleton<EventManager>.GetInstance().SendEvent<int>(EventSignal.TouchAllComboCheck, null, false);
+                Singleton<EventManager>.GetInstance().SendEvent(EventSignal.TouchAllComboCheck, null, false);
             }
         }
 

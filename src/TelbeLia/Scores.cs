@@ -35,7 +35,11 @@ namespace TelbeLia
             /// <summary>
             /// MISS
             /// </summary>
-            MISS
+            MISS,
+            /// <summary>
+            /// No rating
+            /// </summary>
+            NULL
         };
 
         /// <summary>

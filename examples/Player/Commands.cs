@@ -1,0 +1,138 @@
+// Unity's input for the start program, one typed line at a time:
+//   click NAME | type NAME TEXT | call TYPE.METHOD [ARG] | tap X Y | pages | wait SECONDS | quit
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public class Commands
+    {
+        private float waitLeft;
+        private bool tapDown;
+
+        public bool Ready { get { return waitLeft <= 0f && !tapDown; } }
+
+        private static void Say(string text) { Console.WriteLine("> " + text); }
+
+        public void AfterFrame(float dt)
+        {
+            if (waitLeft > 0f) waitLeft -= dt;
+            if (tapDown)
+            {
+                tapDown = false;
+                Input.ClearFrame();
+            }
+        }
+
+        public void Run(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return;
+            string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            try
+            {
+                switch (parts[0])
+                {
+                    case "click": Click(parts.Length > 1 ? line.Substring(6).Trim() : ""); break;
+                    case "type": Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
+                    case "call": Call(parts[1], parts.Length > 2 ? parts[2] : null); break;
+                    case "tap": Tap(float.Parse(parts[1]), float.Parse(parts[2])); break;
+                    case "pages": Pages(); break;
+                    case "wait": waitLeft = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture); break;
+                    case "quit": Application.Quit(); break;
+                    default: Say("unknown command: " + parts[0]); break;
+                }
+            }
+            catch (Exception e)
+            {
+                Say("command failed: " + e.Message);
+            }
+        }
+
+        private static IEnumerable<T> Active<T>() where T : Component
+        {
+            foreach (T c in UnityEngine.Object.FindObjectsOfType<T>())
+            {
+                Behaviour b = c as Behaviour;
+                if (b == null || b.isActiveAndEnabled) yield return c;
+            }
+        }
+
+        private void Click(string name)
+        {
+            foreach (Button b in Active<Button>())
+            {
+                if (b.name != name || !b.interactable) continue;
+                b.onClick.Invoke();
+                Say("clicked " + name);
+                return;
+            }
+            Say("no active button " + name);
+        }
+
+        private void Type(string name, string text)
+        {
+            foreach (InputField f in Active<InputField>())
+            {
+                if (f.name != name) continue;
+                f.text = text;
+                f.onEndEdit.Invoke(f.text);
+                Say("typed into " + name);
+                return;
+            }
+            Say("no active input field " + name);
+        }
+
+        private void Call(string target, string arg)
+        {
+            int dot = target.LastIndexOf('.');
+            string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
+            foreach (MonoBehaviour mb in Active<MonoBehaviour>())
+            {
+                if (mb.GetType().Name != typeName && mb.GetType().FullName != typeName) continue;
+                foreach (MethodInfo m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    ParameterInfo[] ps = m.GetParameters();
+                    if (m.Name != method || ps.Length != (arg == null ? 0 : 1)) continue;
+                    object[] args = arg == null ? null : new[] { Convert(arg, ps[0].ParameterType) };
+                    m.Invoke(mb, args);
+                    Say("called " + target);
+                    return;
+                }
+            }
+            Say("no active " + typeName + " with " + method);
+        }
+
+        private static object Convert(string s, System.Type t)
+        {
+            if (t == typeof(string)) return s;
+            if (t.IsEnum) return Enum.Parse(t, s, true);
+            return System.Convert.ChangeType(s, t, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        private void Tap(float x, float y)
+        {
+            Input.SetTap(new Vector2(x, y));
+            tapDown = true;
+            Say("tapped " + x + " " + y);
+        }
+
+        private void Pages()
+        {
+            PageController pc = PageController.GetInstance();
+            IList stack = (IList)typeof(PageController).GetField("pageStack", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pc);
+            List<string> names = new List<string>();
+            foreach (object info in stack) names.Add(info.GetType().GetField("page").GetValue(info).ToString());
+            Say("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Say("current page " + pc.GetCurrentPage() + "; stack [" + string.Join(", ", names) + "]");
+            List<string> buttons = new List<string>();
+            foreach (Button b in Active<Button>()) if (b.interactable) buttons.Add(b.name);
+            buttons.Sort();
+            Say("buttons [" + string.Join(", ", buttons) + "]");
+        }
+    }
+}

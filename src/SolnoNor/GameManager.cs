@@ -1,0 +1,101 @@
+// SolnoNor.GameManager: the TV's room and game manager (current in the Monitor app mode). The game
+// mode picks the server-message handlers (ThreadHelper, plus MultiModeThreadHelper for CASUAL) and
+// the room kind. It sends DanceGameStart when a game starts; scores the server reports for the
+// players go to the game and out as ScoreAdded.
+using UnityEngine;
+
+namespace SolnoNor
+{
+    public class GameManager : GameManagerBase
+    {
+        private static GameManager instance;
+
+        public static GameManager GetInstance()
+        {
+            if (instance == null)
+            {
+                instance = new GameManager();
+            }
+            return instance;
+        }
+
+        private GameManager()
+        {
+        }
+
+        protected override void CheckCurrentManager()
+        {
+            if (Singleton<AppModeManager>.GetInstance().GetAppMode() == AppMode.Monitor)
+            {
+                currentManager = this;
+            }
+            else if (currentManager == this)
+            {
+                currentManager = null;
+            }
+        }
+
+        public override void SetGameMode(GameMode mode)
+        {
+            base.SetGameMode(mode);
+            if (mode == GameMode.CASUAL)
+            {
+                Singleton<MultiModeThreadHelper>.GetInstance().Init();
+            }
+            else
+            {
+                Singleton<ThreadHelper>.GetInstance().Init();
+            }
+        }
+
+        protected override RoomBase CreateRoom()
+        {
+            switch (currentMode)
+            {
+                case GameMode.CASUAL:
+                    return new TelsaNor.MultiModeRoom();
+                case GameMode.BASIC:
+                    return new TelsaNor.PartyModeRoom();
+                default:
+                    Debug.LogWarning("no game mode for the room, party room is used");
+                    return new TelsaNor.PartyModeRoom();
+            }
+        }
+
+        /// <summary>
+        /// The server's running total is taken when it sends one; otherwise the move's score is
+        /// added to the player's score.
+        /// </summary>
+        public void AddScore(string playerID, MoveInfo moveInfo)
+        {
+            GameBase game = GetLatestGame();
+            if (game == null)
+            {
+                Debug.LogWarning("score of [" + playerID + "] without a game");
+                return;
+            }
+            int totalScore = moveInfo.totalScore;
+            if (totalScore > 0)
+            {
+                game.SetScore(playerID, totalScore);
+            }
+            else
+            {
+                totalScore = game.AddScore(playerID, moveInfo.addScore);
+            }
+            Singleton<EventManager>.GetInstance().SendEvent(EventSignal.ScoreAdded,
+                new ScoreAddedData(playerID, moveInfo.addScore, totalScore, moveInfo.rating, moveInfo.moveNumber));
+        }
+
+        protected override void FixedUpdate()
+        {
+            GameBase game = GetCurrentGame();
+            bool wasReady = game != null && game.State == GameState.READY;
+            base.FixedUpdate();
+            if (wasReady && game.State == GameState.START)
+            {
+                Singleton<EventManager>.GetInstance().SendEvent(EventSignal.DanceGameStart);
+            }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("Engine")]
+    public class StartTest
+    {
+        [Fact]
+        public void StartReachesTheEntryPage()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-start-" + System.Guid.NewGuid().ToString("N"));
+            Player.Scenes.RegisterAll();
+            Player.Scenes.LoadFirst();
+            for (int i = 0; i < 30 * 20 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "JDC_Entry"; i++)
+                Engine.Frame(1f / 30);
+            for (int i = 0; i < 10; i++) Engine.Frame(1f / 30);
+
+            Assert.Equal("JDC_Entry", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(PageEnum.GAME_MODE_SELECT, PageController.GetInstance().GetCurrentPage());
+            Assert.NotNull(PageController.GetInstance().GetCurrentPageObject().GetComponent<Entry>());
+        }
+    }
+}
