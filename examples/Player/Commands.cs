@@ -21,11 +21,7 @@ namespace Player
         public void AfterFrame(float dt)
         {
             if (waitLeft > 0f) waitLeft -= dt;
-            if (tapDown)
-            {
-                tapDown = false;
-                Input.ClearFrame();
-            }
+            tapDown = false;
         }
 
         public void Run(string line)
@@ -66,8 +62,8 @@ namespace Player
         {
             foreach (Button b in Active<Button>())
             {
-                if (b.name != name || !b.interactable) continue;
-                b.onClick.Invoke();
+                if (b.name != name || !b.IsInteractable()) continue;
+                b.Press();
                 Say("clicked " + name);
                 return;
             }
@@ -80,7 +76,7 @@ namespace Player
             {
                 if (f.name != name) continue;
                 f.text = text;
-                f.onEndEdit.Invoke(f.text);
+                f.EndEdit();
                 Say("typed into " + name);
                 return;
             }
@@ -130,7 +126,7 @@ namespace Player
             Say("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Say("current page " + pc.GetCurrentPage() + "; stack [" + string.Join(", ", names) + "]");
             List<string> buttons = new List<string>();
-            foreach (Button b in Active<Button>()) if (b.interactable) buttons.Add(b.name);
+            foreach (Button b in Active<Button>()) if (b.IsInteractable()) buttons.Add(b.name);
             buttons.Sort();
             Say("buttons [" + string.Join(", ", buttons) + "]");
         }
