@@ -2,8 +2,8 @@
 // lowest value; Entry..App fill the slots 1..5 that AppModeManager keeps per mode (it allows six,
 // 0..5). GameMode and LOADING are named by AppHome and LoginPage as their own targets and lie
 // outside those slots. Entry saves the int in PlayerPrefs "appMode", so the values are fixed.
-// AppModeExt.getPort gives the server port of a mode: 3001 for the TV screen (Monitor), 4001 for
-// the phone modes.
+// AppModeExt.getPort gives the server port of a mode from the config: monitorPort (3001) for the TV
+// screen (Monitor), phonePort (4001) for the phone modes.
 public enum AppMode
 {
     NULL = 0,
@@ -18,15 +18,12 @@ public enum AppMode
 
 public static class AppModeExt
 {
-    public const string PHONE_PORT = "4001";
-    public const string MONITOR_PORT = "3001";
-
     public static string getPort(this AppMode mode)
     {
         if (mode == AppMode.Monitor)
         {
-            return MONITOR_PORT;
+            return Config.Data.monitorPort;
         }
-        return PHONE_PORT;
+        return Config.Data.phonePort;
     }
 }

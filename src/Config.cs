@@ -1,4 +1,5 @@
-// Config: the client's own configuration: the game servers (ServerList, DefaultServer), the
+// Config: the client's own configuration: the game servers (ServerList, DefaultServer, and the
+// ports phones and the TV connect to: phonePort, monitorPort), the
 // screens the device may run as, addresses, score display values and developer flags. It is read
 // once, on first use of Config.Data, from StreamingAssets/config.json. Developer flags changed
 // with Config.Data.SetValue are kept by Config.Save in persistentDataPath/config.json, which later
@@ -20,6 +21,8 @@ public class ConfigData
 {
     public ServerInfo DefaultServer = new ServerInfo();
     public ServerInfo[] ServerList = new ServerInfo[0];
+    public string phonePort = "4001";
+    public string monitorPort = "3001";
     public bool autoChooseDefaultServer;
     public bool firstScreenEnabled;
     public bool secondScreenEnabled;

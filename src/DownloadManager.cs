@@ -162,11 +162,11 @@ public class DownloadManager : Singleton<DownloadManager> {
 		if(isWifiConfirming)
 			return;
 		
-		// Progress is reported only when it rises, so listeners never see it go backwards.
-		Dictionary<long, DownloadingFileData>.Enumerator enumerator = downloadingFileDatas.GetEnumerator();
-		while (enumerator.MoveNext()) {
-			KeyValuePair<long, DownloadingFileData> pair = enumerator.Current;
-			DownloadingFileData fileData = pair.Value;
+		// Progress is reported only when it rises, so listeners never see it go backwards. A copy is
+		// walked: worker threads add entries, and a callback may cancel a download.
+		List<DownloadingFileData> downloadings;
+		lock (downloadingFileDatas) downloadings = new List<DownloadingFileData>(downloadingFileDatas.Values);
+		foreach (DownloadingFileData fileData in downloadings) {
 			
 			float percent = 0;
 			
@@ -247,7 +247,7 @@ public class DownloadManager : Singleton<DownloadManager> {
 			else {
 				downloadingFileDatas[downloadID].bCancel = true;
 			}
-			downloadingFileDatas.Remove(downloadID);
+			lock (downloadingFileDatas) downloadingFileDatas.Remove(downloadID);
 		}
 		
 		//for queue
@@ -285,14 +285,11 @@ public class DownloadManager : Singleton<DownloadManager> {
     }
     private void AddDownLoadingFile(DownloadingFileData downloading)
     {
-		downloadingFileDatas[downloading.fileData.DownloadID] = downloading;
+		lock (downloadingFileDatas) downloadingFileDatas[downloading.fileData.DownloadID] = downloading;
     }
     private void RemoveDownLoadingFile(DownloadingFileData downloading)
     {
-        if (downloadingFileDatas.ContainsKey(downloading.fileData.DownloadID))
-        {
-            downloadingFileDatas.Remove(downloading.fileData.DownloadID);
-        }
+        lock (downloadingFileDatas) downloadingFileDatas.Remove(downloading.fileData.DownloadID);
     }
 
     private class BP_DOWNLOAD//breakpoint_download
@@ -368,9 +365,8 @@ public class DownloadManager : Singleton<DownloadManager> {
 							return;
 						}
 						
-                        // A read of 0 before leftLength hits zero makes this loop spin without
-                        // end.
                         int nReadSize = ns.Read(nbytes, 0, bufferCount);
+                        if (nReadSize <= 0) throw new IOException("connection closed before the end of the file");
                         if (nReadSize > 0) fs.Write(nbytes, 0, nReadSize);
                         downloading.currentFileSize += nReadSize;
                         leftLength -= nReadSize;

@@ -100,9 +100,15 @@ public class GALVONEXZlibWrapper : Singleton<GALVONEXZlibWrapper>
 
     public string UnzipFile(string zipFilePath, string targetFolder)
     {
-        lock (_lock)
+        // Unpacks the zip into targetFolder; returns the error message, or empty on success.
+        try
         {
+            System.IO.Compression.ZipFile.ExtractToDirectory(zipFilePath, targetFolder, true);
             return string.Empty;
+        }
+        catch (System.Exception e)
+        {
+            return e.Message;
         }
     }
 }

@@ -41,7 +41,7 @@ public class RobotConnection : IMessageSender
 
     IAsyncResult asyncResult;
 
-    protected JDCStreamReader streamReader = new JDCStreamReader();
+    protected GALVONEXStreamReader streamReader = new GALVONEXStreamReader();
 
     public delegate void NotifyDelegate(JsonData content, JsonData sendContent);
     public NotifyDelegate notifyDelegate;
@@ -463,7 +463,7 @@ public class RobotConnection : IMessageSender
 
     /// <summary>
     /// Runs on the receive thread with no lock on tcp, so the field can be nulled or closed
-    /// concurrently; the resulting exceptions are caught and logged.
+    /// concurrently; the resulting exceptions are caught and logged, and the robot disconnected.
     /// </summary>
     public bool Read()//不在main thread中跑
     {
@@ -474,13 +474,18 @@ public class RobotConnection : IMessageSender
         if (tcp != null)
         {
             int readed = 0;
-            byte[] buffer = JDC.BufferPool<byte>.GetBuffer(1000);
+            byte[] buffer = GALVONEX.BufferPool<byte>.GetBuffer(1000);
             try
             {
                 if (tcp.GetStream().CanRead)
                 {
                     // Blocking read of up to the pooled buffer's length.
                     readed = tcp.GetStream().Read(buffer, 0, buffer.Length);
+                    // A blocking read gives 0 bytes only when the server has closed the connection.
+                    if (readed == 0)
+                    {
+                        throw new Exception("connection closed by the server");
+                    }
                 }
 
                 if (readed > 0)
@@ -491,10 +496,13 @@ public class RobotConnection : IMessageSender
             }
             catch (System.Exception e)
             {
+                // A failed read or a malformed message ends this robot's connection, so its pending
+                // requests are answered with "timeout" instead of waiting for ever.
                 UnityEngine.Debug.LogException(e);
+                Disconnect();
             }
 
-            JDC.BufferPool<byte>.Release(buffer, true);
+            GALVONEX.BufferPool<byte>.Release(buffer, true);
         }
 
         return receive_bytes;
@@ -630,8 +638,7 @@ public class RobotConnection : IMessageSender
             return;
         }
         JsonData _data = JsonMapper.ToObject(data);
-        // A reply without "func" throws, which ends the shared receive thread through its outer
-        // catch.
+        // A reply without "func" throws; Read catches it and disconnects this robot.
         if (!_data.Keys.Contains("func"))//从返回数据中判断是否正确，如果不正确视为这个connection异常，disconnect
         {
             UnityEngine.Debug.LogError(_data.ToJson());

@@ -35,13 +35,13 @@ public class RobotConnectionThreadManager : Singleton<RobotConnectionThreadManag
 
     public void AddRobot(RobotConnection rcm)
     {
-        rcms.Add(rcm);
+        lock (rcms) rcms.Add(rcm);
         CreateThread();
     }
 
     public void RemoveRobot(RobotConnection rcm)
     {
-        rcms.Remove(rcm);
+        lock (rcms) rcms.Remove(rcm);
     }
 
     private void CreateThread()
@@ -52,6 +52,8 @@ public class RobotConnectionThreadManager : Singleton<RobotConnectionThreadManag
         }
         Debug.Log("Create thread");
         receiveThread = new Thread(ReceiveDataThread);
+        // The loop never ends on its own, so it must not keep the program alive after quitting.
+        receiveThread.IsBackground = true;
         receiveThread.Start();
     }
 
@@ -75,18 +77,21 @@ public class RobotConnectionThreadManager : Singleton<RobotConnectionThreadManag
                     Thread.Sleep(8);
                 }
                 has_received = false;
-                // rcms is changed from other threads without a lock; the index is re-clamped each
-                // pass because the list can shrink.
-                if (rcms.Count == 0)
+                // rcms is changed from the main thread, so the robot is picked under its lock; the
+                // index is re-clamped each pass because the list can shrink.
+                RobotConnection rcm;
+                lock (rcms)
                 {
-                    continue;
+                    if (rcms.Count == 0)
+                    {
+                        continue;
+                    }
+                    if (i >= rcms.Count)
+                    {
+                        i = 0;
+                    }
+                    rcm = rcms[i];
                 }
-                if (i >= rcms.Count)
-                {
-                    i = 0;
-                }
-
-                RobotConnection rcm = rcms[i];
 
                 has_received = rcm.Read();
 

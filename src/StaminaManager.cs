@@ -82,7 +82,8 @@ public class StaminaManager : Singleton<StaminaManager>
 
     public void RefreshStaminaInfo(LitJson.JsonData data)
     {
-        if (data.Keys.Count == 0)
+        // Only data that carries the energy (the profile, an energy change) restarts the count.
+        if (!data.ContainsKey("Energy") || m_staminaSetting.DeltaIntervalSec <= 0)
         {
             return;
         }
@@ -105,9 +106,14 @@ public class StaminaManager : Singleton<StaminaManager>
         {
             m_timeToNextUpdate = m_staminaSetting.DeltaIntervalSec;
         }
-        // Adds the whole intervals that passed since the server time. This is not capped at
-        // EnergyCap.
-        long energy = BasicFunc.readAsLong(data, "Energy", 0) + (nowTime - updateTime) / 1000 / m_staminaSetting.DeltaIntervalSec;
+        // Adds the whole intervals that passed since the server time, up to EnergyCap; energy
+        // already above the cap (bought) stays as it is.
+        long energy = BasicFunc.readAsLong(data, "Energy", 0);
+        long cap = UserManager.GetInstance().GetPlayerInfo().EnergyCap;
+        if (energy < cap)
+        {
+            energy = Math.Min(cap, energy + (nowTime - updateTime) / 1000 / m_staminaSetting.DeltaIntervalSec * m_staminaSetting.DeltaAmount);
+        }
 
         UserManager.GetInstance().CurrentUserPlayer.OnEnergyChanged(energy);
         CheckState();

@@ -1,5 +1,6 @@
 // Unity's input for the start program, one typed line at a time:
-//   click NAME | type NAME TEXT | call TYPE.METHOD [ARG] | tap X Y | pages | wait SECONDS | quit
+//   click NAME | type NAME TEXT | call TYPE.METHOD [ARG] | tap X Y | pages | text NAME | wait SECONDS | quit
+//   (text NAME prints what the active Text objects of that name show)
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -38,6 +39,7 @@ namespace Player
                     case "call": Call(parts[1], parts.Length > 2 ? parts[2] : null); break;
                     case "tap": Tap(float.Parse(parts[1]), float.Parse(parts[2])); break;
                     case "pages": Pages(); break;
+                    case "text": Text(parts[1]); break;
                     case "wait": waitLeft = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture); break;
                     case "quit": Application.Quit(); break;
                     default: Say("unknown command: " + parts[0]); break;
@@ -115,6 +117,14 @@ namespace Player
             Input.SetTap(new Vector2(x, y));
             tapDown = true;
             Say("tapped " + x + " " + y);
+        }
+
+        private void Text(string name)
+        {
+            foreach (Text t in Active<Text>())
+            {
+                if (t.name == name) Say("text " + name + ": " + t.text);
+            }
         }
 
         private void Pages()

@@ -1,6 +1,8 @@
 // The start: plays Unity's part around the game's code. It sets the data folder, registers one
 // builder per scene (Scenes.cs), loads the first scene and runs frames at the game's frame rate,
-// reading typed lines as Unity's input (see Commands.cs).
+// reading typed lines as Unity's input (see Commands.cs). Options: --data DIR (the device's data
+// folder), --config FILE (a JSON object whose keys replace those of the shipped config.json, e.g.
+// {"phonePort":"4101"}, before the first scene).
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -12,14 +14,18 @@ namespace Player
     {
         public static int Main(string[] args)
         {
-            string data = null;
+            string data = null, scene = null, config = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+                else if (args[i] == "--scene" && i + 1 < args.Length) scene = args[++i];
+                else if (args[i] == "--config" && i + 1 < args.Length) config = args[++i];
             }
             if (data != null) Application.DataFolder = data;
+            if (config != null) OverrideConfig(config);
             Scenes.RegisterAll();
-            Scenes.LoadFirst();
+            if (scene != null) UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
+            else Scenes.LoadFirst();
 
             BlockingCollection<string> lines = new BlockingCollection<string>();
             Thread reader = new Thread(() =>
@@ -50,7 +56,23 @@ namespace Player
                 else next = DateTime.UtcNow;
             }
             if (!Engine.QuitRequested) Application.Quit();
+            // Quitting ends the player, whatever threads the game still runs (as Unity's does).
+            Environment.Exit(0);
             return 0;
+        }
+
+        /// <summary>--config FILE: a JSON object whose keys replace those of the shipped config.json
+        /// (e.g. {"phonePort":"4101"}), so a run can reach a server on other ports.</summary>
+        private static void OverrideConfig(string path)
+        {
+            string json = System.IO.File.ReadAllText(path);
+            ConfigData given = LitJson.JsonMapper.ToObject<ConfigData>(json);
+            foreach (string key in LitJson.JsonMapper.ToObject(json).Keys)
+            {
+                System.Reflection.FieldInfo field = typeof(ConfigData).GetField(key);
+                if (field == null) throw new ArgumentException("no config key " + key);
+                field.SetValue(Config.Data, field.GetValue(given));
+            }
         }
     }
 }

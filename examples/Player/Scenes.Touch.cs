@@ -1,5 +1,10 @@
-// The Touch scene (JDC_Touch): its start page and the pages it registers.
+// The Touch scene (JDC_Touch): its start page (the touch song list, where PauseMenu, GameResult and
+// Tutorial go back to), the pages it registers, the scene-wide touch managers, and the page prefabs
+// whose serialized fields must point at other prefabs or at parts of the same page.
+using System.Collections.Generic;
+using TelbeLia;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -8,7 +13,237 @@ namespace Player
         private static void TouchPages()
         {
             Pages(AppMode.Touch, PageEnum.TOUCH_SELECT_MAP,
-                PageEnum.MOBILE_LOADING_PAGE, "page_loading");
+                PageEnum.MOBILE_LOADING_PAGE, "page_loading",
+                PageEnum.TOUCH_SELECT_MAP, "touch_select_map",
+                PageEnum.TOUCH_CHOOSE_DIFFICULTY, "touch_choose_difficulty",
+                PageEnum.TOUCH_CHOOSE_ITEM, "touch_choose_item",
+                PageEnum.TOUCH_DANCEROOM, "touch_danceroom",
+                PageEnum.TOUCH_GAMERESULT, "touch_gameresult",
+                PageEnum.TOUCH_SONG_MANAGE, "touch_song_manage",
+                PageEnum.TOUCH_TUTORIAL, "touch_tutorial");
+            SceneObjects(AppMode.Touch, TouchScene);
+            Resources.Add("UI/Touch/ChooseSongMobileTouch", TouchSongList());
+            Resources.Add("UI/Touch/ChooseDifficulty", TouchDifficulty());
+            Resources.Add("UI/Touch/ChooseItem", TouchChooseItem());
+            Resources.Add("UI/Touch/DancerRoom2", TouchDanceRoom());
+            Resources.Add("UI/Touch/SongManagePageTouch", TouchSongManage());
+            Resources.Add("UI/Touch/TouchTutorial", TouchTutorial());
+        }
+
+        /// <summary>The scene's touch managers: navigation, the touch song list and the boosters.</summary>
+        private static void TouchScene()
+        {
+            Camera camera = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
+            Spawn<NavigationController>("NavigationController", n => n.m_mainCamera = camera);
+            Spawn<TouchSongData>("TouchSongData", d =>
+            {
+                d.songListAsset = Link("touch_song_list");
+                d.noteAsset = Link("touch_notes");
+                d.audioAsset = Link("touch_audio");
+                d.songGestureSampleAsset = Link("touch_gesture");
+            });
+            Spawn<BoosterManager>("BoosterManager");
+        }
+
+        // ---- helpers ----
+        /// <summary>A part made by the prefab rule, renamed and put under parent.</summary>
+        private static T TouchPart<T>(GameObject parent, string name) where T : Component
+        {
+            GameObject go = Prefabs.Create(typeof(T).Name);
+            go.name = name;
+            go.transform.SetParent(parent.transform, false);
+            return go.GetComponent<T>();
+        }
+
+        private static T TouchGet<T>(object target, string field)
+        {
+            for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                System.Reflection.FieldInfo f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                if (f != null) return (T)f.GetValue(target);
+            }
+            throw new System.MissingFieldException(target.GetType().Name, field);
+        }
+
+        private static void TouchRename(object target, string field, string name)
+        {
+            object o = TouchGet<object>(target, field);
+            GameObject go = o as GameObject ?? ((Component)o).gameObject;
+            go.name = name;
+        }
+
+        /// <summary>A prefab whose own object (or a child, when child is set) carries an Animator.</summary>
+        private static GameObject TouchAnimated(string name, bool child = false)
+        {
+            GameObject root = Engine.CreateAsset(name);
+            GameObject holder = root;
+            if (child)
+            {
+                holder = Engine.CreateAsset("anim");
+                holder.transform.SetParent(root.transform, false);
+            }
+            holder.AddComponent<Animator>();
+            return root;
+        }
+
+        // ---- pages ----
+        private static GameObject TouchSongList()
+        {
+            GameObject page = Prefabs.Create("ChooseSongMobileTouch");
+            ChooseSongMobileTouch script = page.GetComponent<ChooseSongMobileTouch>();
+            TouchRename(script, "m_backButton", "touchBackButton");
+            TouchRename(script, "m_songManagementButton", "songManageButton");
+            SongIntroduceTouch intro = TouchPart<SongIntroduceTouch>(page, "songIntroduce");
+            Set(script, "songIntroduce", intro.gameObject);
+            ChooseSongList list = TouchGet<ChooseSongList>(script, "listView");
+            GameObject item = Prefabs.Create("ChooseSongItemTouch");
+            Button button = item.GetComponent<ChooseSongItemTouch>().gameObject.AddComponent<Button>();
+            item.name = "touchSongItem";
+            Set(item.GetComponent<ChooseSongItemTouch>(), "buttons", new[] { button });
+            Set(list, "listRowPrefab", Prefabs.Create("ChooseSongRowTouch"));
+            Set(list, "listItemPrefab", item);
+            return page;
+        }
+
+        private static GameObject TouchDifficulty()
+        {
+            GameObject page = Prefabs.Create("ChooseDifficulty");
+            foreach (string level in new[] { "easy", "normal", "hard" })
+            {
+                DifficultyElement element = TouchPart<DifficultyElement>(page, level);
+                Set(element, "m_chooseDifficulty", page.GetComponent<ChooseDifficulty>());
+                TouchRename(element, "m_enterButton", "enter_" + level);
+            }
+            return page;
+        }
+
+        private static GameObject TouchChooseItem()
+        {
+            GameObject page = Prefabs.Create("ChooseItem");
+            ChooseItem script = page.GetComponent<ChooseItem>();
+            RankList rank = TouchGet<RankList>(script, "m_rankList");
+            Set(rank, "m_rankItemPrefab", Prefabs.Create("RankItem"));
+            ChooseItemList list = TouchPart<ChooseItemList>(page, "itemList");
+            GameObject row = Prefabs.Create("ChooseItemRow");
+            TouchRename(row.GetComponent<ChooseItemRow>(), "m_selectBtn", "selectBooster");
+            TouchRename(row.GetComponent<ChooseItemRow>(), "m_disSelectBtn", "unselectBooster");
+            Set(list, "m_itemRowPrefab", row);
+            TouchPart<CurrencyCost>(page, "currencyCost");
+            TouchPart<SongInfoDisplay>(page, "songInfo");
+            SongDownloadController download = TouchPart<SongDownloadController>(page, "download");
+            Set(download, "m_chooseItem", list);
+            foreach (string f in new[] { "m_downloadBtn", "m_startBtn" })
+            {
+                GameObject b = TouchGet<GameObject>(download, f);
+                b.AddComponent<Button>();
+                b.name = f == "m_startBtn" ? "startTouchGame" : "downloadTouchSong";
+            }
+            return page;
+        }
+
+        private static GameObject TouchSongManage()
+        {
+            GameObject page = Prefabs.Create("SongManagePageTouch");
+            Set(page.GetComponent<SongManagePageTouch>(), "m_songItemPrefab", Prefabs.Create("SongManageItemTouch"));
+            return page;
+        }
+
+        /// <summary>The tutorial page: a plain panel carrying Tutorial, with one page of TutorialElement.</summary>
+        private static GameObject TouchTutorial()
+        {
+            GameObject page = Engine.CreateAsset("TouchTutorial");
+            page.AddComponent<MonoBehaviourPanel>();
+            Tutorial tutorial = page.AddComponent<Tutorial>();
+            Prefabs.FillSerializedFields(tutorial, 2);
+            GameObject element = Prefabs.Create("TutorialElement");
+            TouchRename(element.GetComponent<TutorialElement>(), "m_skipButton", "skipTutorial");
+            TouchRename(element.GetComponent<TutorialElement>(), "m_nextButton", "nextTutorial");
+            Set(tutorial, "m_tutorialPages", new[] { element });
+            return page;
+        }
+
+        /// <summary>
+        /// The game page: DancerRoom2 with NotesManager on its root (MovieSlider reads it there),
+        /// the hint and recognizer creators, the score, fever, HP, pause and statistics parts wired
+        /// to each other, and the screen area whose pointer-down goes to Recognizer.onPointClick.
+        /// </summary>
+        private static GameObject TouchDanceRoom()
+        {
+            GameObject page = Prefabs.Create("DancerRoom2");
+            DancerRoom2 room = page.GetComponent<DancerRoom2>();
+            foreach (string f in new[] { "pauseButton", "restartButton", "homeButton" }) TouchGet<GameObject>(room, f).AddComponent<Button>();
+            NotesManager notes = page.AddComponent<NotesManager>();
+            Prefabs.FillSerializedFields(notes, 2);
+            GameObject hint = Prefabs.Create("MoveHint");
+            hint.GetComponent<MoveHint>().ring.AddComponent<Animator>();
+            hint.GetComponent<MoveHint>().highlight.AddComponent<Animator>();
+            hint.GetComponent<MoveHint>().number.AddComponent<Image>();
+            foreach (string f in new[] { "m_clickHintprefab", "m_dirHintprefab", "m_moveHintPrefab" }) Set(notes.m_ceCreator, f, hint);
+            Recognizer recognizer = notes.m_recognizerCreator.gameObject.AddComponent<Recognizer>();
+            ScreenPointerDown area = notes.m_recognizerCreator.gameObject.AddComponent<ScreenPointerDown>();
+            area.recognizer = recognizer;
+
+            BinkWrapper bink = TouchGet<BinkWrapper>(room, "binkMT");
+            MovieSlider slider = TouchGet<MovieSlider>(room, "movieSlider");
+            slider.m_binkMT = bink.gameObject;
+            slider.m_binkwrapper = bink;
+            slider.m_dancerroom = page;
+            recognizer.m_movieslider = slider;
+
+            HpBar hp = TouchGet<HpBar>(room, "hpBar");
+            GameObject gameOver = Prefabs.Create("GameOver");
+            Set(hp, "m_gameOverPrefab", gameOver);
+
+            TouchGameStatisticManager stats = TouchPart<TouchGameStatisticManager>(page, "statistics");
+            Set(stats, "hp", hp);
+            Set(stats, "m_allcombo_effect", TouchGet<GameObject>(room, "allComboEffect"));
+            TouchGet<GameObject>(room, "allComboEffect").AddComponent<AllComboEffect>();
+
+            Scores scores = TouchPart<Scores>(page, "scores");
+            Set(scores, "recognizer", recognizer);
+            Set(scores, "gamestates", stats);
+            foreach (string f in new[] { "YeahPrefab", "PerfectPrefab", "GoodPrefab", "OkPrefab", "MissPrefab" }) Set(scores, f, TouchAnimated(f, true));
+            Set(scores, "ComboPrefab", Prefabs.Create("ComboDisplay"));
+            GameObject scoreText = TouchGet<GameObject>(scores, "ScoreText");
+            scoreText.AddComponent<Animator>();
+            scoreText.AddComponent<Text>();
+
+            EnergyBar energy = TouchPart<EnergyBar>(page, "energyBar");
+            energy.scores = scores;
+            energy.bonusBtn.name = "feverButton";
+
+            PauseGame pause = TouchPart<PauseGame>(page, "pauseGame");
+            GameObject buttons = Engine.CreateAsset("buttons");
+            buttons.transform.SetParent(pause.m_popupmenu.transform, false);
+            string[] names = { "pauseBack", "pauseResume", "pauseRestart" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                GameObject b = Engine.CreateAsset(names[i]);
+                b.AddComponent<Button>();
+                b.AddComponent<PauseMenu>().type = i;
+                b.transform.SetParent(buttons.transform, false);
+            }
+
+            Set(TouchPart<BoosterInGame>(page, "boosters"), "m_boosterPrefab", Prefabs.Create("BoosterInGameElement"));
+
+            AnimatorEventManager events = TouchPart<AnimatorEventManager>(page, "gameStartTouchArea");
+            events.gameObject.AddComponent<Animator>();
+            Set(room, "gameStartTouchArea", events.GetComponent<Animator>());
+            return page;
+        }
+    }
+
+    /// <summary>
+    /// Unity's EventSystem sending a pointer-down on the full-screen touch area to the handler the
+    /// inspector binds there (Recognizer.onPointClick, which scores tap prompts).
+    /// </summary>
+    public class ScreenPointerDown : MonoBehaviour
+    {
+        public Recognizer recognizer;
+
+        private void Update()
+        {
+            if (Input.GetMouseButtonDown(0)) recognizer.onPointClick();
         }
     }
 }

@@ -69,9 +69,9 @@ namespace AlleRio
         {
             // find default server
             string host = Config.Data.DefaultServer.server;
-            // Default and listed servers always use port 4001, and only the manual input can
-            // choose another port.
-            StartConnect(host, "4001");
+            // Default and listed servers always use the configured phone port, and only the manual
+            // input can choose another port.
+            StartConnect(host, AppMode.Dance.getPort());
         }
 
         void Update()
@@ -98,10 +98,10 @@ namespace AlleRio
                 string server = serverInfo.server;
                 GameObject obj = UnityEngine.Object.Instantiate<GameObject>(this.buttonPrefab);
                 ChooseServerButton component = obj.GetComponent<ChooseServerButton>();
-                component.SetInfo(name, server, "4001");
+                component.SetInfo(name, server, AppMode.Dance.getPort());
                 component.AddListener(delegate
                 {
-                    StartConnect(server, "4001");
+                    StartConnect(server, AppMode.Dance.getPort());
                 });
                 BasicFunc.SetParent(obj, this.buttonPanel);
             }

@@ -226,7 +226,7 @@ namespace AlleRio
         void loginGameAccount()
         {
             string host = LocalInfo.GetString("lastServerHost", string.Empty);
-            string port = "4001";
+            string port = AppMode.Dance.getPort();
             string playerAccount = inputUserName.text;
             // Empty names are ignored; names of only spaces are dropped after Trim.
             if (playerAccount.Length == 0)
@@ -291,7 +291,7 @@ namespace AlleRio
             isLogining = true;
             string origGuestUID = GlobalBehaviour.ZenvaLorSDKManager.sdkData.origGuestUID;
             string host = LocalInfo.GetString("lastServerHost", string.Empty);
-            string port = "4001";
+            string port = AppMode.Dance.getPort();
             ELoginAccountType loginAccountType = ELoginAccountType.SOCIAL_ACCOUNT_START;
             // Account type 2 logs in as a guest with sdkUid; other types use the given account and
             // pass the original guest UID.

@@ -3,7 +3,7 @@
 // (at least 16), so GetBuffer may give a longer array than asked for; callers pass the length
 // they use. Release gives an array back (optionally cleared); arrays of other lengths are not
 // kept. Resize makes an array exactly n long and EnsureNewSize at least n long, both keeping its
-// content and giving the old array back to the pool. JDC.BufferPool<T> is the same pool.
+// content and giving the old array back to the pool.
 using System;
 using System.Collections.Generic;
 

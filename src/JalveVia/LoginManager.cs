@@ -462,6 +462,9 @@ namespace JalveVia
 			// unregisters it again.
 			ConnectionManager.GetInstance().SetManageReconnection(this);
 			ConnectionManager.GetInstance().SetKeepAliveInterval(900);
+			// The ping average collects its samples from the login on, not only from the first
+			// dance start that asks for it.
+			NetworkSituationManager.GetInstance();
 
 			if (ELoginAccountType_Extentions.isZenvalorAccount(type))
 			{

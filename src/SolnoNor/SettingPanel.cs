@@ -238,6 +238,11 @@ namespace SolnoNor
 
         void Start()
         {
+            // Main fills the table only for Windows release players.
+            if (resolutions == null)
+            {
+                Init();
+            }
             for (int i = 0; i < resolutions.Length; i++)
             {
                 displayMenu.options[i].text = ResToString(resolutions[i]);

@@ -19,11 +19,11 @@ namespace SolnoNor
 
         private void Awake()
         {
-            // Uses the last saved host and fixed port 3001. An open connection's host replaces the
-            // saved one.
+            // Uses the last saved host and the TV port of the config (3001). An open connection's
+            // host replaces the saved one.
             BasicFunc.AddButtonClickEvent(startButton, delegate() {
                 string serverIP = LocalInfo.GetString("lastServerHost", string.Empty);
-                string serverPort = "3001";
+                string serverPort = AppMode.Monitor.getPort();
                 if (ConnectionManager.GetInstance().IsConnected())
                 {
                     serverIP = ConnectionManager.GetInstance().host;

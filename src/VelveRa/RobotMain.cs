@@ -334,10 +334,12 @@ namespace VelveRa {
 				if(success){
 					AddDelayFunc(Hello,index);
 				}else{
-					RemoveConnection(index);
+					// The callback runs on a socket thread, so the removal (which updates the UI) is
+					// queued for the main thread.
+					AddDelayFunc(RemoveConnection,index);
 				}
 			});
-			rc.Connect (serverHost,"4001",false);
+			rc.Connect (serverHost,AppMode.Dance.getPort(),false);
 		}
 
 		private void Hello(int index){

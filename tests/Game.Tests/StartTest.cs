@@ -11,6 +11,11 @@ namespace Game.Tests
         public void StartReachesTheEntryPage()
         {
             Application.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-start-" + System.Guid.NewGuid().ToString("N"));
+            // No server listens: the start goes on to the Entry page, as it does offline.
+            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            Config.Data.phonePort = ((System.Net.IPEndPoint)free.LocalEndpoint).Port.ToString();
+            free.Stop();
             Player.Scenes.RegisterAll();
             Player.Scenes.LoadFirst();
             for (int i = 0; i < 30 * 20 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "JDC_Entry"; i++)

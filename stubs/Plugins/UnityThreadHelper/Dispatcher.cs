@@ -50,17 +50,6 @@ namespace UnityThreading
             get { return currentDispatcher; }
         }
 
-        public int TaskCount
-        {
-            get
-            {
-                lock (taskList)
-                {
-                    return taskList.Count;
-                }
-            }
-        }
-
         /// <summary>Queues the action; it runs on the dispatcher's thread at its next ProcessTasks.</summary>
         public void Dispatch(Action action)
         {

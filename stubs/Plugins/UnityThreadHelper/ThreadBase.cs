@@ -12,9 +12,6 @@ namespace UnityThreading
     {
         private const int ABORT_WAIT_MS = 1000;
 
-        [ThreadStatic]
-        private static ThreadBase currentThread;
-
         protected Dispatcher targetDispatcher;
         protected Thread thread;
         protected ManualResetEvent exitEvent = new ManualResetEvent(false);
@@ -26,12 +23,6 @@ namespace UnityThreading
         {
             this.threadName = threadName;
             this.targetDispatcher = targetDispatcher;
-        }
-
-        /// <summary>The ThreadBase running the calling thread, or null on other threads.</summary>
-        public static ThreadBase CurrentThread
-        {
-            get { return currentThread; }
         }
 
         public bool ShouldStop
@@ -84,7 +75,6 @@ namespace UnityThreading
 
         private void DoInternal()
         {
-            currentThread = this;
             try
             {
                 IEnumerator enumerator = Do();
@@ -100,7 +90,6 @@ namespace UnityThreading
             finally
             {
                 hasStopped = true;
-                currentThread = null;
             }
         }
 

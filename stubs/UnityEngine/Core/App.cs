@@ -105,7 +105,8 @@ namespace UnityEngine
         public static string identifier { get; set; } = "com.game.player";
         public static string unityVersion { get { return "5.6.0f3"; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.ChineseSimplified; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+        /// <summary>A LAN here; tests set mobile data to reach the no-Wi-Fi prompt.</summary>
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;

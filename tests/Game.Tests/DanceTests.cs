@@ -1,0 +1,154 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using AlleRio;
+using Game.Tests.Support;
+using GameServer;
+using JalveVia;
+using LitJson;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The phone's party dance (issue 4): linking to the TV, song and coach, the dance with its
+    // motion scoring, the results; then the rules these rest on.
+    public class DanceTests
+    {
+        /// <summary>From the start to the phone's home page as a new player (login, issue 3).</summary>
+        private static readonly string PhoneLogin = "wait 6\ncall Entry.OnDanceButtonClick\nwait 8\nclick m_buttonAceept\n"
+            + "call LoginPage.handleSwitchAccountMode\ntype inputUserName dancer" + Guid.NewGuid().ToString("N").Substring(0, 6)
+            + "\nclick loginButton\nwait 6\ntype inputPlayerName Dancer\nclick buttonConfirmPlayerName\nwait 2\nclick avatar1\nwait 1\n"
+            + "click buttonConfirmAvatar\nwait 3\nclick phase_FinalSuccess\nwait 6\n";
+
+        /// <summary>The TV from the start to its link number page, then it stays for the seconds given.</summary>
+        private static Task<string> Tv(Server server, int seconds)
+        {
+            return Task.Run(() => GameRun.Player(server, "wait 6\ncall Entry.OnMonitorButtonClick\nwait 6\nclick startButton\nwait "
+                + seconds + "\npages\nquit", seconds + 60));
+        }
+
+        /// <summary>The link number of the first TV that has one (waits for it).</summary>
+        private static int LinkNumber(Server server)
+        {
+            for (int i = 0; i < 600; i++)
+            {
+                lock (server.Sync)
+                {
+                    foreach (Session s in server.Sessions)
+                    {
+                        if (s.IsScreen && s.ConnectionId > 0) return s.ConnectionId;
+                    }
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("no TV showed a link number");
+        }
+
+        /// <summary>Types a number on the link page's key pad and sends it.</summary>
+        private static string Link(int number)
+        {
+            string keys = "call GetMonitorHelpPage.OnIKnowButtonClick\nwait 1\n";
+            foreach (char c in number.ToString()) keys += "click Key" + c + "\n";
+            return keys + "click okButton\nwait 3\npages\n";
+        }
+
+        [Fact]
+        public void PhoneLinksToTheTvChoosesDancesAndSeesItsResult()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                Task<string> tv = Tv(server, 70);
+                int number = LinkNumber(server);
+                string phone = GameRun.Player(server, PhoneLogin + "click danceButton\nwait 2\n" + Link(number)
+                    + "click songItem\nwait 1\nclick songItem\nwait 3\npages\nclick startButton\nwait 4\npages\nwait 24\npages\nquit", 120);
+                string log = GameRun.ServerLog(server);
+                Assert.Contains("current page CHOOSE_AVATAR; stack [CHOOSE_SERVER, HOME, CHOOSE_AVATAR]", phone);
+                Assert.Contains("stack [CHOOSE_SERVER, HOME, CHOOSE_AVATAR, CHOOSE_COACH]", phone);
+                Assert.Contains("stack [CHOOSE_SERVER, HOME, CHOOSE_AVATAR, CHOOSE_COACH, PLAYING]", phone);
+                Assert.Contains("current page DANCE_PLAYER_RESULT", phone);
+                Assert.Contains("move 8 miss", log);
+                Assert.Contains(": total 0", log);
+                tv.Wait();
+            }
+        }
+
+        [Fact]
+        public void AWrongRoomNumberGetsTheCodesNotice()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string phone = GameRun.Player(server, PhoneLogin + "click danceButton\nwait 2\n" + Link(4321) + "quit");
+                Assert.Contains("[NOTIFY] 房间[4321]不存在", phone);
+                Assert.Contains("current page LINK_ID_INPUT", phone);
+            }
+        }
+
+        /// <summary>Feeds 90 samples, 20 ms apart from the given second (one move's 1800 ms), whose
+        /// x swings by swing g; true when one of them rated a move.</summary>
+        private static bool Dance(GALVONEXScoringWrapper scoring, float from, float swing)
+        {
+            bool rated = false;
+            for (int i = 0; i < 90; i++)
+            {
+                rated |= scoring.addSampleWrapper(from + i * 0.02f, i % 2 == 0 ? 0f : swing, 0f, -1f);
+            }
+            return rated;
+        }
+
+        [Fact]
+        public void ScoringRatesEachMoveByItsMotionAgainstItsTarget()
+        {
+            GALVONEXScoringWrapper scoring = new GALVONEXScoringWrapper();
+            for (int i = 0; i < 4; i++)
+            {
+                scoring.loadMoveWrapper("move" + i, 2000 + i * 2000, 1800, i == 3, i == 3);
+            }
+
+            // A move is rated by the first sample after it: a still phone misses.
+            Assert.False(Dance(scoring, 2.01f, 0f));
+            Assert.True(Dance(scoring, 4.01f, 0.5f));
+            ScoreResult still = scoring.getLastScoreWrapper();
+            Assert.Equal((int)DanceRatingType.MISS, still.rating);
+            Assert.Equal(0, still.moveNum);
+            Assert.Equal(0f, still.totalScore);
+
+            // Motion that reaches the target (0.1 g a sample without a classifier) is perfect: a fifth of
+            // 10000, as the gold move counts double.
+            Assert.True(Dance(scoring, 6.01f, 0.05f));
+            ScoreResult shake = scoring.getLastScoreWrapper();
+            Assert.Equal((int)DanceRatingType.PERFECT, shake.rating);
+            Assert.Equal(1, shake.moveNum);
+            Assert.Equal(2000f, shake.totalScore, 1);
+
+            // Half the target is OK, a third of the points; the gold move's perfect is YEAH.
+            Assert.True(Dance(scoring, 8.01f, 0.5f));
+            ScoreResult half = scoring.getLastScoreWrapper();
+            Assert.Equal((int)DanceRatingType.OK, half.rating);
+            Assert.Equal(2000f + 2000f / 3f, half.totalScore, 1);
+            Assert.True(scoring.addSampleWrapper(10.01f, 0f, 0f, -1f));
+            ScoreResult gold = scoring.getLastScoreWrapper();
+            Assert.Equal((int)DanceRatingType.YEAH, gold.rating);
+            Assert.Equal(3, gold.moveNum);
+            Assert.Equal(6000f + 2000f / 3f, gold.totalScore, 1);
+            Assert.True(scoring.endScoreWrapper());
+        }
+
+        [Fact]
+        public void ALockedSongIsUnlockedOnlyWithItsPriceAtHand()
+        {
+            string settings = System.IO.Path.Combine(GameRun.Root(), "StreamingAssets", "Setting");
+            Singleton<SongData>.GetInstance().Init(JsonMapper.ToObject(System.IO.File.ReadAllText(System.IO.Path.Combine(settings, "songs.json"))),
+                JsonMapper.ToObject(System.IO.File.ReadAllText(System.IO.Path.Combine(settings, "catalog.json"))));
+            SongUnlockCondition price = Singleton<SongData>.GetInstance().GetSong("Americano").unlockCondition;
+            Assert.Equal(PayCondition.PAY, price.payCondition);
+            Assert.True(Singleton<SongData>.GetInstance().IsFreeSong("StadiumFlow"));
+
+            Singleton<UserManager>.GetInstance().Reset();
+            PlayerDetailInfo wallet = Singleton<UserManager>.GetInstance().GetPlayerInfo();
+            wallet.JDCoin = price.coin - 1;
+            wallet.Diamand = price.diamond;
+            Assert.False(MonoBaseManager.staticCheckCost(new CostData(CurrencyType.Coin, price.coin), false));
+            Assert.True(MonoBaseManager.staticCheckCost(new CostData(CurrencyType.Diamond, price.diamond), false));
+        }
+    }
+}

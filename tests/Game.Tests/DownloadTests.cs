@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Game.Tests.Support;
+using GameServer;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Downloads through DownloadManager in this process, from a server stand-in serving a temp folder.
+    [Collection("Engine")]
+    public class DownloadTests
+    {
+        private const string Target = "Monitor/VideoHD/";
+
+        private static Server StartServer(out byte[] video)
+        {
+            string files = Path.Combine(Path.GetTempPath(), "game-tests-files-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(files, "videos"));
+            video = new byte[300000];
+            new System.Random(9).NextBytes(video);
+            File.WriteAllBytes(Path.Combine(files, "videos", "song.mp4"), video);
+            return GameRun.StartServer(s => s.FilesFolder = files);
+        }
+
+        private static void Boot()
+        {
+            if (GlobalBehaviour.GetInstance() == null)
+            {
+                Application.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-dl-" + Guid.NewGuid().ToString("N"));
+                Player.Scenes.RegisterAll();
+                new GameObject("GlobalManager", typeof(GlobalBehaviour));
+            }
+            GlobalBehaviour.GetInstance().InstancialCommonPanelFake(Resources.Load<GameObject>("UI/Common/CommonPanel"));
+        }
+
+        private static bool Frames(Func<bool> done, int seconds = 10)
+        {
+            for (int i = 0; i < seconds * 100 && !done(); i++)
+            {
+                Engine.Frame(1f / 30);
+                System.Threading.Thread.Sleep(10);
+            }
+            return done();
+        }
+
+        private static List<DownloadState> Download(Server server, string mark)
+        {
+            List<DownloadState> states = new List<DownloadState>();
+            DownloadManager.GetInstance().Download(server.HttpBase + "/videos/song.mp4", mark, Target + mark, d => states.Add(d.state));
+            return states;
+        }
+
+        private static Button Labelled(string label)
+        {
+            foreach (Button b in UnityEngine.Object.FindObjectsOfType<Button>())
+            {
+                Text t = b.GetComponentInChildren<Text>();
+                if (b.isActiveAndEnabled && t != null && t.text == label) return b;
+            }
+            return null;
+        }
+
+        [Fact]
+        public void VideoDownloadResumesAfterACut()
+        {
+            Boot();
+            byte[] video;
+            using (Server server = StartServer(out video))
+            {
+                // What a cut run leaves: the first bytes in the download folder, beside DLC/.
+                string dlc = DownloadManager.GetInstance().GetAbsolutePath("");
+                string partial = dlc.Substring(0, dlc.Length - "DLC/".Length) + "Download/" + Target + "cut";
+                Directory.CreateDirectory(Path.GetDirectoryName(partial));
+                File.WriteAllBytes(partial, video.AsSpan(0, 120000).ToArray());
+
+                List<DownloadState> states = Download(server, "cut");
+                Assert.True(Frames(() => states.Contains(DownloadState.End) || states.Contains(DownloadState.Error)));
+
+                Assert.Equal(DownloadState.End, states[states.Count - 1]);
+                Assert.Contains(DownloadState.Downloading, states);
+                Assert.Equal(video, File.ReadAllBytes(DownloadManager.GetInstance().GetAbsolutePath(Target + "cut")));
+                Assert.Contains("http range from byte 120000 of 300000", GameRun.ServerLog(server));
+            }
+        }
+
+        [Fact]
+        public void AZipIsUnpackedIntoItsTarget()
+        {
+            Boot();
+            byte[] video;
+            using (Server server = StartServer(out video))
+            {
+                // The stand-in serves a folder as a zip.
+                Directory.CreateDirectory(Path.Combine(server.FilesFolder, "pack.zip", "sub"));
+                File.WriteAllText(Path.Combine(server.FilesFolder, "pack.zip", "sub", "a.txt"), "packed");
+                List<DownloadState> states = new List<DownloadState>();
+                DownloadManager.GetInstance().Download(server.HttpBase + "/pack.zip", "pack", "Packs/pack", d => states.Add(d.state), true);
+                Assert.True(Frames(() => states.Contains(DownloadState.End) || states.Contains(DownloadState.Error)));
+
+                Assert.Equal(new[] { DownloadState.UnzipStart, DownloadState.End }, states.FindAll(st => st != DownloadState.Downloading));
+                Assert.Equal("packed", File.ReadAllText(DownloadManager.GetInstance().GetAbsolutePath("Packs/pack/sub/a.txt")));
+            }
+        }
+
+        [Fact]
+        public void OnMobileDataAVideoDownloadWaitsForThePrompt()
+        {
+            Boot();
+            byte[] video;
+            using (Server server = StartServer(out video))
+            {
+                Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+                DownloadNoWifiWarningHelper.GetInstance().resetAlreadyAsked();
+                try
+                {
+                    // Refused: the queued video is dropped, nothing is fetched.
+                    List<DownloadState> refused = Download(server, "wifi-no");
+                    Assert.True(Frames(() => Labelled("取消") != null));
+                    Labelled("取消").Press();
+                    Assert.True(Frames(() => refused.Contains(DownloadState.Canceled), 1));
+                    Assert.DoesNotContain("/videos/", GameRun.ServerLog(server));
+
+                    // Accepted: it goes on, and the answer is kept for the next download.
+                    List<DownloadState> accepted = Download(server, "wifi-yes");
+                    Assert.True(Frames(() => Labelled("继续") != null));
+                    Labelled("继续").Press();
+                    Assert.True(Frames(() => accepted.Contains(DownloadState.End)));
+                    List<DownloadState> again = Download(server, "wifi-again");
+                    Assert.True(Frames(() => again.Contains(DownloadState.End)));
+                    Assert.Null(Labelled("继续"));
+                }
+                finally
+                {
+                    Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+                }
+            }
+        }
+    }
+}
+
+namespace Game.Tests
+{
+    public class DanceDownloadTests
+    {
+        private static void Copy(string from, string to)
+        {
+            foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(to, Path.GetRelativePath(from, f));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(f, target);
+            }
+        }
+
+        [Fact]
+        public void EnteringDanceFetchesItsFirstScreenBundle()
+        {
+            // The shipped server files, with a first-screen catalog holding one bundle.
+            string files = Path.Combine(Path.GetTempPath(), "game-tests-files-" + Guid.NewGuid().ToString("N"));
+            string data = Path.Combine(Path.GetTempPath(), "game-tests-dance-dl-" + Guid.NewGuid().ToString("N"));
+            Copy(Path.Combine(GameRun.Root(), "stubs", "GameServer", "files"), files);
+            string bundles = Path.Combine(files, "bundles");
+            File.WriteAllText(Path.Combine(bundles, "assetbundleusage", "AssetBundleUsage.json"), "{\"common\":[],\"firstScreen\":[\"firstscreen\"],\"secondScreen\":[]}");
+            string manifest = Directory.GetFiles(Path.Combine(bundles, "bundles"))[0];
+            File.WriteAllText(manifest, File.ReadAllText(manifest).Replace("\"bundles\": [", "\"bundles\": [ { \"name\": \"firstscreen/dance\", \"hash\": \"00112233445566778899aabbccddeeff\", \"dependencies\": [] },"));
+            Directory.CreateDirectory(Path.Combine(bundles, "firstscreen", "dance"));
+            File.WriteAllText(Path.Combine(bundles, "firstscreen", "dance", "note.txt"), "dance");
+            using (Server server = GameRun.StartServer(s => s.FilesFolder = files))
+            {
+                string output = GameRun.Player(server, "wait 6\ncall Entry.OnDanceButtonClick\nwait 6\npages\nquit", timeoutSeconds: 40, dataFolder: data);
+
+                Assert.Contains("> scene JDC_Dance", output);
+                Assert.Contains("GET /bundles/firstscreen/dance 200", GameRun.ServerLog(server));
+            }
+            string downloaded = Path.Combine(data, "Persistent", "DLC", "AssetBundles");
+            Assert.True(File.Exists(Path.Combine(downloaded, "firstscreen", "dance")));
+            Assert.Contains("\"firstscreen/dance\":\"00112233445566778899aabbccddeeff\"", File.ReadAllText(Path.Combine(data, "Persistent", "downloadedBundleHash")));
+        }
+    }
+}

@@ -1,0 +1,173 @@
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using JalveVia;
+using LitJson;
+using TelbeLia;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The touch rhythm game (issue 6): the rules of its scoring, boosters and grade.
+    public class TouchTests
+    {
+        /// <summary>A NotesManager holding these params as the one the recognizers ask (no scene needed).</summary>
+        private static ScoringParams UseParams(ScoringParams p = null)
+        {
+            p = p ?? new ScoringParams();
+            NotesManager notes = (NotesManager)RuntimeHelpers.GetUninitializedObject(typeof(NotesManager));
+            typeof(NotesManager).GetField("scoreParams", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(notes, p);
+            typeof(NotesManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, notes);
+            return p;
+        }
+
+        private static int Rating(float score) { return BasicFunc.getTouchRatingbyScore(score); }
+
+        [Fact]
+        public void TapScoresByItsDistanceFromTheNoteWithinTheWindow()
+        {
+            // The chart's tap at 5000 ms, 120 bpm: the window ends a quarter beat (250 ms) later.
+            int[] taps = { 5000, 5040, 5100, 4800, 5260, -1 };
+            int[] expected = { 1, 1, 2, 3, 4, 4 };
+            for (int i = 0; i < taps.Length; i++)
+            {
+                ClickRecognizer tap = new ClickRecognizer();
+                tap.setMaxTime(5250);
+                if (taps[i] >= 0) tap.setClickTime(taps[i]);
+                Assert.Equal(expected[i], Rating(tap.calcScore(5000)));
+            }
+            Assert.True(!Missed(5250) && Missed(5251));
+        }
+
+        private static bool Missed(int time)
+        {
+            ClickRecognizer tap = new ClickRecognizer();
+            tap.setMaxTime(5250);
+            return tap.isMissTime(time);
+        }
+
+        [Fact]
+        public void SwipeMustGoTheNotesWayWithinHalfTheAngleRange()
+        {
+            UseParams();
+            // Type 3 asks for a swipe to the right ((3 - 1) × 45° clockwise from up).
+            DirectionRecognizer swipe = new DirectionRecognizer { StartTime = 13500, MaxTime = 13750, StartPosition = Vector2.zero };
+            swipe.EndPosition = new Vector2(100, 20);
+            Assert.Equal(1, Rating(swipe.calcScore(13500, 3)));
+            swipe.EndPosition = new Vector2(0, 100);
+            Assert.Equal(0f, swipe.calcScore(13500, 3));
+            swipe.EndPosition = new Vector2(5, 0);
+            Assert.Equal(0f, swipe.calcScore(13500, 3));
+            swipe.EndPosition = new Vector2(100, 0);
+            swipe.StartTime = 13650;
+            Assert.Equal(3, Rating(swipe.calcScore(13500, 3)));
+        }
+
+        [Fact]
+        public void GestureScoresTheShapeAgainstTheShippedTemplateAndItsTiming()
+        {
+            UseParams();
+            GestureSamples.GetInstance().clearSamples();
+            GestureSamples.GetInstance().addSample(Resources.Load<TextAsset>("Touch/Gestures/12/12_t"), "move_12");
+            MoveHintInfo move = new MoveHintInfo { name = "move_12", type = 0, start = 15000, end = 16500, duration = 1500 };
+            Assert.Equal(1, Rating(Draw(move, i => new Vector3(300 + 90 * (float)System.Math.Sin(i * System.Math.PI / 16), -(300 + 90 * (float)System.Math.Cos(i * System.Math.PI / 16)), 0))));
+            float line = Draw(move, i => new Vector3(300 + 10 * i, -300, 0));
+            Assert.True(line < 0.5f, "a straight line is not the circle: " + line);
+            GestureRecognizer few = new GestureRecognizer { MaxTime = 16500 };
+            few.addPoint(Vector3.zero, 0.1f);
+            Assert.True(few.recognize(move) < 0);
+            Assert.True(few.isMissTime(16501));
+            Assert.Equal(0f, few.recognize(move));
+        }
+
+        private static float Draw(MoveHintInfo move, System.Func<int, Vector3> point)
+        {
+            GestureRecognizer g = new GestureRecognizer { StartTime = 15000, MaxTime = 16500 };
+            for (int i = 0; i <= 32; i++) g.addPoint(point(i), 1.5f / 33);
+            return g.recognize(move);
+        }
+
+        [Fact]
+        public void ComboMultipliesByATenthPerTenMovesUpToTwo()
+        {
+            Assert.Equal(1f, BasicFunc.getComboMultiply(9));
+            Assert.Equal(1.1f, BasicFunc.getComboMultiply(10), 3);
+            Assert.Equal(1.5f, BasicFunc.getComboMultiply(57), 3);
+            Assert.Equal(2f, BasicFunc.getComboMultiply(500));
+        }
+
+        private static T Booster<T>(string values, params BuffTriggerEvent[] events) where T : BoosterBase, new()
+        {
+            T b = new T();
+            b.Init(JsonMapper.ToObject(values), new List<BuffTriggerEvent>(events));
+            return b;
+        }
+
+        private static bool Fire(BoosterBase b, BuffTriggerEvent e, object info)
+        {
+            int priority = 0;
+            return b.CheckEvent(e, info, ref priority);
+        }
+
+        [Fact]
+        public void BoostersChangeTheirTargetOnlyOnTheirTrigger()
+        {
+            ScoringParams p = new ScoringParams();
+            BoosterImp1 score = Booster<BoosterImp1>("{\"Addition\":0.5}", BuffTriggerEvent.GameStart);
+            Fire(score, BuffTriggerEvent.CalcRating, p);
+            Assert.Equal(1f, p.BaseScoreMultiply);
+            Fire(score, BuffTriggerEvent.GameStart, p);
+            Assert.Equal(1.5f, p.BaseScoreMultiply);
+
+            BoosterImp3 missToGood = Booster<BoosterImp3>("{\"Count\":2}", BuffTriggerEvent.CalcRating);
+            int[] ratings = { 4, 1, 4, 4 };
+            int[] after = { 2, 1, 2, 4 };
+            for (int i = 0; i < ratings.Length; i++)
+            {
+                RatingInfo r = new RatingInfo(ratings[i]);
+                Fire(missToGood, BuffTriggerEvent.CalcRating, r);
+                Assert.Equal(after[i], r.rating);
+            }
+
+            BoosterImp11 refill = Booster<BoosterImp11>("{\"TriggerBorder\":0.3,\"Count\":1}", BuffTriggerEvent.HpChange);
+            HpInfo high = new HpInfo(50, 100), low = new HpInfo(20, 100), again = new HpInfo(10, 100);
+            Fire(refill, BuffTriggerEvent.HpChange, high);
+            Fire(refill, BuffTriggerEvent.HpChange, low);
+            Fire(refill, BuffTriggerEvent.HpChange, again);
+            Assert.Equal(new[] { 50f, 100f, 10f }, new[] { high.hp, low.hp, again.hp });
+
+            BoosterImp18 reborn = Booster<BoosterImp18>("{\"Count\":1}", BuffTriggerEvent.Reborn);
+            RebornInfo first = new RebornInfo(), second = new RebornInfo();
+            Fire(reborn, BuffTriggerEvent.Reborn, first);
+            Fire(reborn, BuffTriggerEvent.Reborn, second);
+            Assert.True(first.reborn);
+            Assert.False(second.reborn);
+        }
+
+        [Fact]
+        public void FinalGradeFollowsTheRatingsAverageAndDeathGivesF()
+        {
+            Assert.Equal("sss", Grade(false, 1, 1, 0));
+            Assert.Equal("ss", Grade(false, 1, 1, 1, 1, 1, 1, 1, 1, 1, 2));
+            Assert.Equal("b", Grade(false, 1, 1, 1, 1, 1, 1, 1, 2, 2, 3));
+            Assert.Equal("d", Grade(false, 1, 4));
+            Assert.Equal("f", Grade(true, 1, 1));
+        }
+
+        private static string Grade(bool dead, params int[] ratings)
+        {
+            TouchGameStatisticManager manager = (TouchGameStatisticManager)RuntimeHelpers.GetUninitializedObject(typeof(TouchGameStatisticManager));
+            HpBar hp = (HpBar)RuntimeHelpers.GetUninitializedObject(typeof(HpBar));
+            typeof(HpBar).GetField("m_hp", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(hp, 100f);
+            typeof(HpBar).GetField("m_maxHp", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(hp, 100f);
+            manager.hp = hp;
+            TouchGameStatistic stats = new TouchGameStatistic();
+            stats.Init(ratings.Length);
+            foreach (int r in ratings) stats.UpdateScore((Scores.ScoreResult)r, 0, 0, 1f);
+            if (dead) stats.SetDead(true);
+            typeof(TouchGameStatisticManager).GetField("gameStatistics", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, stats);
+            return manager.GetStatistics().finalRating;
+        }
+    }
+}
