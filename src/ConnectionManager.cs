@@ -291,9 +291,11 @@ public class ConnectionManager : MonoBehaviour , IMessageSender
 
         lock (syncStatus)
         {
-            // A connect that was cancelled or replaced leaves asyncResult different from ar, so a
-            // late callback must not change the current connection's state.
-            if (asyncResult != ar)
+            // A connect that was cancelled or replaced has another client (or none), so a late
+            // callback must not change the current connection's state. The client, not
+            // asyncResult, tells: a connect that completes at once calls back before BeginConnect
+            // has returned its result.
+            if (tcp != t)
             {
                 return;
             }
@@ -463,6 +465,12 @@ public class ConnectionManager : MonoBehaviour , IMessageSender
                         // receiveMsg runs on this thread; the parsed messages reach game code only
                         // through the main-thread queue.
                         receiveMsg(msg, dataRead);
+                    }
+                    else
+                    {
+                        // A read of 0 bytes means the server closed the connection; the thread
+                        // ends, and Update then handles it as a dropped connection.
+                        threadShouldExit = true;
                     }
                 }
                 finally

@@ -92,7 +92,10 @@ public class QuestManager : Singleton<QuestManager>
             Singleton<EventManager>.GetInstance().SendEvent(EventSignal.QuestInfoInit);
             return;
         }
-        lastUpdateTime = TimeManager.GetMSByDate(System.DateTime.Parse(BasicFunc.readString(data, "LastUpdate", string.Empty)));
+        // Data without its date counts as written now.
+        string lastUpdate = BasicFunc.readString(data, "LastUpdate", string.Empty);
+        lastUpdateTime = string.IsNullOrEmpty(lastUpdate) ? Singleton<TimeManager>.GetInstance().GetCurrentTime()
+            : TimeManager.GetMSByDate(System.DateTime.Parse(lastUpdate, System.Globalization.CultureInfo.InvariantCulture));
         // The expiry check only runs once time is synced with the server, since an unsynced clock
         // could wrongly discard saved progress.
         if (Singleton<TimeManager>.GetInstance().IsSyncWithServer())

@@ -1,6 +1,8 @@
 // Unity's input for the start program, one typed line at a time:
-//   click NAME | type NAME TEXT | call TYPE.METHOD [ARG] | tap X Y | pages | text NAME | wait SECONDS | quit
-//   (text NAME prints what the active Text objects of that name show)
+//   click NAME | type NAME TEXT | call TYPE.METHOD [ARG] | tap X Y | pages | text NAME | wait SECONDS |
+//   until PAGE [SECONDS] | quit
+//   (text NAME prints what the active Text objects of that name show; until runs frames until PAGE is
+//   the current page, at most SECONDS, default 30)
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,6 +15,7 @@ namespace Player
     public class Commands
     {
         private float waitLeft;
+        private string untilPage;
         private bool tapDown;
 
         public bool Ready { get { return waitLeft <= 0f && !tapDown; } }
@@ -22,6 +25,12 @@ namespace Player
         public void AfterFrame(float dt)
         {
             if (waitLeft > 0f) waitLeft -= dt;
+            if (untilPage != null && (waitLeft <= 0f || PageController.GetInstance().GetCurrentPage().ToString() == untilPage))
+            {
+                Say(waitLeft > 0f ? "reached " + untilPage : "did not reach " + untilPage);
+                untilPage = null;
+                waitLeft = 0f;
+            }
             tapDown = false;
         }
 
@@ -40,6 +49,7 @@ namespace Player
                     case "tap": Tap(float.Parse(parts[1]), float.Parse(parts[2])); break;
                     case "pages": Pages(); break;
                     case "text": Text(parts[1]); break;
+                    case "until": untilPage = parts[1]; waitLeft = parts.Length > 2 ? float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture) : 30f; break;
                     case "wait": waitLeft = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture); break;
                     case "quit": Application.Quit(); break;
                     default: Say("unknown command: " + parts[0]); break;

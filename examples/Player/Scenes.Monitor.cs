@@ -139,6 +139,10 @@ namespace Player
             PrefabField<DancePicto>(pictos, "pictoPrefab");
             PrefabField<AutoDanceRedPoint>(pictos, "autoDanceRedPointPrefab");
             Give<SolnoNor.GameInfoShowPanel>(page, "infoShowPanel");
+            SolnoNor.GameImportantInfoPopup popup = Child(page.gameObject, "importantInfoPopup").AddComponent<SolnoNor.GameImportantInfoPopup>();
+            Set(popup, "playingPage", page);
+            Prefabs.FillSerializedFields(popup, 1);
+            PrefabField<SolnoNor.GameImportantInfoItem>(popup, "popupPrefab");
             return page.gameObject;
         }
 

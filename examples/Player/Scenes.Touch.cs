@@ -27,6 +27,7 @@ namespace Player
             Resources.Add("UI/Touch/ChooseItem", TouchChooseItem());
             Resources.Add("UI/Touch/DancerRoom2", TouchDanceRoom());
             Resources.Add("UI/Touch/SongManagePageTouch", TouchSongManage());
+            Resources.Add("UI/Touch/GameResult", TouchResult());
             Resources.Add("UI/Touch/TouchTutorial", TouchTutorial());
         }
 
@@ -43,6 +44,9 @@ namespace Player
                 d.songGestureSampleAsset = Link("touch_gesture");
             });
             Spawn<BoosterManager>("BoosterManager");
+            GameObject canvas = GameObject.FindGameObjectWithTag("MainCanvas");
+            canvas.AddComponent<CanvasScaler>();
+            canvas.AddComponent<CanvasScalerMgr>();
         }
 
         // ---- helpers ----
@@ -63,6 +67,16 @@ namespace Player
                 if (f != null) return (T)f.GetValue(target);
             }
             throw new System.MissingFieldException(target.GetType().Name, field);
+        }
+
+        /// <summary>Points a serialized field at value, dropping the part the prefab rule made for it.</summary>
+        private static void TouchSwap(object target, string field, object value)
+        {
+            object old = TouchGet<object>(target, field);
+            Set(target, field, value);
+            GameObject made = old as GameObject ?? (old as Component)?.gameObject;
+            GameObject now = value as GameObject ?? (value as Component)?.gameObject;
+            if (made != null && made != now) UnityEngine.Object.DestroyImmediate(made, true);
         }
 
         private static void TouchRename(object target, string field, string name)
@@ -94,14 +108,18 @@ namespace Player
             TouchRename(script, "m_backButton", "touchBackButton");
             TouchRename(script, "m_songManagementButton", "songManageButton");
             SongIntroduceTouch intro = TouchPart<SongIntroduceTouch>(page, "songIntroduce");
-            Set(script, "songIntroduce", intro.gameObject);
+            TouchSwap(script, "songIntroduce", intro.gameObject);
             ChooseSongList list = TouchGet<ChooseSongList>(script, "listView");
+            PartyScroll(TouchGet<ScrollView>(list, "scrollView").gameObject, true);
+            GameObject row = Prefabs.Create("ChooseSongRowTouch");
+            PartyScroll(PartyChild(row, "songs"), false);
+            row.AddComponent<LayoutElement>();
             GameObject item = Prefabs.Create("ChooseSongItemTouch");
-            Button button = item.GetComponent<ChooseSongItemTouch>().gameObject.AddComponent<Button>();
             item.name = "touchSongItem";
-            Set(item.GetComponent<ChooseSongItemTouch>(), "buttons", new[] { button });
-            Set(list, "listRowPrefab", Prefabs.Create("ChooseSongRowTouch"));
-            Set(list, "listItemPrefab", item);
+            item.AddComponent<LayoutElement>();
+            Set(item.GetComponent<ChooseSongItemTouch>(), "buttons", new[] { item.AddComponent<Button>() });
+            TouchSwap(list, "listRowPrefab", row);
+            TouchSwap(list, "listItemPrefab", item);
             return page;
         }
 
@@ -111,7 +129,7 @@ namespace Player
             foreach (string level in new[] { "easy", "normal", "hard" })
             {
                 DifficultyElement element = TouchPart<DifficultyElement>(page, level);
-                Set(element, "m_chooseDifficulty", page.GetComponent<ChooseDifficulty>());
+                TouchSwap(element, "m_chooseDifficulty", page.GetComponent<ChooseDifficulty>());
                 TouchRename(element, "m_enterButton", "enter_" + level);
             }
             return page;
@@ -122,16 +140,19 @@ namespace Player
             GameObject page = Prefabs.Create("ChooseItem");
             ChooseItem script = page.GetComponent<ChooseItem>();
             RankList rank = TouchGet<RankList>(script, "m_rankList");
-            Set(rank, "m_rankItemPrefab", Prefabs.Create("RankItem"));
+            TouchSwap(script, "m_rankPage", rank.gameObject);
+            rank.gameObject.SetActive(false);
+            TouchSwap(rank, "m_rankItemPrefab", Prefabs.Create("RankItem"));
             ChooseItemList list = TouchPart<ChooseItemList>(page, "itemList");
             GameObject row = Prefabs.Create("ChooseItemRow");
+            foreach (string f in new[] { "m_selectBtn", "m_disSelectBtn" }) TouchGet<GameObject>(row.GetComponent<ChooseItemRow>(), f).AddComponent<Button>();
             TouchRename(row.GetComponent<ChooseItemRow>(), "m_selectBtn", "selectBooster");
             TouchRename(row.GetComponent<ChooseItemRow>(), "m_disSelectBtn", "unselectBooster");
-            Set(list, "m_itemRowPrefab", row);
+            TouchSwap(list, "m_itemRowPrefab", row);
             TouchPart<CurrencyCost>(page, "currencyCost");
             TouchPart<SongInfoDisplay>(page, "songInfo");
             SongDownloadController download = TouchPart<SongDownloadController>(page, "download");
-            Set(download, "m_chooseItem", list);
+            TouchSwap(download, "m_chooseItem", list);
             foreach (string f in new[] { "m_downloadBtn", "m_startBtn" })
             {
                 GameObject b = TouchGet<GameObject>(download, f);
@@ -141,10 +162,21 @@ namespace Player
             return page;
         }
 
+        /// <summary>The result page; its rating, light and award pictures are animated.</summary>
+        private static GameObject TouchResult()
+        {
+            GameObject page = Prefabs.Create("GameResult");
+            GameResult script = page.GetComponent<GameResult>();
+            foreach (string f in new[] { "m_total_rating", "m_pinkLight", "m_Award" }) TouchGet<GameObject>(script, f).AddComponent<Animator>();
+            TouchGet<GameObject>(script, "m_total_rating").AddComponent<Image>();
+            return page;
+        }
+
         private static GameObject TouchSongManage()
         {
             GameObject page = Prefabs.Create("SongManagePageTouch");
-            Set(page.GetComponent<SongManagePageTouch>(), "m_songItemPrefab", Prefabs.Create("SongManageItemTouch"));
+            TouchSwap(page.GetComponent<SongManagePageTouch>(), "m_songItemPrefab", Prefabs.Create("SongManageItemTouch"));
+            TouchRename(page.GetComponent<SongManagePageTouch>(), "m_backButton", "songManageBack");
             return page;
         }
 
@@ -171,48 +203,58 @@ namespace Player
         {
             GameObject page = Prefabs.Create("DancerRoom2");
             DancerRoom2 room = page.GetComponent<DancerRoom2>();
-            foreach (string f in new[] { "pauseButton", "restartButton", "homeButton" }) TouchGet<GameObject>(room, f).AddComponent<Button>();
             NotesManager notes = page.AddComponent<NotesManager>();
             Prefabs.FillSerializedFields(notes, 2);
             GameObject hint = Prefabs.Create("MoveHint");
             hint.GetComponent<MoveHint>().ring.AddComponent<Animator>();
             hint.GetComponent<MoveHint>().highlight.AddComponent<Animator>();
             hint.GetComponent<MoveHint>().number.AddComponent<Image>();
-            foreach (string f in new[] { "m_clickHintprefab", "m_dirHintprefab", "m_moveHintPrefab" }) Set(notes.m_ceCreator, f, hint);
+            foreach (string f in new[] { "m_clickHintprefab", "m_dirHintprefab", "m_moveHintPrefab" }) TouchSwap(notes.m_ceCreator, f, hint);
             Recognizer recognizer = notes.m_recognizerCreator.gameObject.AddComponent<Recognizer>();
             ScreenPointerDown area = notes.m_recognizerCreator.gameObject.AddComponent<ScreenPointerDown>();
             area.recognizer = recognizer;
 
             BinkWrapper bink = TouchGet<BinkWrapper>(room, "binkMT");
             MovieSlider slider = TouchGet<MovieSlider>(room, "movieSlider");
-            slider.m_binkMT = bink.gameObject;
-            slider.m_binkwrapper = bink;
-            slider.m_dancerroom = page;
-            recognizer.m_movieslider = slider;
+            TouchSwap(slider, "m_binkMT", bink.gameObject);
+            TouchSwap(slider, "m_binkwrapper", bink);
+            TouchSwap(slider, "m_dancerroom", page);
+            TouchSwap(recognizer, "m_movieslider", slider);
 
             HpBar hp = TouchGet<HpBar>(room, "hpBar");
             GameObject gameOver = Prefabs.Create("GameOver");
-            Set(hp, "m_gameOverPrefab", gameOver);
+            TouchSwap(hp, "m_gameOverPrefab", gameOver);
 
-            TouchGameStatisticManager stats = TouchPart<TouchGameStatisticManager>(page, "statistics");
-            Set(stats, "hp", hp);
-            Set(stats, "m_allcombo_effect", TouchGet<GameObject>(room, "allComboEffect"));
+            TouchGameStatisticManager stats = page.AddComponent<TouchGameStatisticManager>();
+            Prefabs.FillSerializedFields(stats, 2);
+            TouchSwap(stats, "hp", hp);
+            TouchSwap(stats, "m_allcombo_effect", TouchGet<GameObject>(room, "allComboEffect"));
             TouchGet<GameObject>(room, "allComboEffect").AddComponent<AllComboEffect>();
 
             Scores scores = TouchPart<Scores>(page, "scores");
-            Set(scores, "recognizer", recognizer);
-            Set(scores, "gamestates", stats);
-            foreach (string f in new[] { "YeahPrefab", "PerfectPrefab", "GoodPrefab", "OkPrefab", "MissPrefab" }) Set(scores, f, TouchAnimated(f, true));
-            Set(scores, "ComboPrefab", Prefabs.Create("ComboDisplay"));
+            TouchSwap(scores, "recognizer", recognizer);
+            TouchSwap(scores, "gamestates", stats);
+            foreach (string f in new[] { "YeahPrefab", "PerfectPrefab", "GoodPrefab", "OkPrefab", "MissPrefab" }) TouchSwap(scores, f, TouchAnimated(f, true));
+            GameObject combo = Prefabs.Create("ComboDisplay");
+            GameObject digit = Engine.CreateAsset("digit");
+            digit.AddComponent<Image>();
+            TouchSwap(TouchGet<SpecialText>(combo.GetComponent<ComboDisplay>(), "combonum"), "m_prefab", digit);
+            TouchSwap(scores, "ComboPrefab", combo);
             GameObject scoreText = TouchGet<GameObject>(scores, "ScoreText");
             scoreText.AddComponent<Animator>();
             scoreText.AddComponent<Text>();
 
+            TouchEffectController effects = TouchPart<TouchEffectController>(page, "touchEffects");
+            TouchSwap(effects, "recognizer", recognizer);
+            TouchSwap(effects, "scores", scores);
+            TouchGet<GameObject>(effects, "dragEffect").AddComponent<TrailRenderer>();
+
             EnergyBar energy = TouchPart<EnergyBar>(page, "energyBar");
-            energy.scores = scores;
+            TouchSwap(energy, "scores", scores);
             energy.bonusBtn.name = "feverButton";
 
             PauseGame pause = TouchPart<PauseGame>(page, "pauseGame");
+            pause.m_popupmenu.SetActive(false);
             GameObject buttons = Engine.CreateAsset("buttons");
             buttons.transform.SetParent(pause.m_popupmenu.transform, false);
             string[] names = { "pauseBack", "pauseResume", "pauseRestart" };
@@ -224,11 +266,11 @@ namespace Player
                 b.transform.SetParent(buttons.transform, false);
             }
 
-            Set(TouchPart<BoosterInGame>(page, "boosters"), "m_boosterPrefab", Prefabs.Create("BoosterInGameElement"));
+            TouchSwap(TouchPart<BoosterInGame>(page, "boosters"), "m_boosterPrefab", Prefabs.Create("BoosterInGameElement"));
 
             AnimatorEventManager events = TouchPart<AnimatorEventManager>(page, "gameStartTouchArea");
             events.gameObject.AddComponent<Animator>();
-            Set(room, "gameStartTouchArea", events.GetComponent<Animator>());
+            TouchSwap(room, "gameStartTouchArea", events.GetComponent<Animator>());
             return page;
         }
     }

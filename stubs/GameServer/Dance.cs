@@ -59,6 +59,13 @@ namespace GameServer
             return (Dancer)d;
         }
 
+        /// <summary>A number of the profile, whichever way it was stored (0 when absent).</summary>
+        private static long Num(JsonNode n)
+        {
+            double v;
+            return n != null && double.TryParse(n.ToJsonString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? (long)v : 0;
+        }
+
         private static string IdOf(Session s)
         {
             return s.Player == null ? "session" + s.Id : s.Player.Id;
@@ -379,15 +386,15 @@ namespace GameServer
                 d.Dancing = false;
                 int coin = d.Score / CoinPerScore;
                 JsonObject profile = m.Player == null ? null : m.Player.Profile;
-                if (profile != null) profile["Coin"] = ((int?)profile["Coin"] ?? 0) + coin;
+                if (profile != null) profile["Coin"] = Num(profile["Coin"]) + coin;
                 Push(m, "notifyDanceEnd", new JsonObject
                 {
                     ["leaderboard"] = board.DeepClone(),
                     ["rewardCoin"] = coin,
-                    ["Energy"] = profile == null ? 0 : ((int?)profile["Energy"] ?? 0),
-                    ["EnergyDanceReward"] = profile == null ? 0 : ((int?)profile["EnergyDanceReward"] ?? 0),
+                    ["Energy"] = profile == null ? 0 : Num(profile["Energy"]),
+                    ["EnergyDanceReward"] = profile == null ? 0 : Num(profile["EnergyDanceReward"]),
                     ["EnergyAdded"] = 0,
-                    ["EnergyUpdateTime"] = profile == null ? Now() : ((long?)profile["EnergyUpdateTime"] ?? Now()),
+                    ["EnergyUpdateTime"] = profile == null ? Now() : Num(profile["EnergyUpdateTime"]),
                 });
             }
             if (room.Screen != null) Push(room.Screen, "notifyDanceEnd", new JsonObject { ["leaderboard"] = board });
@@ -421,7 +428,7 @@ namespace GameServer
             JsonArray unlocked = profile[listName] as JsonArray;
             if (unlocked == null) profile[listName] = unlocked = new JsonArray();
             int cost = (int?)condition[currency.ToLowerInvariant()] ?? 0;
-            int balance = (int?)profile[currency] ?? 0;
+            long balance = Num(profile[currency]);
             if (!string.Equals((string)condition["condition"], "PAY", StringComparison.OrdinalIgnoreCase) || cost <= 0)
             {
                 return Error("condition_mismatch", "song " + song + " can't be bought with " + currency);

@@ -94,7 +94,7 @@ namespace GameServer
                 Player p = FindPlayer(id);
                 if (p == null) continue;
                 JsonObject profile = p.Profile ?? new JsonObject();
-                int avatar = (int?)profile["CurAvatar"] ?? 0;
+                long avatar = Num(profile["CurAvatar"]);
                 JsonNode owned = profile["UnlockedAvatars"]?[avatar.ToString()];
                 players.Add(new JsonObject
                 {
@@ -102,9 +102,9 @@ namespace GameServer
                     ["name"] = p.Name,
                     ["Sex"] = p.Sex,
                     ["CurAvatar"] = avatar,
-                    ["CurSkin"] = (int?)profile["CurSkin"] ?? (int?)owned?["CurSkin"] ?? 0,
-                    ["Level"] = (int?)owned?["Level"] ?? 1,
-                    ["Rank"] = (int?)owned?["Rank"] ?? 1,
+                    ["CurSkin"] = Num(profile["CurSkin"] ?? owned?["CurSkin"]),
+                    ["Level"] = Math.Max(1, Num(owned?["Level"])),
+                    ["Rank"] = Math.Max(1, Num(owned?["Rank"])),
                 });
             }
             if (players.Count == 0) return Error("invalid.player", "no player " + request["player"]);

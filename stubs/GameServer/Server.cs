@@ -32,7 +32,11 @@
 //     HttpBase is "http://127.0.0.1:<HttpPort>"; the token {http} in setting strings is replaced by
 //     it in the getSettings reply. FilesFolder is the folder served over HTTP (default
 //     stubs/GameServer/files; assetBundleURL is HttpBase/bundles/, songStreamURL HttpBase/videos/).
-//   Now() is the server clock in ms (Unix time). SessionClosed (event) runs when a device drops.
+//   Now() is the server clock in ms (Unix time). SessionClosed (event) runs when a device drops,
+//     before its links are removed (Session.Close() drops a device). A reconnect moves the player's
+//     links and room seat still held by its old session to the new one.
+//   HTTP: Http.cs serves FilesFolder (a folder is sent as a zip); Downloads.cs's Range() answers
+//     byte ranges.
 //   Test knob: SplitDelayMs > 0 writes every frame in two parts that far apart.
 using System;
 using System.Collections.Generic;

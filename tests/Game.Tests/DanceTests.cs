@@ -15,10 +15,16 @@ namespace Game.Tests
     public class DanceTests
     {
         /// <summary>From the start to the phone's home page as a new player (login, issue 3).</summary>
-        private static readonly string PhoneLogin = "wait 6\ncall Entry.OnDanceButtonClick\nwait 8\nclick m_buttonAceept\n"
-            + "call LoginPage.handleSwitchAccountMode\ntype inputUserName dancer" + Guid.NewGuid().ToString("N").Substring(0, 6)
-            + "\nclick loginButton\nwait 6\ntype inputPlayerName Dancer\nclick buttonConfirmPlayerName\nwait 2\nclick avatar1\nwait 1\n"
+        private static string PhoneLogin
+        {
+            get
+            {
+                string name = "dancer" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                return "wait 6\ncall Entry.OnDanceButtonClick\nwait 8\nclick m_buttonAceept\ncall LoginPage.handleSwitchAccountMode\n"
+                    + "type inputUserName " + name + "\nclick loginButton\nwait 6\ntype inputPlayerName " + name + "\nclick buttonConfirmPlayerName\nwait 2\nclick avatar1\nwait 1\n"
             + "click buttonConfirmAvatar\nwait 3\nclick phase_FinalSuccess\nwait 6\n";
+            }
+        }
 
         /// <summary>The TV from the start to its link number page, then it stays for the seconds given.</summary>
         private static Task<string> Tv(Server server, int seconds)
@@ -57,17 +63,52 @@ namespace Game.Tests
         {
             using (Server server = GameRun.StartServer())
             {
-                Task<string> tv = Tv(server, 70);
+                Task<string> tv = Tv(server, 110);
                 int number = LinkNumber(server);
                 string phone = GameRun.Player(server, PhoneLogin + "click danceButton\nwait 2\n" + Link(number)
-                    + "click songItem\nwait 1\nclick songItem\nwait 3\npages\nclick startButton\nwait 4\npages\nwait 24\npages\nquit", 120);
+                    + "click songItem(Clone)\nwait 1\nclick songItem(Clone)\nwait 3\npages\nclick selectButton\nclick startButton\nwait 4\npages\nwait 24\npages\nquit", 120);
                 string log = GameRun.ServerLog(server);
-                Assert.Contains("current page CHOOSE_AVATAR; stack [CHOOSE_SERVER, HOME, CHOOSE_AVATAR]", phone);
-                Assert.Contains("stack [CHOOSE_SERVER, HOME, CHOOSE_AVATAR, CHOOSE_COACH]", phone);
-                Assert.Contains("stack [CHOOSE_SERVER, HOME, CHOOSE_AVATAR, CHOOSE_COACH, PLAYING]", phone);
+                Assert.Contains("current page CHOOSE_AVATAR; stack [CHOOSE_SERVER, HOME, LINK_ID_INPUT, CHOOSE_AVATAR]", phone);
+                Assert.Contains("current page CHOOSE_COACH; stack [CHOOSE_SERVER, HOME, LINK_ID_INPUT, CHOOSE_AVATAR, CHOOSE_COACH]", phone);
+                Assert.Contains("current page PLAYING; stack [CHOOSE_SERVER, HOME, LINK_ID_INPUT, CHOOSE_AVATAR, CHOOSE_COACH, PLAYING]", phone);
                 Assert.Contains("current page DANCE_PLAYER_RESULT", phone);
                 Assert.Contains("move 8 miss", log);
                 Assert.Contains(": total 0", log);
+                Assert.Contains("current page MONITOR_PLAYER_RESULT", tv.Result);
+            }
+        }
+
+        /// <summary>Waits until a room of the server has this status (0 avatars, 1 coaches, 2 dancing).</summary>
+        private static void WaitForRoomStatus(Server server, int status)
+        {
+            for (int i = 0; i < 1200; i++)
+            {
+                lock (server.Sync)
+                {
+                    foreach (Room room in server.Rooms.Values)
+                    {
+                        if ((int?)room.Data["status"] == status) return;
+                    }
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("no room reached status " + status);
+        }
+
+        [Fact]
+        public void APhoneJoiningARoomOpensThePagesOfItsStatus()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                Task<string> tv = Tv(server, 150);
+                int number = LinkNumber(server);
+                Task<string> owner = Task.Run(() => GameRun.Player(server, PhoneLogin + "click danceButton\nwait 2\n" + Link(number)
+                    + "click songItem(Clone)\nwait 1\nclick songItem(Clone)\nwait 70\nquit", 200));
+                WaitForRoomStatus(server, 1);
+                string guest = GameRun.Player(server, PhoneLogin + "click danceButton\nwait 2\n" + Link(number) + "quit");
+                Assert.Contains("current page CHOOSE_COACH; stack [CHOOSE_SERVER, HOME, LINK_ID_INPUT, CHOOSE_AVATAR, CHOOSE_COACH]", guest);
+                Assert.DoesNotContain("startButton", guest.Substring(guest.LastIndexOf("> buttons")));
+                owner.Wait();
                 tv.Wait();
             }
         }

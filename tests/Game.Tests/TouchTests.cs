@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Game.Tests.Support;
+using GameServer;
 using JalveVia;
 using LitJson;
 using TelbeLia;
@@ -9,9 +12,155 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The touch rhythm game (issue 6): the rules of its scoring, boosters and grade.
-    public class TouchTests
+    /// <summary>
+    /// One phone from the start: a new player logs in, enters touch mode from home, skips the
+    /// tutorial, looks at the song library, picks the song and easy, plays (six taps on their notes,
+    /// fever, then misses) to the end, goes back, buys a booster, opens the leaderboard, plays
+    /// again until HP runs out, revives with itemUse and ends with coins from touchDanceEnd.
+    /// </summary>
+    public class TouchRun : IDisposable
     {
+        public readonly string Output, ServerLog;
+        public readonly JsonObjectView Profile;
+        public readonly int StartCoin, StartEnergy;
+
+        private static string Taps(int n)
+        {
+            // A tap takes one frame (1/45 s) of its own; notes are one second apart.
+            return string.Concat(System.Linq.Enumerable.Repeat("tap 100 100\nwait 0.965\n", n));
+        }
+
+        public TouchRun()
+        {
+            string name = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string script = "wait 6\ncall Entry.OnDanceButtonClick\nwait 4\nclick m_buttonAceept\nwait 1\n"
+                + "call LoginPage.handleSwitchAccountMode\ntype inputUserName " + name + "\nclick loginButton\nwait 4\n"
+                + "type inputPlayerName " + name + "\nclick buttonConfirmPlayerName\nwait 4\nclick avatar1\nwait 1\n"
+                + "click buttonConfirmAvatar\nwait 2\nclick phase_FinalSuccess\nwait 3\n"
+                + "click touchButton\nwait 4\npages\nclick skipTutorial\nwait 1\nclick OKButton(Clone)\nwait 2\nclick clickButton\nwait 3\n"
+                + "click songManageButton\nwait 2\npages\nclick songManageBack\nwait 2\n"
+                + "click touchSongItem(Clone)\nwait 2\nclick enter_easy\nwait 3\npages\nclick startTouchGame\nwait 3\npages\n"
+                + "call AnimatorEventManager.StartGameTrigger\nwait 1.95\n" + Taps(6) + "call EnergyBar.onBonusBtnClick\nwait 16\npages\n"
+                + "click m_continueButton\nwait 3\nclick m_continueButton\nwait 3\n"
+                + "click touchSongItem(Clone)\nwait 2\nclick enter_easy\nwait 3\nclick m_rankButton\nwait 2\nclick m_closeBtn\n"
+                + "click selectBooster\nclick startTouchGame\nwait 3\n"
+                + "call AnimatorEventManager.StartGameTrigger\nwait 1.95\n" + Taps(3) + "wait 13\npages\n"
+                + "call GameOver.ContinueGame\nwait 1\ncall AnimatorEventManager.StartGameTrigger\nwait 0.95\n" + Taps(2) + "wait 6\npages\nquit";
+            using (Server server = GameRun.StartServer())
+            {
+                Output = GameRun.Player(server, script, 240);
+                ServerLog = GameRun.ServerLog(server);
+                StartCoin = server.StartCoin;
+                StartEnergy = server.StartEnergy;
+                foreach (GameServer.Player p in server.Players.Values) if (p.Name == name) Profile = new JsonObjectView(p.Profile);
+            }
+        }
+
+        public void Dispose() { }
+    }
+
+    public class JsonObjectView
+    {
+        private readonly System.Text.Json.Nodes.JsonObject o;
+        public JsonObjectView(System.Text.Json.Nodes.JsonObject o) { this.o = o; }
+        public long Num(string key) { return o[key] == null ? 0 : long.Parse(o[key].ToJsonString()); }
+        public long Item(string id) { return o["Items"]?[id] == null ? 0 : long.Parse(o["Items"][id].ToJsonString()); }
+    }
+
+    // The touch rhythm game (issue 6): each job through the Player, then the rules of its scoring,
+    // boosters and grade.
+    public class TouchTests : IClassFixture<TouchRun>
+    {
+        private readonly TouchRun run;
+
+        public TouchTests(TouchRun run) { this.run = run; }
+
+        /// <summary>The lines of the output after the first one containing marker.</summary>
+        private string After(string marker)
+        {
+            int i = run.Output.IndexOf(marker, StringComparison.Ordinal);
+            Assert.True(i >= 0, "no " + marker + " in\n" + run.Output);
+            return run.Output.Substring(i);
+        }
+
+        private string[] Ends()
+        {
+            List<string> ends = new List<string>();
+            foreach (string line in run.ServerLog.Split('\n')) if (line.StartsWith("touchDanceEnd ")) ends.Add(line.Trim());
+            Assert.True(ends.Count == 2, run.ServerLog + run.Output);
+            return ends.ToArray();
+        }
+
+        [Fact]
+        public void TutorialComesFirstAndCanBeSkipped()
+        {
+            Assert.Contains("> current page TOUCH_TUTORIAL; stack [TOUCH_SELECT_MAP, TOUCH_TUTORIAL]", run.Output);
+            Assert.Contains("[Tracking] TutorialSkip", run.Output);
+        }
+
+        [Fact]
+        public void SongLibraryListsTheTouchSong()
+        {
+            Assert.Contains("song [StadiumFlow] in catalog [潮流] is selected", run.Output);
+            Assert.Contains("> current page TOUCH_SONG_MANAGE", run.Output);
+        }
+
+        [Fact]
+        public void DifficultyAsksTheRatingsAndOpensThePreGamePage()
+        {
+            Assert.Contains("touchGetRating StadiumFlow: {}", run.ServerLog);
+            Assert.Contains("> current page TOUCH_CHOOSE_ITEM", run.Output);
+        }
+
+        [Fact]
+        public void PreGameBuysTheBoosterAndStartsTheGame()
+        {
+            Assert.Contains("> current page TOUCH_DANCEROOM", run.Output);
+            Assert.Contains("[Tracking] UseItem : Item_Booster_01", run.Output);
+            Assert.Equal(0, run.Profile.Item("Item_Booster_01"));
+            Assert.Equal(Math.Min(run.StartEnergy, 20) - 2, run.Profile.Num("Energy"));
+        }
+
+        [Fact]
+        public void LeaderboardShowsTheFirstScore()
+        {
+            Assert.Matches("touchGetLBRank StadiumFlow/1: \\[\\{\"id\":\"\\w+\",\"rank\":1", run.ServerLog);
+            Assert.Matches("touchGetLBRange StadiumFlow/1: \\[\\{\"id\":\"\\w+\",\"rank\":1", run.ServerLog);
+        }
+
+        [Fact]
+        public void TapsOnTheirNotesScoreAndFeverTurnsTheNextIntoYeah()
+        {
+            string[] moves = Ends()[0].Substring(Ends()[0].IndexOf("moves ", StringComparison.Ordinal) + 6).Split(',');
+            Assert.Equal(15, moves.Length);
+            for (int i = 0; i < 6; i++) Assert.Contains(moves[i], new[] { "perfect", "good" });
+            Assert.Equal("yeah", moves[6]);
+            Assert.Contains("dead False", Ends()[0]);
+        }
+
+        [Fact]
+        public void HpRunsOutAndItemUseRevives()
+        {
+            string second = Ends()[1];
+            Assert.EndsWith("miss,miss,miss,miss,miss,miss,miss,miss,miss,miss,yeah,yeah", second);
+            Assert.Contains("dead False", second);
+            Assert.DoesNotContain("touch game finish", After("[Tracking] UseItem : Item_Booster_01"));
+        }
+
+        [Fact]
+        public void EndGivesCoinsAndTheResult()
+        {
+            long coins = 0;
+            foreach (string end in Ends())
+            {
+                coins += long.Parse(System.Text.RegularExpressions.Regex.Match(end, "coins \\+(\\d+)").Groups[1].Value);
+            }
+            Assert.True(coins > 80, run.ServerLog);
+            Assert.Equal(run.StartCoin + coins - 50 - 30, run.Profile.Num("Coin"));
+            Assert.Contains("[Tracking] PlayMusicFinish : StadiumFlow, 1", run.Output);
+            Assert.Contains("> current page TOUCH_GAMERESULT", After("> called GameOver.ContinueGame"));
+        }
+
         /// <summary>A NotesManager holding these params as the one the recognizers ask (no scene needed).</summary>
         private static ScoringParams UseParams(ScoringParams p = null)
         {

@@ -1,0 +1,207 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using Game.Tests.Support;
+using GameServer;
+using JalveVia;
+using LitJson;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The meta layer (issue 7): agreements, energy, shop, quests, mail, avatars, buffs, cash
+    /// goods, each from the start through the Player against the server stand-in; then its rules.</summary>
+    public class MetaTests
+    {
+        private const string ToLogin = "wait 6\ncall Entry.OnDanceButtonClick\nwait 8\nclick m_buttonAceept\ncall LoginPage.handleSwitchAccountMode\n";
+
+        /// <summary>From the start to the home page of a new player (500 coins, 50 diamonds, 5/20 energy).</summary>
+        private static string NewPlayer(string name)
+        {
+            return ToLogin + "type inputUserName " + name + "\nclick loginButton\nwait 5\ntype inputPlayerName " + name
+                + "\nclick buttonConfirmPlayerName\nwait 2\nclick avatar1\nclick buttonConfirmAvatar\nwait 4\nclick phase_FinalSuccess\nwait 6\n";
+        }
+
+        /// <summary>Asserts the Player printed this, showing the whole output when it did not.</summary>
+        private static void Has(string output, string expected)
+        {
+            Assert.True(output.Contains(expected), "missing [" + expected + "] in:\n" + output);
+        }
+
+        private static JsonObject Profile(Server server, string name)
+        {
+            lock (server.Sync) return (JsonObject)server.Players.Values.First(p => p.Name == name).Profile.DeepClone();
+        }
+
+        [Fact]
+        public void AgreementDeclineQuitsAndAcceptIsStored()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string data = Path.Combine(Path.GetTempPath(), "meta-agree-" + Guid.NewGuid().ToString("N"));
+                string declined = GameRun.Player(server, "wait 6\ncall Entry.OnDanceButtonClick\nwait 8\ntext m_content\nclick m_buttonDecline\nwait 2\npages\nquit", dataFolder: data);
+                Has(declined, "> text m_content: 用户协议");
+                Assert.DoesNotContain("> current page", declined);
+
+                GameRun.Player(server, "wait 6\ncall Entry.OnDanceButtonClick\nwait 8\nclick m_buttonAceept\nquit", dataFolder: data);
+                string again = GameRun.Player(server, "wait 6\ncall Entry.OnDanceButtonClick\nwait 8\npages\nquit", dataFolder: data);
+                Has(again, "current page CHOOSE_SERVER");
+                Assert.DoesNotContain("m_buttonAceept", again);
+            }
+        }
+
+        [Fact]
+        public void BuyEnergyWithDiamondsFinishesTheQuestWhichIsClaimed()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string output = GameRun.Player(server, NewPlayer("nrg") + "text energyText\ntext playerPointTimer\ncall TopBar.AddPlayPoint\nwait 1\n"
+                    + "click m_buyBtn\nwait 10\ntext energyText\ntext diamondText\nclick questButton\nwait 2\nclick receiveButton\nwait 10\ntext jdcoinText\nquit", 150);
+                Has(output, "> text energyText: 5/20");
+                Assert.Matches(@"> text playerPointTimer: 0[45]:\d\d", output);
+                Has(output, "> text energyText: 15/20");
+                Has(output, "> text diamondText: 40");
+                Has(output, "> text jdcoinText: 600");
+                JsonObject profile = Profile(server, "nrg");
+                Assert.Equal("buy_energy", (string)profile["Quests"]["Reward"][0]);
+            }
+        }
+
+        [Fact]
+        public void ShopBuysAndUsesAnItem()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string output = GameRun.Player(server, NewPlayer("shopper") + "click shopButton\nwait 2\nclick BuyButton\nwait 1\nclick OKButton(Clone)\nwait 10\n"
+                    + "text jdcoinText\ntext diamondText\nquit", 150);
+                Has(output, "[NOTIFY] 确定使用 10 钻石购买 金币包吗?");
+                Has(output, "> text jdcoinText: 1500");
+                Has(output, "> text diamondText: 40");
+            }
+        }
+
+        [Fact]
+        public void MailIsReadAndItsRewardTaken()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string output = GameRun.Player(server, NewPlayer("reader") + "click mailButton\nwait 2\nclick m_showDetailButton\nwait 2\ntext m_contentText\n"
+                    + "click m_rewardButton\nwait 10\ntext jdcoinText\ntext diamondText\nquit", 150);
+                Has(output, "> text m_contentText: 欢迎来到游戏，请收下礼物。");
+                Has(output, "> text jdcoinText: 800");
+                Has(output, "> text diamondText: 70");
+                lock (server.Sync) Assert.Equal(1, (int)server.Players.Values.First(p => p.Name == "reader").Mails[0]["read"]);
+            }
+        }
+
+        [Fact]
+        public void AvatarLevelsUpAndASkinIsBoughtThenEquipped()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string data = Path.Combine(Path.GetTempPath(), "meta-avatar-" + Guid.NewGuid().ToString("N"));
+                string output = GameRun.Player(server, NewPlayer("posh") + "click avatarButton\nwait 3\nclick buttonLevelUp\nwait 1\nclick LevelUpButton\nwait 3\n"
+                    + "text Level_Current\nclick buttonSkin\nwait 1\nclick AvatarSkinBox(Clone)\nwait 1\ntext skinName\ntext skinDesc\nclick buySkinButton\nwait 3\npages\nquit", 150, data);
+                Has(output, "> text Level_Current: 2/2");
+                Has(output, "> text skinName: 舞会装");
+                Has(output, "current page AVATAR_UNLOCK_PAGE");
+
+                string equip = GameRun.Player(server, ToLogin + "click loginButton\nwait 8\nclick avatarButton\nwait 3\nclick buttonSkin\nwait 1\n"
+                    + "click AvatarSkinBox(Clone)\nwait 1\nclick equipSkinButton\nwait 2\ntext skinNotifyText\ntext jdcoinText\ntext diamondText\nquit", 120, data);
+                Has(equip, "> text skinNotifyText: 使用中");
+                Has(equip, "> text jdcoinText: 300");
+                Has(equip, "> text diamondText: 20");
+                JsonObject avatar = (JsonObject)Profile(server, "posh")["UnlockedAvatars"]["1"];
+                Assert.Equal(2, (int)avatar["Level"]);
+                Assert.Equal(1, (int)avatar["CurSkin"]);
+            }
+        }
+
+        [Fact]
+        public void CashGoodsStayUnpaid()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string output = GameRun.Player(server, NewPlayer("cash") + "call TopBar.AddDiamond\nwait 2\nclick BuyButton\nwait 3\ntext diamondText\nquit", 120);
+                Has(output, "[NOTIFY] " + ShopManager.ERROR_NO_PLATFORM_ACCOUNT);
+                Has(output, "> text diamondText: 50");
+                JsonArray orders = Profile(server, "cash")["CashOrders"] as JsonArray;
+                Assert.True(orders == null || orders.Count == 0);
+            }
+        }
+
+        // ---- rules, through the program ----
+
+        [Fact]
+        public void TooLittleCurrencyGivesTheNoticeAndSendsNothing()
+        {
+            using (Server server = GameRun.StartServer(s => s.StartDiamond = 5))
+            {
+                string output = GameRun.Player(server, NewPlayer("poor") + "call TopBar.AddPlayPoint\nwait 2\npages\nquit", 120);
+                Has(output, "[NOTIFY] 没有足够的钻石\n是否要购买");
+                Assert.DoesNotContain("m_buyBtn", output);
+                Assert.Equal(5, (int)Profile(server, "poor")["Diamond"]);
+            }
+        }
+
+        [Fact]
+        public void EnergyComesBackOverTimeUpToTheCap()
+        {
+            string settings = Path.Combine(Path.GetTempPath(), "meta-settings-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(settings);
+            foreach (string f in Directory.GetFiles(Path.Combine(GameRun.Root(), "StreamingAssets", "Setting")))
+                File.Copy(f, Path.Combine(settings, Path.GetFileName(f)));
+            JsonObject energy = (JsonObject)JsonNode.Parse(File.ReadAllText(Path.Combine(settings, "energy.json")));
+            energy["DeltaIntervalSec"] = 3;
+            File.WriteAllText(Path.Combine(settings, "energy.json"), energy.ToJsonString());
+            using (Server server = GameRun.StartServer(s => { s.SettingsFolder = settings; s.StartEnergy = 17; }))
+            {
+                string output = GameRun.Player(server, NewPlayer("rest") + "text energyText\nwait 4\ntext energyText\nwait 12\ntext energyText\ntext playerPointTimer\nquit", 120);
+                int[] seen = System.Text.RegularExpressions.Regex.Matches(output, @"> text energyText: (\d+)/20").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+                Assert.Equal(3, seen.Length);
+                Assert.True(seen[0] >= 17 && seen[1] > seen[0], output);
+                Assert.Equal(20, seen[2]);
+            }
+        }
+
+    }
+
+    /// <summary>Rules of the meta layer checked on the game's own classes in-process.</summary>
+    [Collection("Engine")]
+    public class MetaRuleTests
+    {
+        [Fact]
+        public void BuffsOfOneIdAreMerged()
+        {
+            Singleton<BuffManager>.GetInstance().Init(JsonMapper.ToObject(File.ReadAllText(Path.Combine(GameRun.Root(), "StreamingAssets", "Setting", "buffs.json"))));
+            BuffList list = BuffData.readBuffs(JsonMapper.ToObject("[{\"ID\":\"Buff_Score_Addition\",\"Values\":{\"percent\":2}},"
+                + "{\"ID\":\"Buff_Hp_Addition\",\"Values\":{\"percent\":1}},{\"ID\":\"Buff_Score_Addition\",\"Values\":{\"percent\":3}}]"));
+            Assert.Equal("得分提高2%\n生命提高1%\n得分提高3%", list.Summary);
+
+            list.coalition();
+
+            Assert.Equal(2, list.Count);
+            Assert.Equal(5, list.getBuffByID("Buff_Score_Addition").FirstValue());
+            Assert.Equal("得分提高5%\n生命提高1%", list.Summary);
+        }
+
+        [Fact]
+        public void MailsExpiredOrDroppedAreLeftOutAndUnreadComeFirstNewestFirst()
+        {
+            long now = Singleton<TimeManager>.GetInstance().GetServerTime();
+            string Mail(string id, long time, long expire, int read)
+            {
+                return "{\"_id\":\"" + id + "\",\"time\":" + time + ",\"expire\":" + expire + ",\"read\":" + read + ",\"items\":[]}";
+            }
+            JsonData reply = JsonMapper.ToObject("{\"mails\":[" + string.Join(",", Mail("old-read", now - 9000, now + 60000, 1), Mail("expired", now - 5000, now - 1, 0),
+                Mail("old-unread", now - 8000, now + 60000, 0), Mail("dropped", now - 100, now + 60000, -1), Mail("new-unread", now - 10, now + 60000, 0),
+                Mail("new-read", now - 20, now + 60000, 1)) + "]}");
+            typeof(MailManager).GetMethod("OnGetMails", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Singleton<MailManager>.GetInstance(), new object[] { true, reply, null });
+
+            Assert.Equal(new[] { "new-unread", "old-unread", "new-read", "old-read" }, Singleton<MailManager>.GetInstance().MailList.Select(m => m._id).ToArray());
+            Assert.True(Singleton<MailManager>.GetInstance().HasUnReadMail());
+        }
+    }
+}

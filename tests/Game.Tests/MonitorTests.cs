@@ -1,0 +1,323 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+using Game.Tests.Support;
+using GameServer;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The TV screen (issue 5): the start screen, the room number, rooms and players, the coach room,
+    // the playing page with live scores, the results, the song videos; then the rules they rest on.
+    // A TV Player runs against the in-process stand-in; the phone beside it speaks the protocol.
+    public class MonitorTests
+    {
+        private const string ToLinkPage = "wait 3\ncall Entry.OnMonitorButtonClick\nwait 8\nclick m_buttonAceept\nwait 1\nclick startButton\nwait 3\n";
+
+        /// <summary>A phone at the protocol level: sends funcs, keeps what the server sends it.</summary>
+        private sealed class Phone : IDisposable
+        {
+            private readonly TcpClient tcp;
+            private readonly List<JsonObject> got = new List<JsonObject>();
+            public string Id;
+
+            public int ConnectionId;
+
+            /// <summary>A phone logged in as a new player with this name, or (null name) a TV.</summary>
+            public Phone(Server server, string name)
+            {
+                tcp = new TcpClient("127.0.0.1", name == null ? server.ScreenPort : server.PhonePort);
+                new Thread(Read) { IsBackground = true }.Start();
+                JsonObject hello = Ask("hello", new JsonObject { ["name"] = name, ["text"] = "" });
+                Id = (string)hello["_id"];
+                ConnectionId = (int?)hello["connectionID"] ?? 0;
+                if (name != null) Ask("setPlayerProp", new JsonObject { ["sex"] = 1 });
+            }
+
+            private void Read()
+            {
+                byte[] buffer = new byte[1 << 16];
+                int count = 0, n, used;
+                string json;
+                try
+                {
+                    while ((n = tcp.GetStream().Read(buffer, count, buffer.Length - count)) > 0)
+                    {
+                        count += n;
+                        int start = 0;
+                        while ((json = Framing.Decode(buffer, start, count - start, out used)) != null)
+                        {
+                            start += used;
+                            lock (got) { got.Add((JsonObject)JsonNode.Parse(json)); Monitor.PulseAll(got); }
+                        }
+                        Array.Copy(buffer, start, buffer, 0, count - start);
+                        count -= start;
+                    }
+                }
+                catch (IOException) { }
+                catch (ObjectDisposedException) { }
+            }
+
+            public void Send(string func, JsonObject body = null)
+            {
+                body = body ?? new JsonObject();
+                body["func"] = func;
+                body["_rqid"] = Environment.TickCount;
+                byte[] frame = Framing.Encode(body.ToJsonString());
+                tcp.GetStream().Write(frame, 0, frame.Length);
+            }
+
+            public JsonObject Ask(string func, JsonObject body = null)
+            {
+                Send(func, body);
+                return WaitFor(func);
+            }
+
+            /// <summary>The first message of that func not taken yet (waits up to 20 s), or null.</summary>
+            public JsonObject WaitFor(string func, int seconds = 20)
+            {
+                DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+                lock (got)
+                {
+                    while (true)
+                    {
+                        JsonObject m = got.Find(o => (string)o["func"] == func);
+                        if (m != null) { got.Remove(m); return m; }
+                        TimeSpan left = end - DateTime.UtcNow;
+                        if (left <= TimeSpan.Zero) return null;
+                        Monitor.Wait(got, left);
+                    }
+                }
+            }
+
+            public void Dispose() { tcp.Close(); }
+        }
+
+        /// <summary>The link number of the server's TV once it has said hello (waits up to 60 s).</summary>
+        private static int WaitForScreen(Server server)
+        {
+            for (int i = 0; i < 600; i++)
+            {
+                lock (server.Sync)
+                {
+                    Session screen = server.Sessions.Find(s => s.IsScreen && s.ConnectionId > 0);
+                    if (screen != null) return screen.ConnectionId;
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("no TV said hello");
+        }
+
+        /// <summary>A phone in the TV's room, the song chosen (the TV opens its coach room).</summary>
+        private static Phone JoinWithSong(Server server, string name)
+        {
+            Phone phone = new Phone(server, name);
+            phone.Ask("connectScreen", new JsonObject { ["connectionID"] = WaitForScreen(server), ["mode"] = "JDP", ["song"] = "" });
+            phone.Ask("navigateInRoom", new JsonObject { ["key"] = "songSelect", ["val"] = "StadiumFlow" });
+            return phone;
+        }
+
+        private static string Tv(Server server, string script, string data = null)
+        {
+            return GameRun.Player(server, script, 120, data);
+        }
+
+        // ---- the jobs ----
+
+        [Fact]
+        public void StartScreenAsksTheAgreementOpensSettingsAndQuitsOnlyAfterConfirming()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string output = Tv(server, "wait 3\ncall Entry.OnMonitorButtonClick\nwait 8\npages\nclick m_buttonAceept\nclick setButton\nwait 1\npages\n"
+                    + "click backButton\nclick exitButton\nwait 1\npages\nclick CancelButton(Clone)\nclick exitButton\nclick OKButton(Clone)\nwait 2\npages\nquit");
+                string[] pages = output.Split("> scene ");
+                Assert.Contains("current page MONITOR_START_GAME", pages[1]);
+                Assert.Contains("m_buttonAceept", pages[1]);
+                Assert.Contains("musicPlusButton", pages[2]);
+                Assert.Contains("[NOTIFY] 您确定要退出娱乐？", output);
+                Assert.Contains("OKButton(Clone)", pages[3]);
+                Assert.Equal(4, pages.Length);
+                Assert.DoesNotContain("Application.Quit", output);
+            }
+        }
+
+        [Fact]
+        public void RoomNumberPairsPhonesWhoseOwnerTheTvChangesAndKicksThenRenewsTheNumber()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                Task<string> tv = Task.Run(() => Tv(server, ToLinkPage + "wait 4\npages\nclick menuButton\nclick playerListButton\nwait 1\npages\n"
+                    + "click giveControlButton\nwait 1\nclick kickButton\nwait 5\npages\ntext textLinkID\nquit"));
+                int first = WaitForScreen(server);
+                using (Phone kim = JoinWithSong(server, "Kim"))
+                using (Phone lee = new Phone(server, "Lee"))
+                {
+                    lee.Ask("connectScreen", new JsonObject { ["connectionID"] = WaitForScreen(server), ["mode"] = "JDP", ["song"] = "" });
+                    Assert.Equal(lee.Id, (string)kim.WaitFor("notifyOwner", 60)["roomOwner"]);
+                    Assert.Equal(kim.Id, (string)kim.WaitFor("notifyLeaveRoom")["sender"]);
+                    Assert.Equal(kim.Id, (string)lee.WaitFor("notifyLeaveRoom")["sender"]);
+                    lee.Ask("leaveRoom");
+                    string output = tv.Result;
+                    string[] pages = output.Split("> scene ");
+                    Assert.Contains("stack [MONITOR_START_GAME, LINK_ID_SHOW, CHOOSE_SONG_WITH_PLAYERS, MONITOR_COACH_ROOM]", pages[1]);
+                    Assert.Contains("giveControlButton", pages[2]);
+                    Assert.Contains("current page LINK_ID_SHOW", pages[3]);
+                    System.Text.RegularExpressions.Match renewed = System.Text.RegularExpressions.Regex.Match(GameRun.ServerLog(server), "screen \\d+ has the link number (\\d+)");
+                    Assert.True(renewed.Success);
+                    Assert.NotEqual(first.ToString(), renewed.Groups[1].Value);
+                    Assert.Contains("> text textLinkID: " + renewed.Groups[1].Value, pages[3]);
+                }
+            }
+        }
+
+        [Fact]
+        public void CoachRoomPlaysTheSongWithLiveScoresAndShowsTheResults()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string output;
+                Task<string> tv = Task.Run(() => Tv(server, ToLinkPage + "wait 5\npages\nclick start\nwait 8\npages\nwait 18\npages\nclick continueButton\nwait 1\npages\nquit"));
+                using (Phone phone = JoinWithSong(server, "Ann"))
+                {
+                    // The phone stays in the room until the TV is done.
+                    phone.Ask("setCoach", new JsonObject { ["coach"] = 2 });
+                    Assert.Equal("StadiumFlow", (string)phone.WaitFor("notifyNavigate", 30)["val"]);
+                    JsonObject start = phone.WaitFor("notifyStartDance", 60);
+                    Thread.Sleep((int)Math.Max(0, (long)start["startTime"] - Server.Now() + 3000));
+                    for (int i = 0; i < 10; i++)
+                    {
+                        phone.Ask("score", new JsonObject { ["moves"] = new JsonArray(new JsonObject { ["moveNr"] = i, ["rating"] = "perfect", ["score"] = 300 }) });
+                    }
+                    Thread.Sleep((int)Math.Max(0, (long)start["startTime"] + 20000 - Server.Now()));
+                    phone.Ask("danceEnd", new JsonObject { ["total"] = 3000 });
+                    Assert.Equal(3000, (int)phone.WaitFor("notifyDanceEnd")["leaderboard"][0]["totalScore"]);
+                    output = tv.Result;
+                }
+                string[] pages = output.Split("> scene ");
+                Assert.Contains("current page MONITOR_COACH_ROOM", pages[1]);
+                Assert.Contains("GET /videos/StadiumFlow.mp4 200", GameRun.ServerLog(server));
+                Assert.Contains("current page PLAYING", pages[2]);
+                Assert.Contains(" PERFECT", output);
+                // Only the playing page ends the TV's game, when the song's time has run out.
+                Assert.Contains("Game End!", output);
+                Assert.Contains("addButton", pages[3]);
+                Assert.Contains("current page MONITOR_PLAYER_RESULT", pages[3]);
+                Assert.Contains("current page CHOOSE_SONG_WITH_PLAYERS", pages[4]);
+            }
+        }
+
+        [Fact]
+        public void QcUserDownloadsAndDeletesSongVideos()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(Path.Combine(data, "Persistent"));
+                File.WriteAllText(Path.Combine(data, "Persistent", "config.json"), "{\"userIsQC\": true}");
+                string videos = Path.Combine(data, "Persistent", "DLC", "Monitor", "VideoHD");
+                string output = Tv(server, "wait 3\ncall Entry.OnMonitorButtonClick\nwait 8\nclick m_buttonAceept\nclick setButton\nclick qcButton\n"
+                    + "click songManageButton\nwait 1\nclick allSongPageButton\nclick allDownloadButton\nwait 3\npages\nquit", data);
+                Assert.Contains("current page SONG_MANAGE_PAGE", output);
+                Assert.True(File.Exists(Path.Combine(videos, "StadiumFlow")) && File.Exists(Path.Combine(videos, "Americano")), output);
+
+                Tv(server, "wait 3\ncall Entry.OnMonitorButtonClick\nwait 8\nclick setButton\nclick qcButton\nclick songManageButton\nwait 1\n"
+                    + "click deleteButton\nclick allDeleteButton\nwait 1\nquit", data);
+                Assert.Empty(Directory.GetFiles(videos));
+                Directory.Delete(data, true);
+            }
+        }
+
+        // ---- the rules ----
+
+        [Fact]
+        public void OnlyTheTvOrTheOwnerChangesTheOwnerKicksAndClosesAndEveryoneHearsOfIt()
+        {
+            using (Server server = GameRun.StartServer())
+            using (Phone tv = new Phone(server, null))
+            using (Phone kim = new Phone(server, "Kim"))
+            using (Phone lee = new Phone(server, "Lee"))
+            {
+                kim.Ask("connectScreen", new JsonObject { ["connectionID"] = tv.ConnectionId, ["mode"] = "JDP" });
+                lee.Ask("connectScreen", new JsonObject { ["connectionID"] = tv.ConnectionId, ["mode"] = "JDP" });
+                Assert.Equal(kim.Id, (string)tv.WaitFor("notifyMobileConnect")["player"]);
+                Assert.Equal("not_owner", (string)lee.Ask("changeRoomOwner", new JsonObject { ["owner"] = lee.Id })["error"]);
+                Assert.Equal("not_owner", (string)lee.Ask("kickPlayer", new JsonObject { ["player"] = kim.Id })["error"]);
+
+                Assert.Equal("OK", (string)tv.Ask("changeRoomOwner", new JsonObject { ["owner"] = lee.Id })["status"]);
+                foreach (Phone device in new[] { tv, kim, lee }) Assert.Equal(lee.Id, (string)device.WaitFor("notifyOwner")["roomOwner"]);
+                Assert.Equal("not_owner", (string)kim.Ask("kickPlayer", new JsonObject { ["player"] = lee.Id })["error"]);
+                Assert.Equal("invalid.player", (string)lee.Ask("kickPlayer", new JsonObject { ["player"] = lee.Id })["error"]);
+
+                Assert.Equal("OK", (string)lee.Ask("kickPlayer", new JsonObject { ["player"] = kim.Id })["status"]);
+                Assert.Equal(kim.Id, (string)kim.WaitFor("notifyLeaveRoom")["sender"]);
+                Assert.Equal(kim.Id, (string)tv.WaitFor("notifyLeaveRoom")["sender"]);
+                Assert.Equal("OK", (string)tv.Ask("closeRoom")["status"]);
+                Assert.NotNull(lee.WaitFor("notifyRoomClose"));
+                Assert.Equal("not_owner", (string)tv.Ask("closeRoom")["error"]);
+            }
+        }
+
+        [Fact]
+        public void TheTvHearsOfTenPerfectsInARowTheStarsEveryoneReachedAndPhonesDropping()
+        {
+            using (Server server = GameRun.StartServer())
+            using (Phone tv = new Phone(server, null))
+            using (Phone kim = new Phone(server, "Kim"))
+            {
+                Phone lee = new Phone(server, "Lee");
+                kim.Ask("connectScreen", new JsonObject { ["connectionID"] = tv.ConnectionId, ["mode"] = "JDP" });
+                lee.Ask("connectScreen", new JsonObject { ["connectionID"] = tv.ConnectionId, ["mode"] = "JDP" });
+                tv.Ask("startDance", new JsonObject { ["delay"] = 0 });
+                foreach (string rating in "perfect perfect perfect perfect perfect perfect perfect perfect perfect good".Split(' '))
+                {
+                    kim.Ask("score", new JsonObject { ["moves"] = new JsonArray(new JsonObject { ["rating"] = rating, ["score"] = 250 }) });
+                }
+                Assert.Null(tv.WaitFor("notifyPerfects", 1));
+                JsonArray ten = new JsonArray();
+                for (int i = 0; i < 10; i++) ten.Add(new JsonObject { ["rating"] = "perfect", ["score"] = 10 });
+                kim.Ask("score", new JsonObject { ["moves"] = ten });
+                Assert.Equal(kim.Id, (string)tv.WaitFor("notifyPerfects")["playerID"]);
+
+                // Kim has 2600 points, a star, but Lee has none yet: the room's star comes with Lee's.
+                Assert.Null(tv.WaitFor("notifyStar", 1));
+                lee.Ask("score", new JsonObject { ["moves"] = new JsonArray(new JsonObject { ["rating"] = "yeah", ["score"] = 2000 }) });
+                Assert.Equal(1, (int)tv.WaitFor("notifyStar")["star"]);
+                Assert.Equal(kim.Id, (string)tv.WaitFor("notifyRoomLB")["leaderboard"][0]["playerID"]);
+
+                lee.Dispose();
+                Assert.Equal(lee.Id, (string)tv.WaitFor("notifyMobileDisconnect")["player"]);
+            }
+        }
+
+        [Fact]
+        public void TheTvLeaderIsTheTopScoreUntilTheServersBoardComes()
+        {
+            TelsaNor.PartyModeGame game = new TelsaNor.PartyModeGame();
+            foreach (string id in new[] { "a", "b", "c" }) game.AddPlayer(new TelsaNor.PlayerGameInfo { id = id });
+            game.SetScore("a", 1200);
+            game.SetScore("b", 3400);
+            game.AddScore("c", 800);
+            Assert.Equal(new[] { "b", "a", "c" }, new[] { game.GetMaxScorePlayer(1), game.GetMaxScorePlayer(2), game.GetMaxScorePlayer(3) });
+            game.AddScore("c", 3000);
+            Assert.Equal("c", game.GetMaxScorePlayer(1));
+            Assert.Equal(3800, game.GetMaxScore(1));
+
+            game.SetLeaderBoard(new List<LeaderBoardPlayerInfo> { new LeaderBoardPlayerInfo("a", 5000), new LeaderBoardPlayerInfo("c", 3800) });
+            Assert.Equal("a", game.GetMaxScorePlayer(1));
+            Assert.Equal(string.Empty, game.GetMaxScorePlayer(3));
+        }
+
+        [Fact]
+        public void TheRoomNumbersQrCodeCarriesTheNumber()
+        {
+            UnityEngine.Texture2D code = QRCodeHelper.Encode(LinkIDScanHelper.GetQRCodeByLinkID("4321"));
+            ZXing.Result read = QRCodeHelper.Decode(code.GetPixels32(), code.width, code.height);
+            Assert.Equal("4321", LinkIDScanHelper.GetLinkIDByQRCode(read.Text));
+        }
+    }
+}
