@@ -260,7 +260,9 @@ public class ConnectionManager : MonoBehaviour , IMessageSender
                 hostIP = hostEntry.AddressList[0];
             }
             tcp = new TcpClient(hostIP.AddressFamily);
-            asyncResult = tcp.BeginConnect(hostIP, int.Parse(port), _connectCallback, tcp);
+            // The callback always runs on a pool thread: a connect that completes at once would
+            // otherwise call back here, before asyncResult is set, and be taken for a stale one.
+            asyncResult = tcp.BeginConnect(hostIP, int.Parse(port), ar => ThreadPool.QueueUserWorkItem(_ => _connectCallback(ar)), tcp);
             Debug.Log("WaitingForConnect in _syncToConnecting");
             EventManager.GetInstance().SendEvent(EventSignal.WaitingForConnect, null, true);
             waitingConnectTime = 0f;
@@ -291,11 +293,9 @@ public class ConnectionManager : MonoBehaviour , IMessageSender
 
         lock (syncStatus)
         {
-            // A connect that was cancelled or replaced has another client (or none), so a late
-            // callback must not change the current connection's state. The client, not
-            // asyncResult, tells: a connect that completes at once calls back before BeginConnect
-            // has returned its result.
-            if (tcp != t)
+            // A connect that was cancelled or replaced leaves asyncResult different from ar, so a
+            // late callback must not change the current connection's state.
+            if (asyncResult != ar)
             {
                 return;
             }

@@ -8,7 +8,8 @@ namespace Player
         private static void AppPages()
         {
             Pages(AppMode.App, PageEnum.HOME,
-                PageEnum.MOBILE_LOADING_PAGE, "page_loading");
+                PageEnum.MOBILE_LOADING_PAGE, "page_loading",
+                PageEnum.HOME, "page_app_home");
         }
     }
 }

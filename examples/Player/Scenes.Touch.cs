@@ -86,16 +86,12 @@ namespace Player
             go.name = name;
         }
 
-        /// <summary>A prefab whose own object (or a child, when child is set) carries an Animator.</summary>
-        private static GameObject TouchAnimated(string name, bool child = false)
+        /// <summary>A rating effect prefab: the Animator Scores turns on sits on a child.</summary>
+        private static GameObject TouchAnimated(string name)
         {
             GameObject root = Engine.CreateAsset(name);
-            GameObject holder = root;
-            if (child)
-            {
-                holder = Engine.CreateAsset("anim");
-                holder.transform.SetParent(root.transform, false);
-            }
+            GameObject holder = Engine.CreateAsset("anim");
+            holder.transform.SetParent(root.transform, false);
             holder.AddComponent<Animator>();
             return root;
         }
@@ -234,7 +230,7 @@ namespace Player
             Scores scores = TouchPart<Scores>(page, "scores");
             TouchSwap(scores, "recognizer", recognizer);
             TouchSwap(scores, "gamestates", stats);
-            foreach (string f in new[] { "YeahPrefab", "PerfectPrefab", "GoodPrefab", "OkPrefab", "MissPrefab" }) TouchSwap(scores, f, TouchAnimated(f, true));
+            foreach (string f in new[] { "YeahPrefab", "PerfectPrefab", "GoodPrefab", "OkPrefab", "MissPrefab" }) TouchSwap(scores, f, TouchAnimated(f));
             GameObject combo = Prefabs.Create("ComboDisplay");
             GameObject digit = Engine.CreateAsset("digit");
             digit.AddComponent<Image>();
@@ -251,7 +247,6 @@ namespace Player
 
             EnergyBar energy = TouchPart<EnergyBar>(page, "energyBar");
             TouchSwap(energy, "scores", scores);
-            energy.bonusBtn.name = "feverButton";
 
             PauseGame pause = TouchPart<PauseGame>(page, "pauseGame");
             pause.m_popupmenu.SetActive(false);

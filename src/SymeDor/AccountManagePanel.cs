@@ -193,7 +193,7 @@ public class AccountManagePanel : MonoBehaviourUICheckable {
 
 			// Only a connection is opened here, so AskAccountInfo can be queried before choosing
 			// login, link or create.
-			var connection_result = GlobalBehaviour.LoginManager.ConnectWithoutLogin(host, "4001");
+			var connection_result = GlobalBehaviour.LoginManager.ConnectWithoutLogin(host, AppMode.Dance.getPort());
 			yield return connection_result;
 			if (!ConnectionManager.GetInstance().IsConnected()) {
 				NotifyPanel.SendNotify("与服务器连接失败", 3, null);
@@ -271,7 +271,7 @@ public class AccountManagePanel : MonoBehaviourUICheckable {
 		busy = true;
 
 		var host = LocalInfo.GetString( "lastServerHost" );
-		var port = "4001";
+		var port = AppMode.Dance.getPort();
 
 		GlobalBehaviour.LoginManager.ConnectAndLogin( host, port, playerAccount, accountType ).callback(onLoginFinish);
 	}
@@ -279,7 +279,7 @@ public class AccountManagePanel : MonoBehaviourUICheckable {
 		busy = true;
 
 		var host = LocalInfo.GetString( "lastServerHost" );
-		var port = "4001";
+		var port = AppMode.Dance.getPort();
 
 		GlobalBehaviour.LoginManager.ConnectAndLoginAndLinkAccount(host, port, guestAccount, guestType, playerAccount, accountType).callback(onLoginFinish);
 	}
@@ -287,7 +287,7 @@ public class AccountManagePanel : MonoBehaviourUICheckable {
 		busy = true;
 
 		var host = LocalInfo.GetString( "lastServerHost" );
-		var port = "4001";
+		var port = AppMode.Dance.getPort();
 
 		GlobalBehaviour.LoginManager.ConnectAndCreateAccount( host, port, playerAccount, accountType ).callback(onLoginFinish);
 	}

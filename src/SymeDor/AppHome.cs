@@ -76,7 +76,7 @@ public class AppHome : MonoBehaviourPanel
         }
 
         var host = LocalInfo.GetString( "lastServerHost" );
-        var port = "4001";
+        var port = AppMode.Dance.getPort();
         
         // A guest with no stored name gets the device ID plus a random five-digit suffix; the name
         // is not saved here.

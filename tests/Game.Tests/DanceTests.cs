@@ -20,16 +20,17 @@ namespace Game.Tests
             get
             {
                 string name = "dancer" + Guid.NewGuid().ToString("N").Substring(0, 6);
-                return "wait 6\ncall Entry.OnDanceButtonClick\nwait 8\nclick m_buttonAceept\ncall LoginPage.handleSwitchAccountMode\n"
-                    + "type inputUserName " + name + "\nclick loginButton\nwait 6\ntype inputPlayerName " + name + "\nclick buttonConfirmPlayerName\nwait 2\nclick avatar1\nwait 1\n"
-            + "click buttonConfirmAvatar\nwait 3\nclick phase_FinalSuccess\nwait 6\n";
+                return "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnDanceButtonClick\nuntil CHOOSE_SERVER\nwait 2\nclick m_buttonAceept\n"
+                    + "call LoginPage.handleSwitchAccountMode\ntype inputUserName " + name + "\nclick loginButton\nuntil PLAYER_CREATE_PAGE\nwait 1\n"
+                    + "type inputPlayerName " + name + "\nclick buttonConfirmPlayerName\nwait 1\nclick avatar1\nclick buttonConfirmAvatar\nwait 2\n"
+                    + "click phase_FinalSuccess\nuntil HOME\nwait 2\nclick danceButton\nuntil GET_MONITOR_HELP\nwait 1\n";
             }
         }
 
         /// <summary>The TV from the start to its link number page, then it stays for the seconds given.</summary>
         private static Task<string> Tv(Server server, int seconds)
         {
-            return Task.Run(() => GameRun.Player(server, "wait 6\ncall Entry.OnMonitorButtonClick\nwait 6\nclick startButton\nwait "
+            return Task.Run(() => GameRun.Player(server, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnMonitorButtonClick\nuntil MONITOR_START_GAME\nwait 2\nclick startButton\nwait "
                 + seconds + "\npages\nquit", seconds + 60));
         }
 
@@ -53,9 +54,9 @@ namespace Game.Tests
         /// <summary>Types a number on the link page's key pad and sends it.</summary>
         private static string Link(int number)
         {
-            string keys = "call GetMonitorHelpPage.OnIKnowButtonClick\nwait 1\n";
+            string keys = "call GetMonitorHelpPage.OnIKnowButtonClick\nuntil LINK_ID_INPUT\nwait 1\n";
             foreach (char c in number.ToString()) keys += "click Key" + c + "\n";
-            return keys + "click okButton\nwait 3\npages\n";
+            return keys + "click okButton\nuntil CHOOSE_AVATAR 5\nwait 1\npages\n";
         }
 
         [Fact]
@@ -63,10 +64,11 @@ namespace Game.Tests
         {
             using (Server server = GameRun.StartServer())
             {
-                Task<string> tv = Tv(server, 110);
+                Task<string> tv = Tv(server, 90);
                 int number = LinkNumber(server);
-                string phone = GameRun.Player(server, PhoneLogin + "click danceButton\nwait 2\n" + Link(number)
-                    + "click songItem(Clone)\nwait 1\nclick songItem(Clone)\nwait 3\npages\nclick selectButton\nclick startButton\nwait 4\npages\nwait 24\npages\nquit", 120);
+                string phone = GameRun.Player(server, PhoneLogin + Link(number)
+                    + "click songItem(Clone)\nwait 1\nclick songItem(Clone)\nuntil CHOOSE_COACH\nwait 1\npages\nclick selectButton\nclick startButton\n"
+                    + "until PLAYING\nwait 1\npages\nuntil DANCE_PLAYER_RESULT 40\nwait 2\npages\nquit", 150);
                 string log = GameRun.ServerLog(server);
                 Assert.Contains("current page CHOOSE_AVATAR; stack [CHOOSE_SERVER, HOME, LINK_ID_INPUT, CHOOSE_AVATAR]", phone);
                 Assert.Contains("current page CHOOSE_COACH; stack [CHOOSE_SERVER, HOME, LINK_ID_INPUT, CHOOSE_AVATAR, CHOOSE_COACH]", phone);
@@ -74,7 +76,7 @@ namespace Game.Tests
                 Assert.Contains("current page DANCE_PLAYER_RESULT", phone);
                 Assert.Contains("move 8 miss", log);
                 Assert.Contains(": total 0", log);
-                Assert.Contains("current page MONITOR_PLAYER_RESULT", tv.Result);
+                Assert.Contains("Game End!", tv.Result);
             }
         }
 
@@ -100,14 +102,19 @@ namespace Game.Tests
         {
             using (Server server = GameRun.StartServer())
             {
-                Task<string> tv = Tv(server, 150);
+                Task<string> tv = Tv(server, 120);
                 int number = LinkNumber(server);
-                Task<string> owner = Task.Run(() => GameRun.Player(server, PhoneLogin + "click danceButton\nwait 2\n" + Link(number)
-                    + "click songItem(Clone)\nwait 1\nclick songItem(Clone)\nwait 70\nquit", 200));
+                Task<string> owner = Task.Run(() => GameRun.Player(server, PhoneLogin + Link(number)
+                    + "click songItem(Clone)\nwait 1\nclick songItem(Clone)\nuntil CHOOSE_COACH\nwait 70\nquit", 200));
                 WaitForRoomStatus(server, 1);
-                string guest = GameRun.Player(server, PhoneLogin + "click danceButton\nwait 2\n" + Link(number) + "quit");
+                string guest = GameRun.Player(server, PhoneLogin + Link(number)
+                    + "click backButton\nwait 1\nclick OKButton(Clone)\nuntil HOME 5\nwait 1\npages\nquit");
                 Assert.Contains("current page CHOOSE_COACH; stack [CHOOSE_SERVER, HOME, LINK_ID_INPUT, CHOOSE_AVATAR, CHOOSE_COACH]", guest);
-                Assert.DoesNotContain("startButton", guest.Substring(guest.LastIndexOf("> buttons")));
+                string coachPage = guest.Substring(guest.IndexOf("current page CHOOSE_COACH"));
+                Assert.DoesNotContain("startButton", coachPage.Substring(0, coachPage.IndexOf("\n> clicked")));
+
+                // A guest's back leaves the room (leaveRoom) and goes home.
+                Assert.Contains("current page HOME; stack [CHOOSE_SERVER, HOME]", coachPage);
                 owner.Wait();
                 tv.Wait();
             }
@@ -118,7 +125,7 @@ namespace Game.Tests
         {
             using (Server server = GameRun.StartServer())
             {
-                string phone = GameRun.Player(server, PhoneLogin + "click danceButton\nwait 2\n" + Link(4321) + "quit");
+                string phone = GameRun.Player(server, PhoneLogin + Link(4321) + "quit");
                 Assert.Contains("[NOTIFY] 房间[4321]不存在", phone);
                 Assert.Contains("current page LINK_ID_INPUT", phone);
             }

@@ -102,20 +102,39 @@ namespace Game.Tests
             using (Server server = GameRun.StartServer())
             {
                 string data = Path.Combine(Path.GetTempPath(), "meta-avatar-" + Guid.NewGuid().ToString("N"));
+                string again = ToLogin + "click loginButton\nwait 8\nclick avatarButton\nwait 3\n";
                 string output = GameRun.Player(server, NewPlayer("posh") + "click avatarButton\nwait 3\nclick buttonLevelUp\nwait 1\nclick LevelUpButton\nwait 3\n"
-                    + "text Level_Current\nclick buttonSkin\nwait 1\nclick AvatarSkinBox(Clone)\nwait 1\ntext skinName\ntext skinDesc\nclick buySkinButton\nwait 3\npages\nquit", 150, data);
+                    + "text Level_Current\nclick LevelUpButton\nwait 3\npages\nquit", 150, data);
                 Has(output, "> text Level_Current: 2/2");
-                Has(output, "> text skinName: 舞会装");
                 Has(output, "current page AVATAR_UNLOCK_PAGE");
 
-                string equip = GameRun.Player(server, ToLogin + "click loginButton\nwait 8\nclick avatarButton\nwait 3\nclick buttonSkin\nwait 1\n"
-                    + "click AvatarSkinBox(Clone)\nwait 1\nclick equipSkinButton\nwait 2\ntext skinNotifyText\ntext jdcoinText\ntext diamondText\nquit", 120, data);
+                string skin = GameRun.Player(server, again + "click buttonSkin\nwait 1\nclick AvatarSkinBox(Clone)\nwait 1\ntext skinName\ntext skinDesc\n"
+                    + "click buySkinButton\nwait 3\npages\nquit", 120, data);
+                Has(skin, "> text skinName: 舞会装");
+                Has(skin, "> text skinDesc: 体力加成：<size=44><color=#A6CD38FF>+" + string.Format("{0:P1}", 0.03));
+                Has(skin, "current page AVATAR_UNLOCK_PAGE");
+
+                string equip = GameRun.Player(server, again + "click buttonSkin\nwait 1\nclick AvatarSkinBox(Clone)\nwait 1\nclick equipSkinButton\nwait 2\n"
+                    + "text skinNotifyText\ntext jdcoinText\ntext diamondText\nquit", 120, data);
                 Has(equip, "> text skinNotifyText: 使用中");
                 Has(equip, "> text jdcoinText: 300");
-                Has(equip, "> text diamondText: 20");
+                Has(equip, "> text diamondText: 0");
                 JsonObject avatar = (JsonObject)Profile(server, "posh")["UnlockedAvatars"]["1"];
                 Assert.Equal(2, (int)avatar["Level"]);
+                Assert.Equal(2, (int)avatar["Rank"]);
                 Assert.Equal(1, (int)avatar["CurSkin"]);
+            }
+        }
+
+        [Fact]
+        public void AppHomeEntersTheGameAsAGuest()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string output = GameRun.Player(server, "wait 6\ncall Entry.OnAppButtonClick\nwait 8\npages\nclick m_gameButton\nwait 10\npages\nquit");
+                Has(output, "scene JDC_App");
+                Has(output, "current page PLAYER_CREATE_PAGE");
+                lock (server.Sync) Assert.NotEmpty(server.Accounts);
             }
         }
 
@@ -154,14 +173,14 @@ namespace Game.Tests
             foreach (string f in Directory.GetFiles(Path.Combine(GameRun.Root(), "StreamingAssets", "Setting")))
                 File.Copy(f, Path.Combine(settings, Path.GetFileName(f)));
             JsonObject energy = (JsonObject)JsonNode.Parse(File.ReadAllText(Path.Combine(settings, "energy.json")));
-            energy["DeltaIntervalSec"] = 3;
+            energy["DeltaIntervalSec"] = 4;
             File.WriteAllText(Path.Combine(settings, "energy.json"), energy.ToJsonString());
-            using (Server server = GameRun.StartServer(s => { s.SettingsFolder = settings; s.StartEnergy = 17; }))
+            using (Server server = GameRun.StartServer(s => { s.SettingsFolder = settings; s.StartEnergy = 10; }))
             {
-                string output = GameRun.Player(server, NewPlayer("rest") + "text energyText\nwait 4\ntext energyText\nwait 12\ntext energyText\ntext playerPointTimer\nquit", 120);
+                string output = GameRun.Player(server, NewPlayer("rest") + "text energyText\nwait 5\ntext energyText\nwait 30\ntext energyText\nquit", 150);
                 int[] seen = System.Text.RegularExpressions.Regex.Matches(output, @"> text energyText: (\d+)/20").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
                 Assert.Equal(3, seen.Length);
-                Assert.True(seen[0] >= 17 && seen[1] > seen[0], output);
+                Assert.True(seen[0] > 10 && seen[0] < 20 && seen[1] > seen[0], output);
                 Assert.Equal(20, seen[2]);
             }
         }
@@ -176,15 +195,39 @@ namespace Game.Tests
         public void BuffsOfOneIdAreMerged()
         {
             Singleton<BuffManager>.GetInstance().Init(JsonMapper.ToObject(File.ReadAllText(Path.Combine(GameRun.Root(), "StreamingAssets", "Setting", "buffs.json"))));
-            BuffList list = BuffData.readBuffs(JsonMapper.ToObject("[{\"ID\":\"Buff_Score_Addition\",\"Values\":{\"percent\":2}},"
-                + "{\"ID\":\"Buff_Hp_Addition\",\"Values\":{\"percent\":1}},{\"ID\":\"Buff_Score_Addition\",\"Values\":{\"percent\":3}}]"));
-            Assert.Equal("得分提高2%\n生命提高1%\n得分提高3%", list.Summary);
+            BuffList list = BuffData.readBuffs(JsonMapper.ToObject("[{\"ID\":\"Buff_Score_Addition\",\"Values\":{\"percent\":0.02}},"
+                + "{\"ID\":\"Buff_Hp_Addition\",\"Values\":{\"percent\":0.01}},{\"ID\":\"Buff_Score_Addition\",\"Values\":{\"percent\":0.03}}]"));
+            Assert.Equal(string.Format("得分提高{0:P0}\n生命提高{1:P0}\n得分提高{2:P0}", 0.02, 0.01, 0.03), list.Summary);
 
             list.coalition();
 
             Assert.Equal(2, list.Count);
-            Assert.Equal(5, list.getBuffByID("Buff_Score_Addition").FirstValue());
-            Assert.Equal("得分提高5%\n生命提高1%", list.Summary);
+            Assert.Equal(0.05, list.getBuffByID("Buff_Score_Addition").FirstValue(), 6);
+            Assert.Equal(string.Format("得分提高{0:P0}\n生命提高{1:P0}", 0.05, 0.01), list.Summary);
+        }
+
+        [Fact]
+        public void QuestsCountBoosterUseAndStartAfreshOnANewDay()
+        {
+            string settings = Path.Combine(GameRun.Root(), "StreamingAssets", "Setting");
+            Singleton<ItemManager>.GetInstance().Init(JsonMapper.ToObject(File.ReadAllText(Path.Combine(settings, "items.json"))));
+            Singleton<QuestConfig>.GetInstance().InitConfigInfo(JsonMapper.ToObject(File.ReadAllText(Path.Combine(settings, "quests.json"))));
+            Singleton<GamePlayConfig>.GetInstance().Init(JsonMapper.ToObject("{\"QuestRefreshTime\":\"04:00\"}"));
+            QuestManager quests = Singleton<QuestManager>.GetInstance();
+            quests.InitUserInfo(JsonMapper.ToObject("{\"LastUpdate\":\"" + DateTime.UtcNow.AddDays(-2).ToString("yyyy-MM-ddTHH:mm:ssZ")
+                + "\",\"Complete\":[\"buy_energy\"],\"Reward\":[],\"Public\":{},\"Touch\":{},\"Dance\":{}}"));
+            Assert.Equal(QuestState.FINISHED, quests.GetQuestInfo("buy_energy").State);
+
+            EventManager.GetInstance().SendEvent(EventSignal.ItemCountChanged, new SimpleObject<string, DataChangedObject<int>>("coin_pack", new DataChangedObject<int>(0, -1)), true);
+            EventManager.GetInstance().SendEvent(EventSignal.ItemCountChanged, new SimpleObject<string, DataChangedObject<int>>("score_booster", new DataChangedObject<int>(1, 1)), true);
+            Assert.Equal(0, quests.GetQuestInfo("use_booster").Process);
+            EventManager.GetInstance().SendEvent(EventSignal.ItemCountChanged, new SimpleObject<string, DataChangedObject<int>>("score_booster", new DataChangedObject<int>(0, -1)), true);
+            Assert.Equal(1, quests.GetQuestInfo("use_booster").Process);
+            Assert.Equal(QuestState.ACCPETED, quests.GetQuestInfo("use_booster").State);
+
+            EventManager.GetInstance().SendEvent(EventSignal.Minute, null, true);
+            Assert.Equal(QuestState.ACCPETED, quests.GetQuestInfo("buy_energy").State);
+            Assert.Equal(0, quests.GetQuestInfo("use_booster").Process);
         }
 
         [Fact]

@@ -225,8 +225,9 @@ namespace Game.Tests
                 Assert.Contains("current page SONG_MANAGE_PAGE", output);
                 Assert.True(File.Exists(Path.Combine(videos, "StadiumFlow")) && File.Exists(Path.Combine(videos, "Americano")), output);
 
-                Tv(server, "wait 3\ncall Entry.OnMonitorButtonClick\nwait 8\nclick setButton\nclick qcButton\nclick songManageButton\nwait 1\n"
-                    + "click deleteButton\nclick allDeleteButton\nwait 1\nquit", data);
+                output = Tv(server, "wait 3\ncall Entry.OnMonitorButtonClick\nwait 8\nclick setButton\nclick aboutButton\nwait 1\ntext localSize\n"
+                    + "click qcButton\nclick songManageButton\nwait 1\nclick deleteButton\nclick allDeleteButton\nwait 1\nquit", data);
+                Assert.Contains("> text localSize: 488 B", output);
                 Assert.Empty(Directory.GetFiles(videos));
                 Directory.Delete(data, true);
             }

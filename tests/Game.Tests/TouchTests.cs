@@ -18,11 +18,11 @@ namespace Game.Tests
     /// fever, then misses) to the end, goes back, buys a booster, opens the leaderboard, plays
     /// again until HP runs out, revives with itemUse and ends with coins from touchDanceEnd.
     /// </summary>
-    public class TouchRun : IDisposable
+    public class TouchRun
     {
         public readonly string Output, ServerLog;
-        public readonly JsonObjectView Profile;
-        public readonly int StartCoin, StartEnergy;
+        /// <summary>The player's coins, energy and Item_Booster_01 at the end, and the new player's coins and energy.</summary>
+        public readonly long Coin, Energy, Boosters, StartCoin, StartEnergy;
 
         private static string Taps(int n)
         {
@@ -52,19 +52,15 @@ namespace Game.Tests
                 ServerLog = GameRun.ServerLog(server);
                 StartCoin = server.StartCoin;
                 StartEnergy = server.StartEnergy;
-                foreach (GameServer.Player p in server.Players.Values) if (p.Name == name) Profile = new JsonObjectView(p.Profile);
+                foreach (GameServer.Player p in server.Players.Values)
+                {
+                    if (p.Name != name) continue;
+                    Coin = long.Parse(p.Profile["Coin"].ToJsonString());
+                    Energy = long.Parse(p.Profile["Energy"].ToJsonString());
+                    Boosters = long.Parse(p.Profile["Items"]["Item_Booster_01"].ToJsonString());
+                }
             }
         }
-
-        public void Dispose() { }
-    }
-
-    public class JsonObjectView
-    {
-        private readonly System.Text.Json.Nodes.JsonObject o;
-        public JsonObjectView(System.Text.Json.Nodes.JsonObject o) { this.o = o; }
-        public long Num(string key) { return o[key] == null ? 0 : long.Parse(o[key].ToJsonString()); }
-        public long Item(string id) { return o["Items"]?[id] == null ? 0 : long.Parse(o["Items"][id].ToJsonString()); }
     }
 
     // The touch rhythm game (issue 6): each job through the Player, then the rules of its scoring,
@@ -117,8 +113,8 @@ namespace Game.Tests
         {
             Assert.Contains("> current page TOUCH_DANCEROOM", run.Output);
             Assert.Contains("[Tracking] UseItem : Item_Booster_01", run.Output);
-            Assert.Equal(0, run.Profile.Item("Item_Booster_01"));
-            Assert.Equal(Math.Min(run.StartEnergy, 20) - 2, run.Profile.Num("Energy"));
+            Assert.Equal(0, run.Boosters);
+            Assert.Equal(Math.Min(run.StartEnergy, 20) - 2, run.Energy);
         }
 
         [Fact]
@@ -156,7 +152,7 @@ namespace Game.Tests
                 coins += long.Parse(System.Text.RegularExpressions.Regex.Match(end, "coins \\+(\\d+)").Groups[1].Value);
             }
             Assert.True(coins > 80, run.ServerLog);
-            Assert.Equal(run.StartCoin + coins - 50 - 30, run.Profile.Num("Coin"));
+            Assert.Equal(run.StartCoin + coins - 50 - 30, run.Coin);
             Assert.Contains("[Tracking] PlayMusicFinish : StadiumFlow, 1", run.Output);
             Assert.Contains("> current page TOUCH_GAMERESULT", After("> called GameOver.ContinueGame"));
         }
