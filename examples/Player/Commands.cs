@@ -17,19 +17,23 @@ namespace Player
         private float waitLeft;
         private string untilPage;
         private bool tapDown;
+        private bool settle;
 
-        public bool Ready { get { return waitLeft <= 0f && !tapDown; } }
+        public bool Ready { get { return waitLeft <= 0f && !tapDown && !settle; } }
 
         private static void Say(string text) { Console.WriteLine("> " + text); }
 
         public void AfterFrame(float dt)
         {
+            // A page that was just reached gets one whole frame (its Start) before the next command.
+            settle = false;
             if (waitLeft > 0f) waitLeft -= dt;
             if (untilPage != null && (waitLeft <= 0f || PageController.GetInstance().GetCurrentPage().ToString() == untilPage))
             {
                 Say(waitLeft > 0f ? "reached " + untilPage : "did not reach " + untilPage);
                 untilPage = null;
                 waitLeft = 0f;
+                settle = true;
             }
             tapDown = false;
         }
