@@ -62,31 +62,6 @@ namespace SolnoNor
             }
         }
 
-        /// <summary>
-        /// The server's running total is taken when it sends one; otherwise the move's score is
-        /// added to the player's score.
-        /// </summary>
-        public void AddScore(string playerID, MoveInfo moveInfo)
-        {
-            GameBase game = GetLatestGame();
-            if (game == null)
-            {
-                Debug.LogWarning("score of [" + playerID + "] without a game");
-                return;
-            }
-            int totalScore = moveInfo.totalScore;
-            if (totalScore > 0)
-            {
-                game.SetScore(playerID, totalScore);
-            }
-            else
-            {
-                totalScore = game.AddScore(playerID, moveInfo.addScore);
-            }
-            Singleton<EventManager>.GetInstance().SendEvent(EventSignal.ScoreAdded,
-                new ScoreAddedData(playerID, moveInfo.addScore, totalScore, moveInfo.rating, moveInfo.moveNumber));
-        }
-
         protected override void FixedUpdate()
         {
             GameBase game = GetCurrentGame();

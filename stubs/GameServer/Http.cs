@@ -17,28 +17,7 @@ namespace GameServer
     {
         private int StartHttp(int port)
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            listeners.Add(listener);
-            Thread t = new Thread(() =>
-            {
-                while (!stopped)
-                {
-                    TcpClient client;
-                    try
-                    {
-                        client = listener.AcceptTcpClient();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-                    ThreadPool.QueueUserWorkItem(_ => ServeHttp(client));
-                }
-            });
-            t.IsBackground = true;
-            t.Start();
-            return ((IPEndPoint)listener.LocalEndpoint).Port;
+            return Accept(port, client => ThreadPool.QueueUserWorkItem(_ => ServeHttp(client)));
         }
 
         private void ServeHttp(TcpClient client)

@@ -138,6 +138,20 @@ namespace GameServer
 
         private int Listen(int port, bool screen)
         {
+            return Accept(port, client =>
+            {
+                Session s = new Session(this, client, screen, Interlocked.Increment(ref nextSessionId));
+                lock (Sync)
+                {
+                    Sessions.Add(s);
+                }
+                s.Start();
+            });
+        }
+
+        /// <summary>Listens on 127.0.0.1:port (0 = a free one) and hands each connection on; returns the port.</summary>
+        private int Accept(int port, Action<TcpClient> serve)
+        {
             TcpListener listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             listeners.Add(listener);
@@ -154,12 +168,7 @@ namespace GameServer
                     {
                         return;
                     }
-                    Session s = new Session(this, client, screen, Interlocked.Increment(ref nextSessionId));
-                    lock (Sync)
-                    {
-                        Sessions.Add(s);
-                    }
-                    s.Start();
+                    serve(client);
                 }
             });
             t.IsBackground = true;
