@@ -18,8 +18,12 @@ namespace Game.Tests
             free.Stop();
             Player.Scenes.RegisterAll();
             Player.Scenes.LoadFirst();
-            for (int i = 0; i < 30 * 20 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "JDC_Entry"; i++)
+            // Frames at the game's rate in real time, as the connect attempt answers from its own thread.
+            for (int i = 0; i < 30 * 30 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "JDC_Entry"; i++)
+            {
                 Engine.Frame(1f / 30);
+                System.Threading.Thread.Sleep(33);
+            }
             for (int i = 0; i < 10; i++) Engine.Frame(1f / 30);
 
             Assert.Equal("JDC_Entry", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
