@@ -8,7 +8,22 @@ public abstract class GameManagerBase : ComponentObject
 {
     protected static GameManagerBase currentManager;
     protected abstract void CheckCurrentManager();
-    protected abstract RoomBase CreateRoom();
+    /// <summary>
+    /// CASUAL plays in a multi room, BASIC (and a room with no mode) in a party room.
+    /// </summary>
+    protected RoomBase CreateRoom()
+    {
+        switch (currentMode)
+        {
+            case GameMode.CASUAL:
+                return new TelsaNor.MultiModeRoom();
+            case GameMode.BASIC:
+                return new TelsaNor.PartyModeRoom();
+            default:
+                Debug.LogWarning("no game mode for the room, party room is used");
+                return new TelsaNor.PartyModeRoom();
+        }
+    }
     protected RoomBase room;
     protected RoomBase latestRoom;
 

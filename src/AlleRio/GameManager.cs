@@ -64,20 +64,6 @@ namespace AlleRio
             }
         }
 
-        protected override RoomBase CreateRoom()
-        {
-            switch (currentMode)
-            {
-                case GameMode.CASUAL:
-                    return new TelsaNor.MultiModeRoom();
-                case GameMode.BASIC:
-                    return new TelsaNor.PartyModeRoom();
-                default:
-                    Debug.LogWarning("no game mode for the room, party room is used");
-                    return new TelsaNor.PartyModeRoom();
-            }
-        }
-
         public override void GameReady(GameBase gameBase)
         {
             StopScoring();

@@ -48,20 +48,6 @@ namespace SolnoNor
             }
         }
 
-        protected override RoomBase CreateRoom()
-        {
-            switch (currentMode)
-            {
-                case GameMode.CASUAL:
-                    return new TelsaNor.MultiModeRoom();
-                case GameMode.BASIC:
-                    return new TelsaNor.PartyModeRoom();
-                default:
-                    Debug.LogWarning("no game mode for the room, party room is used");
-                    return new TelsaNor.PartyModeRoom();
-            }
-        }
-
         protected override void FixedUpdate()
         {
             GameBase game = GetCurrentGame();
