@@ -145,39 +145,20 @@ namespace Game.Tests
 {
     public class DanceDownloadTests
     {
-        private static void Copy(string from, string to)
-        {
-            foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                string target = Path.Combine(to, Path.GetRelativePath(from, f));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(f, target);
-            }
-        }
-
         [Fact]
-        public void EnteringDanceFetchesItsFirstScreenBundle()
+        public void EnteringDanceFetchesItsSongBundles()
         {
-            // The shipped server files, with a first-screen catalog holding one bundle.
-            string files = Path.Combine(Path.GetTempPath(), "game-tests-files-" + Guid.NewGuid().ToString("N"));
             string data = Path.Combine(Path.GetTempPath(), "game-tests-dance-dl-" + Guid.NewGuid().ToString("N"));
-            Copy(Path.Combine(GameRun.Root(), "stubs", "GameServer", "files"), files);
-            string bundles = Path.Combine(files, "bundles");
-            File.WriteAllText(Path.Combine(bundles, "assetbundleusage", "AssetBundleUsage.json"), "{\"common\":[],\"firstScreen\":[\"firstscreen\"],\"secondScreen\":[]}");
-            string manifest = Directory.GetFiles(Path.Combine(bundles, "bundles"))[0];
-            File.WriteAllText(manifest, File.ReadAllText(manifest).Replace("\"bundles\": [", "\"bundles\": [ { \"name\": \"firstscreen/dance\", \"hash\": \"00112233445566778899aabbccddeeff\", \"dependencies\": [] },"));
-            Directory.CreateDirectory(Path.Combine(bundles, "firstscreen", "dance"));
-            File.WriteAllText(Path.Combine(bundles, "firstscreen", "dance", "note.txt"), "dance");
-            using (Server server = GameRun.StartServer(s => s.FilesFolder = files))
+            using (Server server = GameRun.StartServer())
             {
-                string output = GameRun.Player(server, "wait 6\ncall Entry.OnDanceButtonClick\nwait 6\npages\nquit", timeoutSeconds: 40, dataFolder: data);
+                string output = GameRun.Player(server, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnDanceButtonClick\nuntil CHOOSE_SERVER 60\nwait 2\npages\nquit", timeoutSeconds: 90, dataFolder: data);
 
                 Assert.Contains("> scene JDC_Dance", output);
-                Assert.Contains("GET /bundles/firstscreen/dance 200", GameRun.ServerLog(server));
+                Assert.Contains("GET /bundles/songdata/dance/dancesong_stadiumflow/common 200", GameRun.ServerLog(server));
             }
             string downloaded = Path.Combine(data, "Persistent", "DLC", "AssetBundles");
-            Assert.True(File.Exists(Path.Combine(downloaded, "firstscreen", "dance")));
-            Assert.Contains("\"firstscreen/dance\":\"00112233445566778899aabbccddeeff\"", File.ReadAllText(Path.Combine(data, "Persistent", "downloadedBundleHash")));
+            Assert.True(File.Exists(Path.Combine(downloaded, "songdata", "dance", "dancesong_americano", "common")));
+            Assert.Contains("\"songdata/dance/dancesong_stadiumflow/common\":\"29cdf5f07800aa10ca6c075f574977db\"", File.ReadAllText(Path.Combine(data, "Persistent", "downloadedBundleHash")));
         }
     }
 }

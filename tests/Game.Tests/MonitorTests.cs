@@ -16,7 +16,7 @@ namespace Game.Tests
     // A TV Player runs against the in-process stand-in; the phone beside it speaks the protocol.
     public class MonitorTests
     {
-        private const string ToLinkPage = "wait 3\ncall Entry.OnMonitorButtonClick\nwait 8\nclick m_buttonAceept\nwait 1\nclick startButton\nwait 3\n";
+        private const string ToLinkPage = "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnMonitorButtonClick\nuntil MONITOR_START_GAME 60\nwait 2\nclick m_buttonAceept\nwait 1\nclick startButton\nuntil LINK_ID_SHOW 60\nwait 1\n";
 
         /// <summary>A phone at the protocol level: sends funcs, keeps what the server sends it.</summary>
         private sealed class Phone : IDisposable
@@ -97,10 +97,10 @@ namespace Game.Tests
             public void Dispose() { tcp.Close(); }
         }
 
-        /// <summary>The link number of the server's TV once it has said hello (waits up to 60 s).</summary>
+        /// <summary>The link number of the server's TV once it has said hello (waits up to 120 s).</summary>
         private static int WaitForScreen(Server server)
         {
-            for (int i = 0; i < 600; i++)
+            for (int i = 0; i < 1200; i++)
             {
                 lock (server.Sync)
                 {
@@ -133,7 +133,7 @@ namespace Game.Tests
         {
             using (Server server = GameRun.StartServer())
             {
-                string output = Tv(server, "wait 3\ncall Entry.OnMonitorButtonClick\nwait 8\npages\nclick m_buttonAceept\nclick setButton\nwait 1\npages\n"
+                string output = Tv(server, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnMonitorButtonClick\nuntil MONITOR_START_GAME 60\nwait 2\npages\nclick m_buttonAceept\nclick setButton\nwait 1\npages\n"
                     + "click backButton\nclick exitButton\nwait 1\npages\nclick CancelButton(Clone)\nclick exitButton\nclick OKButton(Clone)\nwait 2\npages\nquit");
                 string[] pages = output.Split("> scene ");
                 Assert.Contains("current page MONITOR_START_GAME", pages[1]);
@@ -220,12 +220,12 @@ namespace Game.Tests
                 Directory.CreateDirectory(Path.Combine(data, "Persistent"));
                 File.WriteAllText(Path.Combine(data, "Persistent", "config.json"), "{\"userIsQC\": true}");
                 string videos = Path.Combine(data, "Persistent", "DLC", "Monitor", "VideoHD");
-                string output = Tv(server, "wait 3\ncall Entry.OnMonitorButtonClick\nwait 8\nclick m_buttonAceept\nclick setButton\nclick qcButton\n"
+                string output = Tv(server, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnMonitorButtonClick\nuntil MONITOR_START_GAME 60\nwait 2\nclick m_buttonAceept\nclick setButton\nclick qcButton\n"
                     + "click songManageButton\nwait 1\nclick allSongPageButton\nclick allDownloadButton\nwait 3\npages\nquit", data);
                 Assert.Contains("current page SONG_MANAGE_PAGE", output);
                 Assert.True(File.Exists(Path.Combine(videos, "StadiumFlow")) && File.Exists(Path.Combine(videos, "Americano")), output);
 
-                output = Tv(server, "wait 3\ncall Entry.OnMonitorButtonClick\nwait 8\nclick setButton\nclick aboutButton\nwait 1\ntext localSize\n"
+                output = Tv(server, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnMonitorButtonClick\nuntil MONITOR_START_GAME 60\nwait 2\nclick setButton\nclick aboutButton\nwait 1\ntext localSize\n"
                     + "click qcButton\nclick songManageButton\nwait 1\nclick deleteButton\nclick allDeleteButton\nwait 1\nquit", data);
                 Assert.Contains("> text localSize: 488 B", output);
                 Assert.Empty(Directory.GetFiles(videos));

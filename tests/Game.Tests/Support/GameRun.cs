@@ -8,6 +8,9 @@ using System.IO;
 using System.Text;
 using GameServer;
 
+// Each job test runs a Player process; two at a time keep a small machine's frames near real time.
+[assembly: Xunit.CollectionBehavior(MaxParallelThreads = 2)]
+
 namespace Game.Tests.Support
 {
     public static class GameRun
