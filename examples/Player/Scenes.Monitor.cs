@@ -112,7 +112,8 @@ namespace Player
             Child(room.gameObject, "CoachContainer");
             Give<MonitorSongInfo>(room, "monitorSongBar");
             SolnoNor.MonitorModeTopBar bar = Give<SolnoNor.MonitorModeTopBar>(room, "monitorModeTopBar");
-            PrefabField<PlayerRoomAvatar>(bar, "avatarPrefab");
+            PlayerRoomAvatar avatar = PrefabField<PlayerRoomAvatar>(bar, "avatarPrefab");
+            Set(avatar, "textNames", new[] { Child(avatar.gameObject, "playerName").AddComponent<Text>() });
             Give<MonitorModeTopBarMenu>(room, "monitorModeTopBar");
             MonitorCoachModel model = PrefabField<MonitorCoachModel>(room, "monitorCoachModel");
             PrefabField<PlayerRoomAvatar>(model, "selectTipsPrefab");
