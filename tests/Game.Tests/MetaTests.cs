@@ -20,8 +20,8 @@ namespace Game.Tests
         /// <summary>From the start to the home page of a new player (500 coins, 50 diamonds, 5/20 energy).</summary>
         private static string NewPlayer(string name)
         {
-            return ToLogin + "type inputUserName " + name + "\nclick loginButton\nwait 5\ntype inputPlayerName " + name
-                + "\nclick buttonConfirmPlayerName\nwait 2\nclick avatar1\nclick buttonConfirmAvatar\nwait 4\nclick phase_FinalSuccess\nwait 6\n";
+            return ToLogin + "type inputUserName " + name + "\nclick loginButton\nuntil PLAYER_CREATE_PAGE 60\nwait 1\ntype inputPlayerName " + name
+                + "\nclick buttonConfirmPlayerName\nwait 2\nclick avatar1\nclick buttonConfirmAvatar\nwait 4\nclick phase_FinalSuccess\nuntil HOME 60\nwait 4\n";
         }
 
         /// <summary>Asserts the Player printed this, showing the whole output when it did not.</summary>
@@ -102,7 +102,7 @@ namespace Game.Tests
             using (Server server = GameRun.StartServer())
             {
                 string data = Path.Combine(Path.GetTempPath(), "meta-avatar-" + Guid.NewGuid().ToString("N"));
-                string again = ToLogin + "click loginButton\nwait 8\nclick avatarButton\nwait 3\n";
+                string again = ToLogin + "click loginButton\nuntil HOME 60\nwait 4\nclick avatarButton\nwait 3\n";
                 string output = GameRun.Player(server, NewPlayer("posh") + "click avatarButton\nwait 3\nclick buttonLevelUp\nwait 1\nclick LevelUpButton\nwait 3\n"
                     + "text Level_Current\nclick LevelUpButton\nwait 3\npages\nquit", 150, data);
                 Has(output, "> text Level_Current: 2/2");

@@ -34,9 +34,9 @@ namespace Game.Tests
         {
             string name = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
             string script = "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnDanceButtonClick\nuntil CHOOSE_SERVER 60\nwait 2\nclick m_buttonAceept\nwait 1\n"
-                + "call LoginPage.handleSwitchAccountMode\ntype inputUserName " + name + "\nclick loginButton\nwait 4\n"
+                + "call LoginPage.handleSwitchAccountMode\ntype inputUserName " + name + "\nclick loginButton\nuntil PLAYER_CREATE_PAGE 60\nwait 1\n"
                 + "type inputPlayerName " + name + "\nclick buttonConfirmPlayerName\nwait 4\nclick avatar1\nwait 1\n"
-                + "click buttonConfirmAvatar\nwait 2\nclick phase_FinalSuccess\nwait 3\n"
+                + "click buttonConfirmAvatar\nwait 2\nclick phase_FinalSuccess\nuntil HOME 60\nwait 2\n"
                 + "click touchButton\nwait 4\npages\nclick skipTutorial\nwait 1\nclick OKButton(Clone)\nwait 2\nclick clickButton\nwait 3\n"
                 + "click songManageButton\nwait 2\npages\nclick songManageBack\nwait 2\n"
                 + "click touchSongItem(Clone)\nwait 2\nclick enter_easy\nwait 3\npages\nclick startTouchGame\nwait 3\npages\n"
