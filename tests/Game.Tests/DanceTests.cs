@@ -34,22 +34,6 @@ namespace Game.Tests
                 + seconds + "\npages\nquit", seconds + 60));
         }
 
-        /// <summary>The link number of the first TV that has one (waits for it).</summary>
-        private static int LinkNumber(Server server)
-        {
-            for (int i = 0; i < 600; i++)
-            {
-                lock (server.Sync)
-                {
-                    foreach (Session s in server.Sessions)
-                    {
-                        if (s.IsScreen && s.ConnectionId > 0) return s.ConnectionId;
-                    }
-                }
-                Thread.Sleep(100);
-            }
-            throw new TimeoutException("no TV showed a link number");
-        }
 
         /// <summary>Types a number on the link page's key pad and sends it.</summary>
         private static string Link(int number)
@@ -65,7 +49,7 @@ namespace Game.Tests
             using (Server server = GameRun.StartServer())
             {
                 Task<string> tv = Tv(server, 90);
-                int number = LinkNumber(server);
+                int number = GameRun.ScreenNumber(server);
                 string phone = GameRun.Player(server, PhoneLogin + Link(number)
                     + "click songItem(Clone)\nwait 1\nclick songItem(Clone)\nuntil CHOOSE_COACH\nwait 1\npages\nclick selectButton\nclick startButton\n"
                     + "until PLAYING\nwait 1\npages\nuntil DANCE_PLAYER_RESULT 40\nwait 2\npages\nquit", 150);
@@ -103,7 +87,7 @@ namespace Game.Tests
             using (Server server = GameRun.StartServer())
             {
                 Task<string> tv = Tv(server, 120);
-                int number = LinkNumber(server);
+                int number = GameRun.ScreenNumber(server);
                 Task<string> owner = Task.Run(() => GameRun.Player(server, PhoneLogin + Link(number)
                     + "click songItem(Clone)\nwait 1\nclick songItem(Clone)\nuntil CHOOSE_COACH\nwait 70\nquit", 200));
                 WaitForRoomStatus(server, 1);

@@ -151,7 +151,7 @@ namespace Game.Tests
             string data = Path.Combine(Path.GetTempPath(), "game-tests-dance-dl-" + Guid.NewGuid().ToString("N"));
             using (Server server = GameRun.StartServer())
             {
-                string output = GameRun.Player(server, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnDanceButtonClick\nuntil CHOOSE_SERVER 60\nwait 2\npages\nquit", timeoutSeconds: 90, dataFolder: data);
+                string output = GameRun.Player(server, GameRun.EnterDance + "pages\nquit", timeoutSeconds: 90, dataFolder: data);
 
                 Assert.Contains("> scene JDC_Dance", output);
                 Assert.Contains("GET /bundles/songdata/dance/dancesong_stadiumflow/common 200", GameRun.ServerLog(server));

@@ -15,7 +15,7 @@ namespace Game.Tests
     /// goods, each from the start through the Player against the server stand-in; then its rules.</summary>
     public class MetaTests
     {
-        private const string ToLogin = "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnDanceButtonClick\nuntil CHOOSE_SERVER 60\nwait 2\nclick m_buttonAceept\ncall LoginPage.handleSwitchAccountMode\n";
+        private const string ToLogin = GameRun.EnterDance + "click m_buttonAceept\ncall LoginPage.handleSwitchAccountMode\n";
 
         /// <summary>From the start to the home page of a new player (500 coins, 50 diamonds, 5/20 energy).</summary>
         private static string NewPlayer(string name)
@@ -41,12 +41,12 @@ namespace Game.Tests
             using (Server server = GameRun.StartServer())
             {
                 string data = Path.Combine(Path.GetTempPath(), "meta-agree-" + Guid.NewGuid().ToString("N"));
-                string declined = GameRun.Player(server, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnDanceButtonClick\nuntil CHOOSE_SERVER 60\nwait 2\ntext m_content\nclick m_buttonDecline\nwait 2\npages\nquit", dataFolder: data);
+                string declined = GameRun.Player(server, GameRun.EnterDance + "text m_content\nclick m_buttonDecline\nwait 2\npages\nquit", dataFolder: data);
                 Has(declined, "> text m_content: 用户协议");
                 Assert.DoesNotContain("> current page", declined);
 
-                GameRun.Player(server, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnDanceButtonClick\nuntil CHOOSE_SERVER 60\nwait 2\nclick m_buttonAceept\nquit", dataFolder: data);
-                string again = GameRun.Player(server, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnDanceButtonClick\nuntil CHOOSE_SERVER 60\nwait 2\npages\nquit", dataFolder: data);
+                GameRun.Player(server, GameRun.EnterDance + "click m_buttonAceept\nquit", dataFolder: data);
+                string again = GameRun.Player(server, GameRun.EnterDance + "pages\nquit", dataFolder: data);
                 Has(again, "current page CHOOSE_SERVER");
                 Assert.DoesNotContain("m_buttonAceept", again);
             }

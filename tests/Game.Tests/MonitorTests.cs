@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
@@ -16,107 +15,13 @@ namespace Game.Tests
     // A TV Player runs against the in-process stand-in; the phone beside it speaks the protocol.
     public class MonitorTests
     {
-        private const string ToLinkPage = "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnMonitorButtonClick\nuntil MONITOR_START_GAME 60\nwait 2\nclick m_buttonAceept\nwait 1\nclick startButton\nuntil LINK_ID_SHOW 60\nwait 1\n";
-
-        /// <summary>A phone at the protocol level: sends funcs, keeps what the server sends it.</summary>
-        private sealed class Phone : IDisposable
-        {
-            private readonly TcpClient tcp;
-            private readonly List<JsonObject> got = new List<JsonObject>();
-            public string Id;
-
-            public int ConnectionId;
-
-            /// <summary>A phone logged in as a new player with this name, or (null name) a TV.</summary>
-            public Phone(Server server, string name)
-            {
-                tcp = new TcpClient("127.0.0.1", name == null ? server.ScreenPort : server.PhonePort);
-                new Thread(Read) { IsBackground = true }.Start();
-                JsonObject hello = Ask("hello", new JsonObject { ["name"] = name, ["text"] = "" });
-                Id = (string)hello["_id"];
-                ConnectionId = (int?)hello["connectionID"] ?? 0;
-                if (name != null) Ask("setPlayerProp", new JsonObject { ["sex"] = 1 });
-            }
-
-            private void Read()
-            {
-                byte[] buffer = new byte[1 << 16];
-                int count = 0, n, used;
-                string json;
-                try
-                {
-                    while ((n = tcp.GetStream().Read(buffer, count, buffer.Length - count)) > 0)
-                    {
-                        count += n;
-                        int start = 0;
-                        while ((json = Framing.Decode(buffer, start, count - start, out used)) != null)
-                        {
-                            start += used;
-                            lock (got) { got.Add((JsonObject)JsonNode.Parse(json)); Monitor.PulseAll(got); }
-                        }
-                        Array.Copy(buffer, start, buffer, 0, count - start);
-                        count -= start;
-                    }
-                }
-                catch (IOException) { }
-                catch (ObjectDisposedException) { }
-            }
-
-            public void Send(string func, JsonObject body = null)
-            {
-                body = body ?? new JsonObject();
-                body["func"] = func;
-                body["_rqid"] = Environment.TickCount;
-                byte[] frame = Framing.Encode(body.ToJsonString());
-                tcp.GetStream().Write(frame, 0, frame.Length);
-            }
-
-            public JsonObject Ask(string func, JsonObject body = null)
-            {
-                Send(func, body);
-                return WaitFor(func);
-            }
-
-            /// <summary>The first message of that func not taken yet (waits up to 20 s), or null.</summary>
-            public JsonObject WaitFor(string func, int seconds = 20)
-            {
-                DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-                lock (got)
-                {
-                    while (true)
-                    {
-                        JsonObject m = got.Find(o => (string)o["func"] == func);
-                        if (m != null) { got.Remove(m); return m; }
-                        TimeSpan left = end - DateTime.UtcNow;
-                        if (left <= TimeSpan.Zero) return null;
-                        Monitor.Wait(got, left);
-                    }
-                }
-            }
-
-            public void Dispose() { tcp.Close(); }
-        }
-
-        /// <summary>The link number of the server's TV once it has said hello (waits up to 120 s).</summary>
-        private static int WaitForScreen(Server server)
-        {
-            for (int i = 0; i < 1200; i++)
-            {
-                lock (server.Sync)
-                {
-                    Session screen = server.Sessions.Find(s => s.IsScreen && s.ConnectionId > 0);
-                    if (screen != null) return screen.ConnectionId;
-                }
-                Thread.Sleep(100);
-            }
-            throw new TimeoutException("no TV said hello");
-        }
+        private const string ToLinkPage = GameRun.EnterTv + "click m_buttonAceept\nwait 1\nclick startButton\nuntil LINK_ID_SHOW 60\nwait 1\n";
 
         /// <summary>A phone in the TV's room, the song chosen (the TV opens its coach room).</summary>
         private static Phone JoinWithSong(Server server, string name)
         {
             Phone phone = new Phone(server, name);
-            phone.Ask("connectScreen", new JsonObject { ["connectionID"] = WaitForScreen(server), ["mode"] = "JDP", ["song"] = "" });
+            phone.Ask("connectScreen", new JsonObject { ["connectionID"] = GameRun.ScreenNumber(server), ["mode"] = "JDP", ["song"] = "" });
             phone.Ask("navigateInRoom", new JsonObject { ["key"] = "songSelect", ["val"] = "StadiumFlow" });
             return phone;
         }
@@ -133,7 +38,7 @@ namespace Game.Tests
         {
             using (Server server = GameRun.StartServer())
             {
-                string output = Tv(server, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnMonitorButtonClick\nuntil MONITOR_START_GAME 60\nwait 2\npages\nclick m_buttonAceept\nclick setButton\nwait 1\npages\n"
+                string output = Tv(server, GameRun.EnterTv + "pages\nclick m_buttonAceept\nclick setButton\nwait 1\npages\n"
                     + "click backButton\nclick exitButton\nwait 1\npages\nclick CancelButton(Clone)\nclick exitButton\nclick OKButton(Clone)\nwait 2\npages\nquit");
                 string[] pages = output.Split("> scene ");
                 Assert.Contains("current page MONITOR_START_GAME", pages[1]);
@@ -153,11 +58,11 @@ namespace Game.Tests
             {
                 Task<string> tv = Task.Run(() => Tv(server, ToLinkPage + "wait 4\npages\nclick menuButton\nclick playerListButton\nwait 1\npages\n"
                     + "click giveControlButton\nwait 1\nclick kickButton\nwait 5\npages\ntext textLinkID\nquit"));
-                int first = WaitForScreen(server);
+                int first = GameRun.ScreenNumber(server);
                 using (Phone kim = JoinWithSong(server, "Kim"))
                 using (Phone lee = new Phone(server, "Lee"))
                 {
-                    lee.Ask("connectScreen", new JsonObject { ["connectionID"] = WaitForScreen(server), ["mode"] = "JDP", ["song"] = "" });
+                    lee.Ask("connectScreen", new JsonObject { ["connectionID"] = GameRun.ScreenNumber(server), ["mode"] = "JDP", ["song"] = "" });
                     Assert.Equal(lee.Id, (string)kim.WaitFor("notifyOwner", 60)["roomOwner"]);
                     Assert.Equal(kim.Id, (string)kim.WaitFor("notifyLeaveRoom")["sender"]);
                     Assert.Equal(kim.Id, (string)lee.WaitFor("notifyLeaveRoom")["sender"]);
@@ -220,12 +125,12 @@ namespace Game.Tests
                 Directory.CreateDirectory(Path.Combine(data, "Persistent"));
                 File.WriteAllText(Path.Combine(data, "Persistent", "config.json"), "{\"userIsQC\": true}");
                 string videos = Path.Combine(data, "Persistent", "DLC", "Monitor", "VideoHD");
-                string output = Tv(server, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnMonitorButtonClick\nuntil MONITOR_START_GAME 60\nwait 2\nclick m_buttonAceept\nclick setButton\nclick qcButton\n"
+                string output = Tv(server, GameRun.EnterTv + "click m_buttonAceept\nclick setButton\nclick qcButton\n"
                     + "click songManageButton\nwait 1\nclick allSongPageButton\nclick allDownloadButton\nwait 3\npages\nquit", data);
                 Assert.Contains("current page SONG_MANAGE_PAGE", output);
                 Assert.True(File.Exists(Path.Combine(videos, "StadiumFlow")) && File.Exists(Path.Combine(videos, "Americano")), output);
 
-                output = Tv(server, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnMonitorButtonClick\nuntil MONITOR_START_GAME 60\nwait 2\nclick setButton\nclick aboutButton\nwait 1\ntext localSize\n"
+                output = Tv(server, GameRun.EnterTv + "click setButton\nclick aboutButton\nwait 1\ntext localSize\n"
                     + "click qcButton\nclick songManageButton\nwait 1\nclick deleteButton\nclick allDeleteButton\nwait 1\nquit", data);
                 Assert.Contains("> text localSize: 488 B", output);
                 Assert.Empty(Directory.GetFiles(videos));

@@ -157,21 +157,17 @@ namespace Game.Tests
         {
             using (Server server = GameRun.StartServer())
             {
-                Task<string> tv = Task.Run(() => GameRun.Player(server, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnMonitorButtonClick\n"
-                    + "until MONITOR_START_GAME 60\nwait 2\nclick m_buttonAceept\nwait 1\nclick startButton\nuntil MONITOR_COACH_ROOM 120\nwait 2\n"
+                Task<string> tv = Task.Run(() => GameRun.Player(server, GameRun.EnterTv
+                    + "click m_buttonAceept\nwait 1\nclick startButton\nuntil MONITOR_COACH_ROOM 120\nwait 2\n"
                     + "text playerName\nclick start\nuntil PLAYING 30\nwait 8\nquit", 240));
-                int room = 0;
-                Until(() => (room = Screen(server)) > 0, "the TV Player's number", 120);
+                int room = GameRun.ScreenNumber(server);
                 Task<string> robots = RunRobot(server, Create(3) + "wait 6\ntype linkIDText " + room + "\nclick button\nwait 40\nquit");
                 Until(() => Members(server, room) == 3, "three robots in the TV's room", 60);
 
                 // A phone picks the song (robots never do); the TV opens its coach room and starts it.
-                using (Tv phone = new Tv(server, true))
+                using (Phone phone = new Phone(server, "Fan"))
                 {
-                    phone.Send("hello", new JsonObject { ["name"] = "Fan", ["text"] = "" });
-                    Until(() => phone.Count("hello") == 1, "the phone's hello");
-                    phone.Send("connectScreen", new JsonObject { ["connectionID"] = room, ["mode"] = "JDP", ["song"] = "" });
-                    Until(() => phone.Count("connectScreen") == 1, "the phone in the room");
+                    phone.Ask("connectScreen", new JsonObject { ["connectionID"] = room, ["mode"] = "JDP", ["song"] = "" });
                     phone.Send("selectSong", new JsonObject { ["song"] = "StadiumFlow" });
                     string output = tv.Result;
 
@@ -187,26 +183,16 @@ namespace Game.Tests
             }
         }
 
-        private static int Screen(Server server)
-        {
-            lock (server.Sync)
-            {
-                Session screen = server.Sessions.Find(s => s.IsScreen && s.ConnectionId > 0);
-                return screen == null ? 0 : screen.ConnectionId;
-            }
-        }
-
-        /// <summary>A TV on the TV port (or a phone on the phone port), speaking the framing; it keeps
-        /// every message it receives.</summary>
+        /// <summary>A TV on the TV port, speaking the framing; it keeps every message it receives.</summary>
         private sealed class Tv : IDisposable
         {
             private readonly TcpClient tcp;
             private readonly List<JsonObject> received = new List<JsonObject>();
             private int rqid;
 
-            public Tv(Server server, bool phone = false)
+            public Tv(Server server)
             {
-                tcp = new TcpClient("127.0.0.1", phone ? server.PhonePort : server.ScreenPort);
+                tcp = new TcpClient("127.0.0.1", server.ScreenPort);
                 Thread reader = new Thread(Read) { IsBackground = true };
                 reader.Start();
             }

@@ -33,7 +33,7 @@ namespace Game.Tests
         public TouchRun()
         {
             string name = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            string script = "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnDanceButtonClick\nuntil CHOOSE_SERVER 60\nwait 2\nclick m_buttonAceept\nwait 1\n"
+            string script = GameRun.EnterDance + "click m_buttonAceept\nwait 1\n"
                 + "call LoginPage.handleSwitchAccountMode\ntype inputUserName " + name + "\nclick loginButton\nuntil PLAYER_CREATE_PAGE 60\nwait 1\n"
                 + "type inputPlayerName " + name + "\nclick buttonConfirmPlayerName\nwait 4\nclick avatar1\nwait 1\n"
                 + "click buttonConfirmAvatar\nwait 2\nclick phase_FinalSuccess\nuntil HOME 60\nwait 2\n"

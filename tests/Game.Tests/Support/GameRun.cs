@@ -37,6 +37,27 @@ namespace Game.Tests.Support
             lock (log) return log.ToString();
         }
 
+        /// <summary>From the start into Dance mode, at its first page (the agreement still open for a new device).</summary>
+        public const string EnterDance = "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnDanceButtonClick\nuntil CHOOSE_SERVER 60\nwait 2\n";
+
+        /// <summary>From the start into the TV mode, at its start screen.</summary>
+        public const string EnterTv = "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnMonitorButtonClick\nuntil MONITOR_START_GAME 60\nwait 2\n";
+
+        /// <summary>The link number of the server's TV once it has said hello (waits up to 120 s).</summary>
+        public static int ScreenNumber(Server server)
+        {
+            for (int i = 0; i < 1200; i++)
+            {
+                lock (server.Sync)
+                {
+                    Session screen = server.Sessions.Find(s => s.IsScreen && s.ConnectionId > 0);
+                    if (screen != null) return screen.ConnectionId;
+                }
+                System.Threading.Thread.Sleep(100);
+            }
+            throw new TimeoutException("no TV said hello");
+        }
+
         /// <summary>Runs the Player with these commands (one a line) against the server (or, with
         /// null, against the given ports where nothing need listen), and returns its output. The run
         /// is killed after timeoutSeconds. A data folder given keeps the device between runs; args are
