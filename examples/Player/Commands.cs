@@ -1,8 +1,9 @@
 // Unity's input for the start program, one typed line at a time:
 //   click NAME | type NAME TEXT | call TYPE.METHOD [ARG] | tap X Y | pages | text NAME | wait SECONDS |
 //   until PAGE [SECONDS] | quit
-//   (text NAME prints what the active Text objects of that name show; until runs frames until PAGE is
-//   the current page, at most SECONDS, default 30)
+//   (click NAME presses the active button of that object name or label; text NAME prints what the
+//   active Text objects of that name show; until runs frames until PAGE is the current page, at most
+//   SECONDS, default 30)
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -78,7 +79,8 @@ namespace Player
         {
             foreach (Button b in Active<Button>())
             {
-                if (b.name != name || !b.IsInteractable()) continue;
+                Text label = b.GetComponentInChildren<Text>();
+                if ((b.name != name && (label == null || label.text != name)) || !b.IsInteractable()) continue;
                 b.Press();
                 Say("clicked " + name);
                 return;

@@ -9,7 +9,6 @@ namespace JalveVia{
         public const string SHOP_GOODS_TYPE_ITEM = "Item";
         public const string SHOP_GOODS_TYPE_EXTERNAL = "External";
         public const string SHOP_GOODS_TYPE_DEBUG = "Debug";
-        public const string ERROR_NO_PLATFORM_ACCOUNT = "请先登录平台账号";
 
         private Dictionary<string, ShopSetting> m_shopSettings = new Dictionary<string, ShopSetting>();
         private Dictionary<string, ExternalItemSetting> m_ExternalSettings = new Dictionary<string, ExternalItemSetting>();
@@ -179,10 +178,6 @@ namespace JalveVia{
                 ExternalItemSetting itemSetting = GetExternalItem(shopGoods.ItemID);
                 if (itemSetting == null) {
                     return directFail(shopGoods, "未知物品 ID: " + shopGoods.ItemID);
-                }
-                // An order needs the platform account's data; without a platform login it fails here.
-                if (!GlobalBehaviour.ZenvaLorSDKManager.hasLoggedin()) {
-                    return directFail(shopGoods, ERROR_NO_PLATFORM_ACCOUNT);
                 }
                 m_shopTask = new ManagedTask<ShopResult>();
                 return CheckAndBuyExternalItem(itemSetting);

@@ -130,12 +130,9 @@ namespace GameServer
             }
             else
             {
+                // No account: a new player, nameless until setPlayerProp when no name is given.
                 string name = (string)request["name"] ?? "";
-                if (name.Length == 0)
-                {
-                    return Error("invalid_id", "no account and no name");
-                }
-                if (NameTaken(name, null))
+                if (name.Length > 0 && NameTaken(name, null))
                 {
                     return Error("duplicate_name", "the name " + name + " is taken");
                 }

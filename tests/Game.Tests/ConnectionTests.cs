@@ -62,6 +62,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DefaultLoginSignsInTheDeviceGuestAndReachesHome()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string output = GameRun.Player(server, GameRun.SdkLogin + "until PLAYER_CREATE_PAGE 60\nwait 1\n" + CreatePlayer + "pages\nquit", 120);
+                Has(output, "> current page HOME");
+                Assert.DoesNotContain("Exception", output);
+                // The SDK's guest (uid "0") took its platform uid from askUID and logged in as that guest.
+                Assert.Same(Only(server), server.Accounts["ZENVALOR_GUEST:guest_" + UnityEngine.SystemInfo.deviceUniqueIdentifier]);
+            }
+        }
+
+        [Fact]
         public void UnknownAccountIsCreatedAndLinked()
         {
             using (Server server = GameRun.StartServer())

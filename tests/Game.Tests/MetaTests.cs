@@ -18,9 +18,9 @@ namespace Game.Tests
         private const string ToLogin = GameRun.EnterDance + "click m_buttonAceept\ncall LoginPage.handleSwitchAccountMode\n";
 
         /// <summary>From the start to the home page of a new player (500 coins, 50 diamonds, 5/20 energy).</summary>
-        private static string NewPlayer(string name)
+        private static string NewPlayer(string name, string login = null)
         {
-            return ToLogin + "type inputUserName " + name + "\nclick loginButton\nuntil PLAYER_CREATE_PAGE 60\nwait 1\ntype inputPlayerName " + name
+            return (login ?? ToLogin + "type inputUserName " + name + "\nclick loginButton\n") + "until PLAYER_CREATE_PAGE 60\nwait 1\ntype inputPlayerName " + name
                 + "\nclick buttonConfirmPlayerName\nwait 2\nclick avatar1\nclick buttonConfirmAvatar\nwait 4\nclick phase_FinalSuccess\nuntil HOME 60\nwait 4\n";
         }
 
@@ -127,27 +127,35 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AppHomeEntersTheGameAsAGuest()
+        public void AppHomeEntersAsAGuestWhomTheAccountPanelLinksToThePlatformAccount()
         {
             using (Server server = GameRun.StartServer())
             {
-                string output = GameRun.Player(server, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnAppButtonClick\nuntil HOME 60\nwait 2\npages\nclick m_gameButton\nwait 10\npages\nquit");
+                string data = Path.Combine(Path.GetTempPath(), "meta-app-" + Guid.NewGuid().ToString("N"));
+                const string app = "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnAppButtonClick\nuntil HOME 60\nwait 2\n";
+                string output = GameRun.Player(server, app + "pages\nclick m_gameButton\nwait 10\npages\nquit", dataFolder: data);
                 Has(output, "scene JDC_App");
                 Has(output, "current page PLAYER_CREATE_PAGE");
-                lock (server.Sync) Assert.NotEmpty(server.Accounts);
+                GameServer.Player guest;
+                lock (server.Sync) guest = server.Accounts.Values.Single();
+
+                string link = GameRun.Player(server, app + "click m_accountButton\nwait 1\nclick m_loginButton\nwait 8\nclick 关联\nwait 8\npages\nquit", dataFolder: data);
+                Has(link, "[NOTIFY] 关联已有娱乐进度，还是创建全新娱乐？");
+                Has(link, "m_logoutButton");
+                lock (server.Sync) Assert.Same(guest, server.Accounts["SOCIAL_ACCOUNT_START:guest_" + UnityEngine.SystemInfo.deviceUniqueIdentifier + "@stand-in"]);
             }
         }
 
         [Fact]
-        public void CashGoodsStayUnpaid()
+        public void CashBuyMakesAnOrderThatStaysUnpaid()
         {
             using (Server server = GameRun.StartServer())
             {
-                string output = GameRun.Player(server, NewPlayer("cash") + "call TopBar.AddDiamond\nwait 2\nclick BuyButton\nwait 3\ntext diamondText\nquit", 120);
-                Has(output, "[NOTIFY] " + ShopManager.ERROR_NO_PLATFORM_ACCOUNT);
+                string output = GameRun.Player(server, NewPlayer("cash", GameRun.SdkLogin) + "call TopBar.AddDiamond\nwait 2\nclick BuyButton\nwait 3\ntext diamondText\nquit", 120);
                 Has(output, "> text diamondText: 50");
                 JsonArray orders = Profile(server, "cash")["CashOrders"] as JsonArray;
-                Assert.True(orders == null || orders.Count == 0);
+                Assert.Single(orders);
+                Assert.Equal("pay_init", (string)orders[0]["status"]);
             }
         }
 

@@ -1,14 +1,17 @@
 // Stand-in for the vendor account/payment SDK's Unity bridge (BrivoRix.Unity3d.SdkU3d and NtOrderInfo).
-// There is no native SDK and no login server here: props are kept in memory, nobody is ever logged in,
-// and orders stay unpaid unless a test sets PayOrders. Like the native SDK, it answers through Unity
-// messages: each callback is a JSON string sent on the next frame, as
-// GameObject.Find(callbackModule).SendMessage("OnSdkMsgCallback", json), with
+// There is no native SDK and no sign-in service here: props and the signed-in account are kept in memory
+// for the process only. ntLogin signs this device in as the SDK's guest (uid "0", account id "guest_<udid>",
+// account type 2); the account manager (ntOpenManager) switches to this device's platform account
+// (uid <udid>, account id "<udid>@stand-in", type 1) and closes. Orders stay unpaid unless a test sets
+// PayOrders. Like the native SDK, it answers through Unity messages: each callback is a JSON string sent on
+// the next frame, as GameObject.Find(callbackModule).SendMessage("OnSdkMsgCallback", json), with
 // json = {"callbackType":"OnFinishInit","code":0} after init(),
-//        {"callbackType":"OnLoginDone","code":1,"message":"no account"} after ntLogin(),
-//        {"callbackType":"OnOrderCheckDone","code":0|1,"orderId":"...","orderStatus":"paid"|"unpaid"} after ntCheckOrder().
+//        {"callbackType":"OnLoginDone","code":0,"account_id":..,"uid":..,"type":..,...} after ntLogin() and ntOpenManager(),
+//        {"callbackType":"OnLeaveSdk","code":0} when the manager closes,
+//        {"callbackType":"OnOrderCheck","code":0|1,"orderId":"...","orderStatus":"paid"|"unpaid"} after ntCheckOrder().
 using System;
 using System.Collections.Generic;
-using System.Text;
+using System.Text.Json;
 using UnityEngine;
 
 namespace BrivoRix.Unity3d
@@ -38,6 +41,8 @@ namespace BrivoRix.Unity3d
         private static string callbackModule;
         private static bool debugMode;
         private static bool inited;
+        private static bool loggedIn;
+        private static bool platformAccount;
 
         public static void setPropStr(string key, string value)
         {
@@ -62,7 +67,7 @@ namespace BrivoRix.Unity3d
             // The SDK initializes once per process; a later init() has nothing more to report.
             if (inited) return;
             inited = true;
-            SendCallback("{\"callbackType\":\"OnFinishInit\",\"code\":0}");
+            SendCallback("OnFinishInit", 0);
         }
 
         /// <summary>The app channel set through the APP_CHANNEL prop; empty when none was set.</summary>
@@ -101,21 +106,47 @@ namespace BrivoRix.Unity3d
             }
         }
 
-        /// <summary>There is no account service: login always ends without an account.</summary>
+        /// <summary>Signs in the SDK's current account: this device's guest, or its platform account once
+        /// the manager has switched to it.</summary>
         public static void ntLogin()
         {
-            Log("ntLogin: no account service");
-            SendCallback("{\"callbackType\":\"OnLoginDone\",\"code\":1,\"message\":\"no account\"}");
+            loggedIn = true;
+            SendLoginDone();
         }
 
         public static bool hasLogin()
         {
-            return false;
+            return loggedIn;
         }
 
+        /// <summary>The account manager switches to this device's platform account, then closes.</summary>
         public static void ntOpenManager()
         {
             Log("ntOpenManager");
+            loggedIn = platformAccount = true;
+            SendLoginDone();
+            SendCallback("OnLeaveSdk", 0);
+        }
+
+        private static void SendLoginDone()
+        {
+            string udid = getUdid();
+            SendCallback("OnLoginDone", 0, new Dictionary<string, object>
+            {
+                ["account_id"] = platformAccount ? udid + "@stand-in" : "guest_" + udid,
+                ["uid"] = platformAccount ? udid : "0",
+                ["type"] = platformAccount ? 1 : 2,
+                ["sdkVersion"] = "stand-in",
+                ["sessionId"] = Guid.NewGuid().ToString("N"),
+                ["deviceId"] = udid,
+                ["platformId"] = Application.platform.ToString(),
+                ["loginChannel"] = platformAccount ? "native" : "guest",
+                ["appChannel"] = getChannel(),
+                ["udid"] = udid,
+                ["channel"] = getChannel(),
+                ["ip"] = "127.0.0.1",
+                ["origGuestUID"] = "",
+            });
         }
 
         public static void ntOpenPauseView()
@@ -172,9 +203,11 @@ namespace BrivoRix.Unity3d
                     checkedOrders.Add(orderInfo);
                 }
             }
-            SendCallback("{\"callbackType\":\"OnOrderCheckDone\",\"code\":" + (paid ? "0" : "1")
-                + ",\"orderId\":" + Quote(orderInfo.orderId)
-                + ",\"orderStatus\":\"" + (paid ? "paid" : "unpaid") + "\"}");
+            SendCallback("OnOrderCheck", paid ? 0 : 1, new Dictionary<string, object>
+            {
+                ["orderId"] = orderInfo.orderId,
+                ["orderStatus"] = paid ? "paid" : "unpaid",
+            });
         }
 
         public static NtOrderInfo[] getCheckedOrders()
@@ -210,45 +243,18 @@ namespace BrivoRix.Unity3d
             }
         }
 
-        private static void SendCallback(string json)
+        private static void SendCallback(string type, int code, Dictionary<string, object> msg = null)
         {
+            msg = msg ?? new Dictionary<string, object>();
+            msg["callbackType"] = type;
+            msg["code"] = code;
+            string json = JsonSerializer.Serialize(msg);
             if (string.IsNullOrEmpty(callbackModule))
             {
                 Log("no callback module, dropped " + json);
                 return;
             }
             SdkU3dMessagePump.Post(callbackModule, json);
-        }
-
-        private static string Quote(string s)
-        {
-            if (s == null)
-            {
-                return "null";
-            }
-            StringBuilder sb = new StringBuilder("\"");
-            foreach (char c in s)
-            {
-                switch (c)
-                {
-                    case '"': sb.Append("\\\""); break;
-                    case '\\': sb.Append("\\\\"); break;
-                    case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
-                    case '\t': sb.Append("\\t"); break;
-                    default:
-                        if (c < ' ')
-                        {
-                            sb.Append("\\u").Append(((int)c).ToString("x4"));
-                        }
-                        else
-                        {
-                            sb.Append(c);
-                        }
-                        break;
-                }
-            }
-            return sb.Append('"').ToString();
         }
     }
 

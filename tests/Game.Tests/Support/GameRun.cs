@@ -40,6 +40,9 @@ namespace Game.Tests.Support
         /// <summary>From the start into Dance mode, at its first page (the agreement still open for a new device).</summary>
         public const string EnterDance = "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnDanceButtonClick\nuntil CHOOSE_SERVER 60\nwait 2\n";
 
+        /// <summary>From the start into Dance mode and its default login: the vendor SDK signs in the device's guest.</summary>
+        public const string SdkLogin = EnterDance + "click m_buttonAceept\nclick loginButton\n";
+
         /// <summary>From the start into the TV mode, at its start screen.</summary>
         public const string EnterTv = "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnMonitorButtonClick\nuntil MONITOR_START_GAME 60\nwait 2\n";
 
