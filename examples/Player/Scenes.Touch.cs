@@ -31,10 +31,13 @@ namespace Player
             Resources.Add("UI/Touch/TouchTutorial", TouchTutorial());
         }
 
-        /// <summary>The scene's touch managers: navigation, the touch song list and the boosters.</summary>
+        /// <summary>The scene's touch managers: navigation, the touch song list, the boosters, the music,
+        /// and the common UI panel with the top bar.</summary>
         private static void TouchScene()
         {
             Camera camera = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
+            camera.orthographic = true;   // the UI camera, one unit a pixel: a swipe's length is in the touch area's units
+            camera.orthographicSize = Screen.height / 2f;
             Spawn<NavigationController>("NavigationController", n => n.m_mainCamera = camera);
             Spawn<TouchSongData>("TouchSongData", d =>
             {
@@ -44,6 +47,8 @@ namespace Player
                 d.songGestureSampleAsset = Link("touch_gesture");
             });
             Spawn<BoosterManager>("BoosterManager");
+            Spawn<TouchBGMManager>("TouchBGMManager");
+            Spawn<DanceCommonUIPanel>("DanceCommonUIPanel", p => Set(p, "topBarPrefab", Link("topbar")));
             GameObject canvas = GameObject.FindGameObjectWithTag("MainCanvas");
             canvas.AddComponent<CanvasScaler>();
             canvas.AddComponent<CanvasScalerMgr>();
@@ -138,7 +143,12 @@ namespace Player
             RankList rank = TouchGet<RankList>(script, "m_rankList");
             TouchSwap(script, "m_rankPage", rank.gameObject);
             rank.gameObject.SetActive(false);
-            TouchSwap(rank, "m_rankItemPrefab", Prefabs.Create("RankItem"));
+            GameObject rankItem = Prefabs.Create("RankItem");
+            Set(rankItem.GetComponent<RankItem>(), "m_playernames", new[] { MetaChild<Text>(rankItem, "rankPlayerName") });
+            Set(rankItem.GetComponent<RankItem>(), "m_playerRank", new[] { MetaChild<Text>(rankItem, "rankNumber") });
+            Set(rankItem.GetComponent<RankItem>(), "m_scores", new[] { MetaChild<Text>(rankItem, "rankScore") });
+            Set(rankItem.GetComponent<RankItem>(), "m_playerAvatars", new[] { MetaChild<Image>(rankItem, "rankAvatar") });
+            TouchSwap(rank, "m_rankItemPrefab", rankItem);
             ChooseItemList list = TouchPart<ChooseItemList>(page, "itemList");
             GameObject row = Prefabs.Create("ChooseItemRow");
             foreach (string f in new[] { "m_selectBtn", "m_disSelectBtn" }) TouchGet<GameObject>(row.GetComponent<ChooseItemRow>(), f).AddComponent<Button>();

@@ -44,6 +44,7 @@ namespace UnityEngine
         static Span s_mouse = new Span { From = Never, To = -1 };
         static Span s_touch = new Span { From = Never, To = -1 };
         static Vector2 s_touchPosition;
+        static int s_touchMoved = Never;
         static Vector3 s_mousePosition;
         static Vector3 s_acceleration;
 
@@ -110,7 +111,7 @@ namespace UnityEngine
             Touch t = new Touch();
             t.fingerId = 0;
             t.position = s_touchPosition;
-            t.phase = IsDown(s_touch) ? TouchPhase.Began : IsUp(s_touch) ? TouchPhase.Ended : TouchPhase.Stationary;
+            t.phase = IsDown(s_touch) ? TouchPhase.Began : IsUp(s_touch) ? TouchPhase.Ended : s_touchMoved == Frame ? TouchPhase.Moved : TouchPhase.Stationary;
             return t;
         }
 
@@ -166,6 +167,18 @@ namespace UnityEngine
             s_mousePosition = position;
             s_touch = new Span { From = NextFrame, To = NextFrame };
             s_mouse = new Span { From = NextFrame, To = NextFrame };
+        }
+
+        /// <summary>
+        /// One finger, with the left mouse button, at a screen point from the next frame on: held (it
+        /// begins if it was not; moved there if it was) or let go there (Ended, button Up).
+        /// </summary>
+        public static void SetTouch(Vector2 position, bool held)
+        {
+            if (held && IsHeldFromNextFrame(s_touch) && position != s_touchPosition) s_touchMoved = NextFrame;
+            s_touchPosition = position;
+            s_touch = held ? Hold(s_touch) : Let(s_touch);
+            SetMouse(position, held);
         }
 
         public static void SetAcceleration(Vector3 value)

@@ -52,14 +52,14 @@ namespace Game.Tests
                 int number = GameRun.ScreenNumber(server);
                 string phone = GameRun.Player(server, PhoneLogin + Link(number)
                     + "click songItem(Clone)\nwait 1\nclick songItem(Clone)\nuntil CHOOSE_COACH\nwait 1\npages\nclick selectButton\nclick startButton\n"
-                    + "until PLAYING\nwait 1\npages\nuntil DANCE_PLAYER_RESULT 40\nwait 2\npages\nquit", 150);
+                    + "until PLAYING\nshake 0.3\nwait 1\npages\nuntil DANCE_PLAYER_RESULT 40\nwait 2\npages\nquit", 150);
                 string log = GameRun.ServerLog(server);
                 Assert.Contains("current page CHOOSE_AVATAR; stack [CHOOSE_SERVER, HOME, LINK_ID_INPUT, CHOOSE_AVATAR]", phone);
                 Assert.Contains("current page CHOOSE_COACH; stack [CHOOSE_SERVER, HOME, LINK_ID_INPUT, CHOOSE_AVATAR, CHOOSE_COACH]", phone);
                 Assert.Contains("current page PLAYING; stack [CHOOSE_SERVER, HOME, LINK_ID_INPUT, CHOOSE_AVATAR, CHOOSE_COACH, PLAYING]", phone);
                 Assert.Contains("current page DANCE_PLAYER_RESULT", phone);
-                Assert.Contains("move 8 miss", log);
-                Assert.Contains(": total 0", log);
+                // The shaken phone's moves swing twice their target: perfect.
+                Assert.Contains("move 1 perfect", log);
                 Assert.Contains("Game End!", tv.Result);
             }
         }

@@ -15,8 +15,9 @@ namespace Game.Tests
     /// <summary>
     /// One phone from the start: a new player logs in, enters touch mode from home, skips the
     /// tutorial, looks at the song library, picks the song and easy, plays (six taps on their notes,
-    /// fever, then misses) to the end, goes back, buys a booster, opens the leaderboard, plays
-    /// again until HP runs out, revives with itemUse and ends with coins from touchDanceEnd.
+    /// fever, a swipe on the swipe note, misses) to the end, goes back, buys a booster, opens the
+    /// leaderboard, plays again until HP runs out, revives with itemUse, ends with coins from
+    /// touchDanceEnd and goes home.
     /// </summary>
     public class TouchRun
     {
@@ -40,12 +41,13 @@ namespace Game.Tests
                 + "click touchButton\nwait 4\npages\nclick skipTutorial\nwait 1\nclick OKButton(Clone)\nwait 2\nclick clickButton\nwait 3\n"
                 + "click songManageButton\nwait 2\npages\nclick songManageBack\nwait 2\n"
                 + "click touchSongItem(Clone)\nwait 2\nclick enter_easy\nwait 3\npages\nclick startTouchGame\nwait 3\npages\n"
-                + "call AnimatorEventManager.StartGameTrigger\nwait 1.95\n" + Taps(6) + "call EnergyBar.onBonusBtnClick\nwait 16\npages\n"
+                + "call AnimatorEventManager.StartGameTrigger\nwait 1.95\n" + Taps(6) + "call EnergyBar.onBonusBtnClick\nwait 5.5\ndrag 100 300 400 300 0.2\nwait 10\npages\n"
                 + "click m_continueButton\nwait 3\nclick m_continueButton\nwait 3\n"
                 + "click touchSongItem(Clone)\nwait 2\nclick enter_easy\nwait 3\nclick m_rankButton\nwait 2\nclick m_closeBtn\n"
                 + "click selectBooster\nclick startTouchGame\nwait 3\n"
                 + "call AnimatorEventManager.StartGameTrigger\nwait 1.95\n" + Taps(3) + "wait 13\npages\n"
-                + "call GameOver.ContinueGame\nwait 1\ncall AnimatorEventManager.StartGameTrigger\nwait 0.95\n" + Taps(2) + "wait 6\npages\nquit";
+                + "call GameOver.ContinueGame\nwait 1\ncall AnimatorEventManager.StartGameTrigger\nwait 0.95\n" + Taps(2) + "wait 6\npages\n"
+                + "click m_continueButton\nwait 3\nclick m_continueButton\nwait 3\nclick touchBackButton\nuntil HOME\nwait 2\ntext jdcoinText\nquit";
             using (Server server = GameRun.StartServer())
             {
                 Output = GameRun.Player(server, script, 240);
@@ -132,6 +134,20 @@ namespace Game.Tests
             for (int i = 0; i < 6; i++) Assert.Contains(moves[i], new[] { "perfect", "good" });
             Assert.Equal("yeah", moves[6]);
             Assert.Contains("dead False", Ends()[0]);
+        }
+
+        [Fact]
+        public void ASwipeOnTheSwipeNotesTimeScoresIt()
+        {
+            // The swipe right at 13500 ms is the 12th move; in fever's bonus time a hit shows as yeah, a miss stays miss.
+            string first = Ends()[0];
+            Assert.NotEqual("miss", first.Substring(first.IndexOf("moves ", StringComparison.Ordinal) + 6).Split(',')[11]);
+        }
+
+        [Fact]
+        public void HomeShowsTheServersCoinsAfterTheGames()
+        {
+            Assert.Contains("> text jdcoinText: " + run.Coin + "\n", After("> clicked touchBackButton"));
         }
 
         [Fact]
