@@ -139,7 +139,7 @@ namespace Game.Tests
                 GameServer.Player guest;
                 lock (server.Sync) guest = server.Accounts.Values.Single();
 
-                string link = GameRun.Player(server, app + "click m_accountButton\nwait 1\nclick m_loginButton\nwait 8\nclick 关联\nwait 8\npages\nquit", dataFolder: data);
+                string link = GameRun.Player(server, app + "click m_accountButton\nwait 1\nclick m_loginButton\nwait 8\nclick OKButton(Clone) 2\nwait 8\npages\nquit", dataFolder: data);
                 Has(link, "[NOTIFY] 关联已有娱乐进度，还是创建全新娱乐？");
                 Has(link, "m_logoutButton");
                 lock (server.Sync) Assert.Same(guest, server.Accounts["SOCIAL_ACCOUNT_START:guest_" + UnityEngine.SystemInfo.deviceUniqueIdentifier + "@stand-in"]);
