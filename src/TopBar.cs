@@ -47,6 +47,9 @@ public class TopBar : MonoBehaviourUICheckable
         RegisterEvent(EventSignal.LevelChanged, OnLevelChanged);
         RegisterEvent(EventSignal.VipLevelChanged, OnVipLevelChanged);
         RegisterEvent(EventSignal.StaminaTimeChanged, OnStaminaTimeChanged);
+        BasicFunc.AddButtonClickEvent(energyButton, AddPlayPoint);
+        BasicFunc.AddButtonClickEvent(coinButton, AddJDCoin);
+        BasicFunc.AddButtonClickEvent(diamondButton, AddDiamond);
     }
 
     void Start()

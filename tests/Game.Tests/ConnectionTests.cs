@@ -92,6 +92,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LoginPageListsTheServersAndConnectsToTheOneChosen()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string config = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N") + ".json");
+                System.IO.File.WriteAllText(config, "{\"phonePort\":\"" + server.PhonePort + "\",\"monitorPort\":\"" + server.ScreenPort
+                    + "\",\"ServerList\":[{\"name\":\"Here\",\"server\":\"localhost\"},{\"name\":\"Far\",\"server\":\"127.0.0.2\"}]}");
+                // The last --config given is the one the Player reads.
+                string output = GameRun.Player(server, ToLogin + "text buttonText\ntext text\nclick button\nwait 2\ntype inputUserName grace\nclick loginButton\n"
+                    + "until PLAYER_CREATE_PAGE\npages\nquit", 90, null, 0, 0, "--config", config);
+                Has(output, "> text buttonText: Here\n> text buttonText: Far");
+                Has(output, "> text text: localhost:" + server.PhonePort);
+                Has(output, "> current page PLAYER_CREATE_PAGE");
+                Assert.Equal("Start connect localhost:" + server.PhonePort, output.Split('\n').Last(l => l.StartsWith("Start connect")).Trim());
+            }
+        }
+
+        [Fact]
         public void DroppedConnectionReconnects()
         {
             using (Server server = GameRun.StartServer())

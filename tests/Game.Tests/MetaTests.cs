@@ -127,6 +127,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LiveAndTvShowPagesOpenFromHomeAndSwitchToEachOther()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string output = GameRun.Player(server, NewPlayer("viewer") + "click m_liveBtn\nwait 2\npages\nclick m_starBtn\nwait 2\npages\n"
+                    + "click m_liveBtn\nwait 2\npages\nclick m_GameBtn\nwait 2\npages\nquit", 120);
+                string[] pages = System.Text.RegularExpressions.Regex.Matches(output, @"> current page .*").Select(m => m.Value).ToArray();
+                Assert.Equal(new[] { "> current page LIVE_SHOW_PAGE; stack [CHOOSE_SERVER, HOME, LIVE_SHOW_PAGE]",
+                    "> current page TV_SHOW_PAGE; stack [CHOOSE_SERVER, HOME, TV_SHOW_PAGE]",
+                    "> current page LIVE_SHOW_PAGE; stack [CHOOSE_SERVER, HOME, LIVE_SHOW_PAGE]",
+                    "> current page HOME; stack [CHOOSE_SERVER, HOME]" }, pages);
+            }
+        }
+
+        [Fact]
         public void AppHomeEntersTheGameAsAGuest()
         {
             using (Server server = GameRun.StartServer())
