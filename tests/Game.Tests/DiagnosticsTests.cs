@@ -20,7 +20,7 @@ namespace Game.Tests
                 return Server.Ok();
             })))
             {
-                string output = GameRun.Player(server, GameRun.EnterDance + "wait 4\ncall DebugPanel.Switch\n"
+                string output = GameRun.Player(server, GameRun.EnterDance + "click button\nwait 4\ncall DebugPanel.Switch\n"
                     + "type addCurrencyInputField 100\nclick addCurrencyButton\nwait 1\ncall DebugPanel.EnterMultiClientMode\nwait 2\npages\nquit", dataFolder: data);
 
                 Assert.Contains("> clicked addCurrencyButton", output);
