@@ -467,6 +467,7 @@ namespace SolnoNor
             switch (events[0])
             {
                 case "ContinuePlay":
+                    ConnectionManager.GetInstance().SendMsg(MessageHelper.GetInstance().notifyOtherDevices("event", "ContinuePlay"));
                     Singleton<PageController>.GetInstance().transferToNewPage(CamCapture.SUPPORT_CAM ? PageEnum.AUTO_DANCE_SAVE : PageEnum.CHOOSE_SONG_WITH_PLAYERS);
                     break;
                 case "QuitAutoDance":

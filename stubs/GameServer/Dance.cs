@@ -3,7 +3,7 @@
 // (selectSong: status 1, coach choice), coaches and readiness; the dance (startDance: status 2 and a
 // start time on the server clock; score: each move added to the player's total, echoed to the
 // sender and pushed to the TV; danceEnd: once every dancer has ended, the leaderboard and the coin
-// rewards go to the whole room, status 0); cancelDance; navigate (to the linked devices) and
+// and energy rewards go to the whole room, status 0, and the play-games quests count); cancelDance; navigate (to the linked devices) and
 // navigateInRoom (to the rest of the room) as notifyNavigate; unlockSong (a PAY song of
 // songs.json for coins or diamonds of the profile, then the room's unlocked songs); afk. Room
 // members are the phones, Room.Screen the TV; Room.Data holds the room object the clients read,
@@ -88,8 +88,8 @@ namespace GameServer
                 room.Data["screenID"] = screen.Player == null ? "screen" + screen.Id : screen.Player.Id;
                 room.Data["television"] = screen.ConnectionId.ToString();
                 screen.Room = room;
-                Seat(s, room);
                 Push(screen, "notifyCreateRoom", new JsonObject { ["room"] = RoomView(room, screen) });
+                Seat(s, room);
             }
             else if (s.Room != room)
             {
@@ -373,7 +373,9 @@ namespace GameServer
         }
 
         /// <summary>When every dancer of the room has ended, each phone gets the leaderboard with its
-        /// coin reward (a coin per 100 points, added to its profile) and the TV the leaderboard.</summary>
+        /// coin reward (a coin per 100 points) and energy (energy.json's DanceReward while the
+        /// player's EnergyDanceReward stays within DanceRewardCap), both added to its profile, and
+        /// counts its play-games quests; the TV gets the leaderboard.</summary>
         private void FinishDanceIfAllEnded(Room room)
         {
             List<Session> dancers = room.Members.FindAll(m => DancerOf(m).Dancing);
@@ -386,14 +388,23 @@ namespace GameServer
                 d.Dancing = false;
                 int coin = d.Score / CoinPerScore;
                 JsonObject profile = m.Player == null ? null : m.Player.Profile;
-                if (profile != null) profile["Coin"] = Num(profile["Coin"]) + coin;
+                long energy = 0;
+                if (profile != null)
+                {
+                    profile["Coin"] = Num(profile["Coin"]) + coin;
+                    JsonObject e = EnergySetting();
+                    energy = Math.Max(0, Math.Min(Num(e["DanceReward"]), Num(e["DanceRewardCap"]) - Num(profile["EnergyDanceReward"])));
+                    GiveEnergy(profile, (int)energy);
+                    profile["EnergyDanceReward"] = Num(profile["EnergyDanceReward"]) + energy;
+                    QuestEvent(m, "PLAY_GAMES", 1, "dance");
+                }
                 Push(m, "notifyDanceEnd", new JsonObject
                 {
                     ["leaderboard"] = board.DeepClone(),
                     ["rewardCoin"] = coin,
                     ["Energy"] = profile == null ? 0 : Num(profile["Energy"]),
                     ["EnergyDanceReward"] = profile == null ? 0 : Num(profile["EnergyDanceReward"]),
-                    ["EnergyAdded"] = 0,
+                    ["EnergyAdded"] = energy,
                     ["EnergyUpdateTime"] = profile == null ? Now() : Num(profile["EnergyUpdateTime"]),
                 });
             }
@@ -439,7 +450,7 @@ namespace GameServer
             foreach (JsonNode id in unlocked) owned |= (string)id == song;
             if (!owned) unlocked.Add(song);
             if (s.Room != null) PushRoom(s.Room, "notifyUnlockedSongs", new JsonObject { ["unlockedSongs"] = UnlockedSongs(s.Room) });
-            return new JsonObject { ["changedData"] = new JsonObject { [currency] = balance - cost, [listName] = unlocked.DeepClone() } };
+            return new JsonObject { ["changedData"] = new JsonObject { [currency] = -cost, [listName] = unlocked.DeepClone() } };
         }
 
         private JsonObject Afk(Session s, JsonObject r)

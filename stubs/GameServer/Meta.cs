@@ -1,8 +1,9 @@
 // The meta funcs of the stand-in: a new profile gets the first avatar of avatars.json, starting
-// coins, diamonds and energy (energy.json's EnergyCap), a new player a welcome mail; energy comes back over time
+// coins, diamonds and energy (energy.json's EnergyCap), a new player the mails of mails.json; energy comes back over time
 // by energy.json (DeltaIntervalSec, DeltaAmount, up to the cap) and is bought (energyBuy); items
 // are bought (itemBuy) and used (itemUse: an owned one, else bought and used at once, giving its
-// "Contains"); daily quests count the meta events (BUY_ENERGY, ITEM_USE), push notifyQuestComplete
+// "Contains"); daily quests count the events (BUY_ENERGY; ITEM_USE of a booster, here or at a touch
+// game's start; PLAY_GAMES of a dance or touch game in the quest's Mode), push notifyQuestComplete
 // and give their rewards once (questReward); mails (getMails, readMails with their items,
 // deleteMails); avatars (avatarBuy, avatarLevelUp up to the rank's MaxLevel, avatarRankUp up to
 // rank 3, avatarEquipt, avatarBuySkin); cash goods (cashBuyOrders, cashBuyInit, cashBuyPayCallback,
@@ -11,6 +12,7 @@
 // EnergyUpdateTime, Item {itemID, count added}.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -21,6 +23,7 @@ namespace GameServer
         public int StartDiamond = 50;
         public int StartEnergy = 5;
         private const int MaxRank = 3;
+        private const int BoosterType = 1;
         private int nextMailId = 1;
         private int nextOrderId = 1;
         private readonly HashSet<string> welcomed = new HashSet<string>();
@@ -246,7 +249,7 @@ namespace GameServer
                         else Charge(p, c.Key, -(int)Num(c.Value), changed);
                     }
                 }
-                QuestEvent(s, "ITEM_USE", 1);
+                if (Num(item["Type"], 0) == BoosterType) QuestEvent(s, "ITEM_USE", 1);
                 return Changed(changed);
             });
         }
@@ -275,8 +278,9 @@ namespace GameServer
         }
 
         /// <summary>Counts an event for the quests that ask for it (quests.json's TriggerEvents name
-        /// it) and pushes notifyQuestComplete for each one it finishes.</summary>
-        private void QuestEvent(Session s, string eventName, int amount)
+        /// it; with a game mode, only those whose Mode lists it) and pushes notifyQuestComplete for
+        /// each one it finishes.</summary>
+        private void QuestEvent(Session s, string eventName, int amount, string mode = null)
         {
             JsonObject config = Setting("quests") as JsonObject;
             JsonObject quests = s.Player.Profile["Quests"] as JsonObject;
@@ -286,7 +290,8 @@ namespace GameServer
             JsonObject progress = (JsonObject)quests["Progress"];
             foreach (KeyValuePair<string, JsonNode> q in all)
             {
-                if (Opt(q.Value["Requirement"]?["Event"]) != trigger || Listed(complete, q.Key)) continue;
+                if (Opt(q.Value["Requirement"]?["Event"]) != trigger || Listed(complete, q.Key)
+                    || (mode != null && q.Value["Mode"] is JsonArray modes && !Listed(modes, mode))) continue;
                 int done = ((int)Num(progress[q.Key], 0)) + amount;
                 progress[q.Key] = done;
                 if (done < ((int)Num(q.Value["Requirement"]?["EventValue"], 1))) continue;
@@ -321,19 +326,25 @@ namespace GameServer
             });
         }
 
-        /// <summary>The player's mails; a new player finds a welcome mail with a gift.</summary>
+        /// <summary>The player's mails; a new player finds those of mails.json (beside FilesFolder),
+        /// each with its items, the first the newest.</summary>
         private JsonObject GetMails(Session s, JsonObject r)
         {
             if (s.Player == null) return Error("invalid.player", "not logged in");
-            if (welcomed.Add(s.Player.Id))
+            string path = Path.Combine(Path.GetDirectoryName(FilesFolder), "mails.json");
+            if (welcomed.Add(s.Player.Id) && File.Exists(path))
             {
-                s.Player.Mails.Add(new JsonObject
+                JsonArray mails = (JsonArray)JsonNode.Parse(File.ReadAllText(path));
+                for (int i = 0; i < mails.Count; i++)
                 {
-                    ["_id"] = "mail" + nextMailId++, ["from"] = "系统", ["time"] = Now(), ["expire"] = Now() + 7L * 24 * 3600 * 1000,
-                    ["icon"] = 1, ["subject"] = "欢迎", ["message"] = "欢迎来到游戏，请收下礼物。", ["read"] = 0,
-                    ["items"] = new JsonArray(new JsonObject { ["itemType"] = "Diamond", ["count"] = 20, ["itemID"] = "" },
-                                              new JsonObject { ["itemType"] = "Coin", ["count"] = 300, ["itemID"] = "" }),
-                });
+                    JsonObject m = (JsonObject)mails[i].DeepClone();
+                    m["_id"] = "mail" + nextMailId++;
+                    m["time"] = Now() - i * 1000L;
+                    m["expire"] = Now() + Num(m["expireDays"], 7) * 24 * 3600 * 1000;
+                    m["read"] = 0;
+                    m.Remove("expireDays");
+                    s.Player.Mails.Add(m);
+                }
             }
             return new JsonObject { ["mails"] = MailList(s.Player) };
         }

@@ -1,6 +1,7 @@
 // The touch game's funcs: touchDanceStart (stamina, and the boosters of useItems: an owned one is
-// consumed, one not owned is paid for at its items.json price), touchDanceEnd (coins for the score,
-// the player's best rating and score per song level, pushed back as notifyTouchRating),
+// consumed, one not owned is paid for at its items.json price; they count for the booster quests),
+// touchDanceEnd (coins for the score, the player's best rating and score per song level, pushed back
+// as notifyTouchRating; a game but the tutorial counts for the play-games quests),
 // touchGetRating, and the leaderboard (touchGetLBRank, touchGetLBRange: best scores of one song
 // level, highest first). Energy, currencies and items go through the meta area's helpers (Meta.cs:
 // MetaCall, Charge, GiveItem), which also answers the revive's itemUse.
@@ -55,6 +56,7 @@ namespace GameServer
                 if (Int(profile["Energy"]) < stamina) return Error("not_enough_energy", "touch costs " + stamina + " energy");
                 JsonObject trial = (JsonObject)profile.DeepClone();
                 JsonObject changed = new JsonObject(), items = new JsonObject();
+                int boosters = 0;
                 foreach (JsonNode use in r["useItems"] as JsonArray ?? new JsonArray())
                 {
                     string id = (string)use?["itemID"];
@@ -69,10 +71,12 @@ namespace GameServer
                     JsonObject one = new JsonObject();
                     GiveItem(trial, id, Math.Max(0, missing) - count, one);
                     items[id] = Int(items[id]) + Math.Max(0, missing) - count;
+                    if (Int(item["Type"]) == BoosterType) boosters += count;
                 }
                 if (items.Count > 0) changed["Items"] = items;
                 trial["Energy"] = Int(trial["Energy"]) - stamina;
                 foreach (KeyValuePair<string, JsonNode> e in trial) profile[e.Key] = e.Value?.DeepClone();
+                if (boosters > 0) QuestEvent(s, "ITEM_USE", boosters, "touch");
                 JsonObject reply = new JsonObject { ["changedData"] = changed };
                 foreach (string k in new[] { "Energy", "EnergyDanceReward", "EnergyUpdateTime" }) reply[k] = profile[k]?.DeepClone();
                 return reply;
@@ -118,6 +122,7 @@ namespace GameServer
                 ["allPerfect"] = ((bool?)old["allPerfect"] ?? false) || ((bool?)r["allPerfect"] ?? false),
             };
             Push(s, "notifyTouchRating", new JsonObject { ["songID"] = song, ["songLevels"] = levels.DeepClone() });
+            if (!((bool?)r["isTutorial"] ?? false)) QuestEvent(s, "PLAY_GAMES", 1, "touch");
             List<string> moves = new List<string>();
             foreach (JsonNode m in r["validateData"]?["moves"] as JsonArray ?? new JsonArray()) moves.Add((string)m?["rating"]);
             Log("touchDanceEnd " + song + "/" + level + " by " + s.Player.Id + ": score " + score + ", rating " + (string)r["rating"]

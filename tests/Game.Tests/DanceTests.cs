@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 using AlleRio;
@@ -61,6 +64,46 @@ namespace Game.Tests
                 Assert.Contains("move 8 miss", log);
                 Assert.Contains(": total 0", log);
                 Assert.Contains("Game End!", tv.Result);
+            }
+        }
+
+        [Fact]
+        public void UnlockingASongWithCoinsTakesItsPriceFromTheBalance()
+        {
+            using (Server server = GameRun.StartServer())
+            using (Phone tv = new Phone(server, null))
+            {
+                // The list shows Americano (200 coins) on arrival; its unlock panel is what a click on it opens.
+                string phone = GameRun.Player(server, PhoneLogin + Link(tv.ConnectionId) + "text jdcoinText\ncall ChooseSongMobile.ShowUnlockPanel\nwait 1\n"
+                    + "click jdcoinUnlockButton\nwait 8\ntext jdcoinText\nquit", 150);
+                Assert.Contains("> text jdcoinText: 500", phone);
+                Assert.Contains("> text jdcoinText: 300", phone);
+            }
+        }
+
+        [Fact]
+        public void ADanceEndGivesTheEnergyOfEnergyJsonAndFinishesThePlayGamesQuest()
+        {
+            using (Server server = GameRun.StartServer())
+            using (Phone tv = new Phone(server, null))
+            {
+                Task<string> phone = Task.Run(() => GameRun.Player(server, PhoneLogin + Link(tv.ConnectionId) + "click songItem(Clone)\nwait 1\nclick songItem(Clone)\n"
+                    + "until CHOOSE_COACH 20\nwait 5\nclick selectButton\nclick startButton\nuntil DANCE_PLAYER_RESULT 60\nwait 3\ntext vpText\nquit", 200));
+                // The TV's part: the song the phone confirms is chosen for the room and its video is there.
+                JsonObject nav;
+                do nav = tv.WaitFor("notifyNavigate", 150); while ((string)nav["key"] != "songSelect");
+                tv.Ask("selectSong", new JsonObject { ["song"] = (string)nav["val"] });
+                Thread.Sleep(3000);
+                tv.Ask("navigateInRoom", new JsonObject { ["key"] = "videoDownload", ["val"] = (string)nav["val"] });
+                string output = phone.Result;
+                int reward = (int)JsonNode.Parse(File.ReadAllText(Path.Combine(GameRun.Root(), "StreamingAssets", "Setting", "energy.json")))["DanceReward"];
+                Assert.True(output.Contains("> text vpText: " + reward), output);
+                lock (server.Sync)
+                {
+                    JsonObject profile = server.Players.Values.First(p => p.Profile != null).Profile;
+                    Assert.Equal(server.StartEnergy + reward, long.Parse(profile["Energy"].ToJsonString()));
+                    Assert.Contains("play_dance", profile["Quests"]["Complete"].AsArray().Select(q => (string)q));
+                }
             }
         }
 

@@ -83,6 +83,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void QuestsCountTheirOwnEventsABoosterAtATouchGamesStartNotACoinPack()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                string data = Path.Combine(Path.GetTempPath(), "meta-quests-" + Guid.NewGuid().ToString("N"));
+                GameRun.Player(server, NewPlayer("quester") + "click shopButton\nwait 2\nclick BuyButton\nwait 1\nclick OKButton(Clone)\nwait 8\nquit", 150, data);
+                string output = GameRun.Player(server, ToLogin + "click loginButton\nuntil HOME 60\nwait 3\nclick questButton\nwait 2\npages\nclick backButton\nwait 1\n"
+                    + "click touchButton\nwait 4\nclick skipTutorial\nwait 1\nclick OKButton(Clone)\nwait 2\nclick clickButton\nwait 3\n"
+                    + "click touchSongItem(Clone)\nwait 2\nclick enter_easy\nwait 3\nclick selectBooster\nclick startTouchGame\nwait 4\nquit", 150, data);
+                Has(output, "current page QUEST_PAGE");
+                Assert.DoesNotContain("receiveButton", output);
+                Has(output, "[Tracking] UseItem : Item_Booster_01");
+                Assert.Equal(new[] { "use_booster" }, Profile(server, "quester")["Quests"]["Complete"].AsArray().Select(q => (string)q).ToArray());
+            }
+        }
+
+        [Fact]
         public void MailIsReadAndItsRewardTaken()
         {
             using (Server server = GameRun.StartServer())
@@ -195,8 +212,8 @@ namespace Game.Tests
         public void BuffsOfOneIdAreMerged()
         {
             Singleton<BuffManager>.GetInstance().Init(JsonMapper.ToObject(File.ReadAllText(Path.Combine(GameRun.Root(), "StreamingAssets", "Setting", "buffs.json"))));
-            BuffList list = BuffData.readBuffs(JsonMapper.ToObject("[{\"ID\":\"Buff_Score_Addition\",\"Values\":{\"percent\":0.02}},"
-                + "{\"ID\":\"Buff_Hp_Addition\",\"Values\":{\"percent\":0.01}},{\"ID\":\"Buff_Score_Addition\",\"Values\":{\"percent\":0.03}}]"));
+            BuffList list = BuffData.readBuffs(JsonMapper.ToObject("[{\"ID\":\"Buff_Score_Addition\",\"Values\":{\"Addition\":0.02}},"
+                + "{\"ID\":\"Buff_Hp_Addition\",\"Values\":{\"Addition\":0.01}},{\"ID\":\"Buff_Score_Addition\",\"Values\":{\"Addition\":0.03}}]"));
             Assert.Equal(string.Format("得分提高{0:P0}\n生命提高{1:P0}\n得分提高{2:P0}", 0.02, 0.01, 0.03), list.Summary);
 
             list.coalition();

@@ -117,6 +117,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheControllersContinueOnItsResultsTakesTheTvAndThePhonesBackToTheSongChoice()
+        {
+            using (Server server = GameRun.StartServer())
+            {
+                Task<string> tv = Task.Run(() => Tv(server, ToLinkPage + "wait 5\nclick start\nuntil MONITOR_PLAYER_RESULT 60\nwait 1\npages\n"
+                    + "until CHOOSE_SONG_WITH_PLAYERS 30\nwait 1\npages\nquit"));
+                using (Phone phone = JoinWithSong(server, "Ann"))
+                {
+                    JsonObject start = phone.WaitFor("notifyStartDance", 60);
+                    Thread.Sleep((int)Math.Max(0, (long)start["startTime"] + 20000 - Server.Now()));
+                    phone.Ask("danceEnd", new JsonObject { ["total"] = 0 });
+                    Thread.Sleep(8000);
+                    phone.Send("navigate", new JsonObject { ["key"] = "event", ["val"] = "ContinuePlay" });
+                    JsonObject nav;
+                    do nav = phone.WaitFor("notifyNavigate", 30); while (nav != null && nav["val"]?.ToString() != "ContinuePlay");
+                    Assert.NotNull(nav);
+                    Assert.Equal("event", (string)nav["key"]);
+                    string[] pages = tv.Result.Split("> scene ");
+                    Assert.Contains("current page MONITOR_PLAYER_RESULT", pages[1]);
+                    Assert.Contains("current page CHOOSE_SONG_WITH_PLAYERS", pages[2]);
+                }
+            }
+        }
+
+        [Fact]
         public void QcUserDownloadsAndDeletesSongVideos()
         {
             using (Server server = GameRun.StartServer())

@@ -138,7 +138,7 @@ namespace Game.Tests
         public void HpRunsOutAndItemUseRevives()
         {
             string second = Ends()[1];
-            Assert.EndsWith("miss,miss,miss,miss,miss,miss,miss,miss,miss,miss,yeah,yeah", second);
+            Assert.EndsWith("miss,miss,miss,miss,miss,miss,miss,miss,miss,miss,miss,yeah", second);
             Assert.Contains("dead False", second);
             Assert.DoesNotContain("touch game finish", After("[Tracking] UseItem : Item_Booster_01"));
         }
