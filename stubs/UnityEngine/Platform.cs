@@ -80,7 +80,8 @@ namespace UnityEngine
             get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024L * 1024L)); }
         }
 
-        /// <summary>A hex id that stays the same on this machine for this user.</summary>
+        /// <summary>A hex id that stays the same on this machine for this user and data folder (each
+        /// data folder is a device of its own).</summary>
         public static string deviceUniqueIdentifier
         {
             get
@@ -98,7 +99,7 @@ namespace UnityEngine
                     catch (Exception)
                     {
                     }
-                    byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(seed));
+                    byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(seed + "/" + Application.persistentDataPath));
                     s_deviceUniqueIdentifier = Convert.ToHexString(hash).ToLowerInvariant();
                 }
                 return s_deviceUniqueIdentifier;

@@ -70,7 +70,7 @@ namespace Game.Tests
                 Has(output, "> current page HOME");
                 Assert.DoesNotContain("Exception", output);
                 // The SDK's guest (uid "0") took its platform uid from askUID and logged in as that guest.
-                Assert.Same(Only(server), server.Accounts["ZENVALOR_GUEST:guest_" + UnityEngine.SystemInfo.deviceUniqueIdentifier]);
+                Assert.Same(Only(server), server.Accounts.Single(a => a.Key.StartsWith("ZENVALOR_GUEST:guest_")).Value);
             }
         }
 

@@ -174,7 +174,7 @@ namespace Game.Tests
                 string link = GameRun.Player(server, app + "click m_accountButton\nwait 1\nclick m_loginButton\nwait 8\nclick OKButton(Clone) 2\nwait 8\npages\nquit", dataFolder: data);
                 Has(link, "[NOTIFY] 关联已有娱乐进度，还是创建全新娱乐？");
                 Has(link, "m_logoutButton");
-                lock (server.Sync) Assert.Same(guest, server.Accounts["SOCIAL_ACCOUNT_START:guest_" + UnityEngine.SystemInfo.deviceUniqueIdentifier + "@stand-in"]);
+                lock (server.Sync) Assert.Same(guest, server.Accounts.Single(a => a.Key.StartsWith("SOCIAL_ACCOUNT_START:guest_") && a.Key.EndsWith("@stand-in")).Value);
             }
         }
 
