@@ -63,8 +63,8 @@ namespace Player
                     case "shake": Shake(Number(parts[1])); break;
                     case "pages": Pages(); break;
                     case "text": Text(parts[1]); break;
-                    case "until": untilPage = parts[1]; waitLeft = parts.Length > 2 ? float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture) : 30f; break;
-                    case "wait": waitLeft = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture); break;
+                    case "until": untilPage = parts[1]; waitLeft = parts.Length > 2 ? Number(parts[2]) : 30f; break;
+                    case "wait": waitLeft = Number(parts[1]); break;
                     case "quit": Application.Quit(); break;
                     default: Say("unknown command: " + parts[0]); break;
                 }

@@ -24,6 +24,9 @@ namespace GameServer
         public int StartEnergy = 5;
         private const int MaxRank = 3;
         private const int BoosterType = 1;
+
+        /// <summary>Whether an item of items.json is a booster (Type 1), which the booster quests count.</summary>
+        private static bool IsBooster(JsonNode item) { return Num(item["Type"], 0) == BoosterType; }
         private int nextMailId = 1;
         private int nextOrderId = 1;
         private readonly HashSet<string> welcomed = new HashSet<string>();
@@ -249,7 +252,7 @@ namespace GameServer
                         else Charge(p, c.Key, -(int)Num(c.Value), changed);
                     }
                 }
-                if (Num(item["Type"], 0) == BoosterType) QuestEvent(s, "ITEM_USE", 1);
+                if (IsBooster(item)) QuestEvent(s, "ITEM_USE", 1);
                 return Changed(changed);
             });
         }

@@ -71,7 +71,7 @@ namespace GameServer
                     JsonObject one = new JsonObject();
                     GiveItem(trial, id, Math.Max(0, missing) - count, one);
                     items[id] = Int(items[id]) + Math.Max(0, missing) - count;
-                    if (Int(item["Type"]) == BoosterType) boosters += count;
+                    if (IsBooster(item)) boosters += count;
                 }
                 if (items.Count > 0) changed["Items"] = items;
                 trial["Energy"] = Int(trial["Energy"]) - stamina;

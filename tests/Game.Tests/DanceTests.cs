@@ -73,8 +73,8 @@ namespace Game.Tests
             using (Server server = GameRun.StartServer())
             using (Phone tv = new Phone(server, null))
             {
-                // The list shows Americano (200 coins) on arrival; its unlock panel is what a click on it opens.
-                string phone = GameRun.Player(server, PhoneLogin + Link(tv.ConnectionId) + "text jdcoinText\ncall ChooseSongMobile.ShowUnlockPanel\nwait 1\n"
+                // The list shows Americano (200 coins), the second song, on arrival; a click on it opens its unlock panel.
+                string phone = GameRun.Player(server, PhoneLogin + Link(tv.ConnectionId) + "text jdcoinText\nclick songItem(Clone) 2\nwait 1\n"
                     + "click jdcoinUnlockButton\nwait 8\ntext jdcoinText\nquit", 150);
                 Assert.Contains("> text jdcoinText: 500", phone);
                 Assert.Contains("> text jdcoinText: 300", phone);
