@@ -56,7 +56,7 @@ namespace Game.Tests
         {
             using (Server server = GameRun.StartServer())
             {
-                Task<string> tv = Task.Run(() => Tv(server, ToLinkPage + "wait 4\npages\nclick menuButton\nclick playerListButton\nwait 1\npages\n"
+                Task<string> tv = Task.Run(() => Tv(server, ToLinkPage + "until MONITOR_COACH_ROOM 60\nwait 3\npages\nclick menuButton\nclick playerListButton\nwait 1\npages\n"
                     + "click giveControlButton\nwait 1\nclick kickButton\nwait 5\npages\ntext textLinkID\nquit"));
                 int first = GameRun.ScreenNumber(server);
                 using (Phone kim = JoinWithSong(server, "Kim"))
