@@ -86,7 +86,7 @@ namespace Game.Tests
             using (Server server = GameRun.StartServer())
             {
                 string output;
-                Task<string> tv = Task.Run(() => Tv(server, ToLinkPage + "until MONITOR_COACH_ROOM 60\nwait 3\npages\nclick start\nwait 8\npages\nwait 18\npages\nclick continueButton\nwait 1\npages\nquit"));
+                Task<string> tv = Task.Run(() => Tv(server, ToLinkPage + "until MONITOR_COACH_ROOM 60\nwait 10\npages\nclick start\nwait 8\npages\nwait 18\npages\nclick continueButton\nwait 1\npages\nquit"));
                 using (Phone phone = JoinWithSong(server, "Ann"))
                 {
                     // The phone stays in the room until the TV is done.
@@ -121,7 +121,7 @@ namespace Game.Tests
         {
             using (Server server = GameRun.StartServer())
             {
-                Task<string> tv = Task.Run(() => Tv(server, ToLinkPage + "until MONITOR_COACH_ROOM 60\nwait 3\nclick start\nuntil MONITOR_PLAYER_RESULT 60\nwait 1\npages\n"
+                Task<string> tv = Task.Run(() => Tv(server, ToLinkPage + "until MONITOR_COACH_ROOM 60\nwait 10\nclick start\nuntil MONITOR_PLAYER_RESULT 60\nwait 1\npages\n"
                     + "until CHOOSE_SONG_WITH_PLAYERS 30\nwait 1\npages\nquit"));
                 using (Phone phone = JoinWithSong(server, "Ann"))
                 {

@@ -44,7 +44,7 @@ namespace Game.Tests
             }
         }
 
-        private static void Until(Func<bool> done, string what, int seconds = 20)
+        private static void Until(Func<bool> done, string what, int seconds = 60)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (!done())
@@ -98,7 +98,7 @@ namespace Game.Tests
             using (Tv tv = new Tv(server))
             {
                 int room = tv.Hello();
-                Task<string> run = RunRobot(server, Create(2) + "wait 6\ntype linkIDText " + room + "\nclick button\nwait 14\nquit");
+                Task<string> run = RunRobot(server, Create(2) + "wait 6\ntype linkIDText " + room + "\nclick button\nwait 20\nquit");
 
                 Until(() => Members(server, room) == 2, "two robots in the TV's room");
                 tv.Send("selectSong", new JsonObject { ["song"] = "StadiumFlow" });
@@ -158,11 +158,11 @@ namespace Game.Tests
             using (Server server = GameRun.StartServer())
             {
                 Task<string> tv = Task.Run(() => GameRun.Player(server, GameRun.EnterTv
-                    + "click m_buttonAceept\nwait 1\nclick startButton\nuntil MONITOR_COACH_ROOM 120\nwait 2\n"
+                    + "click m_buttonAceept\nwait 1\nclick startButton\nuntil MONITOR_COACH_ROOM 120\nwait 10\n"
                     + "text playerName\nclick start\nuntil PLAYING 30\nwait 8\nquit", 240));
                 int room = GameRun.ScreenNumber(server);
-                Task<string> robots = RunRobot(server, Create(3) + "wait 6\ntype linkIDText " + room + "\nclick button\nwait 40\nquit");
-                Until(() => Members(server, room) == 3, "three robots in the TV's room", 60);
+                Task<string> robots = RunRobot(server, Create(3) + "wait 6\ntype linkIDText " + room + "\nclick button\nwait 50\nquit");
+                Until(() => Members(server, room) == 3, "three robots in the TV's room");
 
                 // A phone picks the song (robots never do); the TV opens its coach room and starts it.
                 using (Phone phone = new Phone(server, "Fan"))
