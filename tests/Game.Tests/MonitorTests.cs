@@ -15,7 +15,7 @@ namespace Game.Tests
     // A TV Player runs against the in-process stand-in; the phone beside it speaks the protocol.
     public class MonitorTests
     {
-        private const string ToLinkPage = GameRun.EnterTv + "click m_buttonAceept\nwait 1\nclick startButton\nuntil LINK_ID_SHOW 60\nwait 1\n";
+        private const string ToLinkPage = GameRun.EnterTv + "click m_buttonAceept\nwait 1\nclick startButton\n";
 
         /// <summary>A phone in the TV's room, the song chosen (the TV opens its coach room).</summary>
         private static Phone JoinWithSong(Server server, string name)
