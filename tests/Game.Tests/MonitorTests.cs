@@ -15,7 +15,8 @@ namespace Game.Tests
     // A TV Player runs against the in-process stand-in; the phone beside it speaks the protocol.
     public class MonitorTests
     {
-        private const string ToLinkPage = GameRun.EnterTv + "click m_buttonAceept\nwait 1\nclick startButton\n";
+        // The test's phones may join before the link page is seen at a frame's end, so the scripts wait for the coach room.
+        private const string ToCoachRoom = GameRun.EnterTv + "click m_buttonAceept\nwait 1\nclick startButton\nuntil MONITOR_COACH_ROOM 60\n";
 
         /// <summary>A phone in the TV's room, the song chosen (the TV opens its coach room).</summary>
         private static Phone JoinWithSong(Server server, string name)
@@ -56,7 +57,7 @@ namespace Game.Tests
         {
             using (Server server = GameRun.StartServer())
             {
-                Task<string> tv = Task.Run(() => Tv(server, ToLinkPage + "until MONITOR_COACH_ROOM 60\nwait 3\npages\nclick menuButton\nclick playerListButton\nwait 1\npages\n"
+                Task<string> tv = Task.Run(() => Tv(server, ToCoachRoom + "wait 3\npages\nclick menuButton\nclick playerListButton\nwait 1\npages\n"
                     + "click giveControlButton\nwait 1\nclick kickButton\nwait 5\npages\ntext textLinkID\nquit"));
                 int first = GameRun.ScreenNumber(server);
                 using (Phone kim = JoinWithSong(server, "Kim"))
@@ -86,7 +87,7 @@ namespace Game.Tests
             using (Server server = GameRun.StartServer())
             {
                 string output;
-                Task<string> tv = Task.Run(() => Tv(server, ToLinkPage + "until MONITOR_COACH_ROOM 60\nwait 10\npages\nclick start\nwait 8\npages\nwait 18\npages\nclick continueButton\nwait 1\npages\nquit"));
+                Task<string> tv = Task.Run(() => Tv(server, ToCoachRoom + "wait 10\npages\nclick start\nwait 8\npages\nwait 18\npages\nclick continueButton\nwait 1\npages\nquit"));
                 using (Phone phone = JoinWithSong(server, "Ann"))
                 {
                     // The phone stays in the room until the TV is done.
@@ -121,7 +122,7 @@ namespace Game.Tests
         {
             using (Server server = GameRun.StartServer())
             {
-                Task<string> tv = Task.Run(() => Tv(server, ToLinkPage + "until MONITOR_COACH_ROOM 60\nwait 10\nclick start\nuntil MONITOR_PLAYER_RESULT 60\nwait 1\npages\n"
+                Task<string> tv = Task.Run(() => Tv(server, ToCoachRoom + "wait 10\nclick start\nuntil MONITOR_PLAYER_RESULT 60\nwait 1\npages\n"
                     + "until CHOOSE_SONG_WITH_PLAYERS 30\nwait 1\npages\nquit"));
                 using (Phone phone = JoinWithSong(server, "Ann"))
                 {
