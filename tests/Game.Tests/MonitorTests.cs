@@ -16,7 +16,7 @@ namespace Game.Tests
     public class MonitorTests
     {
         // The test's phones may join before the link page is seen at a frame's end, so the scripts wait for the coach room.
-        private const string ToCoachRoom = GameRun.EnterTv + "click m_buttonAceept\nwait 1\nclick startButton\nuntil MONITOR_COACH_ROOM 60\n";
+        private const string ToCoachRoom = GameRun.OpenTvRoom + "until MONITOR_COACH_ROOM 60\n";
 
         /// <summary>A phone in the TV's room, the song chosen (the TV opens its coach room).</summary>
         private static Phone JoinWithSong(Server server, string name)

@@ -157,8 +157,8 @@ namespace Game.Tests
         {
             using (Server server = GameRun.StartServer())
             {
-                Task<string> tv = Task.Run(() => GameRun.Player(server, GameRun.EnterTv
-                    + "click m_buttonAceept\nwait 1\nclick startButton\nuntil MONITOR_COACH_ROOM 120\nwait 10\n"
+                Task<string> tv = Task.Run(() => GameRun.Player(server, GameRun.OpenTvRoom
+                    + "until MONITOR_COACH_ROOM 120\nwait 10\n"
                     + "text playerName\nclick start\nuntil PLAYING 30\nwait 8\nquit", 240));
                 int room = GameRun.ScreenNumber(server);
                 Task<string> robots = RunRobot(server, Create(3) + "wait 6\ntype linkIDText " + room + "\nclick button\nwait 50\nquit");

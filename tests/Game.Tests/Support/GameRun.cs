@@ -46,6 +46,9 @@ namespace Game.Tests.Support
         /// <summary>From the start into the TV mode, at its start screen.</summary>
         public const string EnterTv = "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnMonitorButtonClick\nuntil MONITOR_START_GAME 60\nwait 2\n";
 
+        /// <summary>From the start into the TV mode and on to its room: the TV asks the server for its link number.</summary>
+        public const string OpenTvRoom = EnterTv + "click m_buttonAceept\nwait 1\nclick startButton\n";
+
         /// <summary>The link number of the server's TV once it has said hello (waits up to 120 s).</summary>
         public static int ScreenNumber(Server server)
         {
