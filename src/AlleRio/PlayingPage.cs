@@ -166,6 +166,7 @@ namespace AlleRio
             // Init assumes the current game is a TelsaNor.Game; any other type makes game
             // null and the next line throws.
             startPlayingTime = game.StartTimeMs;
+            playFinish = false;
 
             JalveVia.UserPlayer userPlayer = Singleton<UserManager>.GetInstance().CurrentUserPlayer;
             string id = Singleton<UserManager>.GetInstance().GetPlayerInfo().id;
