@@ -80,6 +80,7 @@ public class AssetManager : Singleton<AssetManager>
         LoadedAssetBundle bundle = getLoadedAssetBundle(bundleName);
         if (bundle != null)
         {
+            releaseDependencies(bundleName, unloadAllLoadedObjects);
             if ((--bundle.referencedCount) == 0 || force)
             {
                 bundle.Clear(unloadAllLoadedObjects);
@@ -93,6 +94,24 @@ public class AssetManager : Singleton<AssetManager>
         }
 
         dicAssetBundle.Remove(bundleName);
+    }
+
+    private void releaseDependencies(string bundleName, bool unloadAllLoadedObjects)
+    {
+        AssetBundleManifest manifest = Singleton<AssetBundleDownloadHelper>.GetInstance().GetMainManifest();
+        if (manifest == null)
+        {
+            return;
+        }
+        foreach (var d in manifest.GetAllDependencies(bundleName))
+        {
+            var dep = getLoadedAssetBundle(d);
+            if (dep != null && (--dep.referencedCount) == 0)
+            {
+                dep.Clear(unloadAllLoadedObjects);
+                dicAssetBundle.Remove(d);
+            }
+        }
     }
 
     /// <summary>
