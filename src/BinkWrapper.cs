@@ -214,6 +214,7 @@ public class BinkWrapper : MonoBehaviour
 		}
 
 		var p=FilePathHelper.FormatPath (path, true);
+		EasyMoviePlayer.OnStartPlayResult -= onStartMovie;
 		EasyMoviePlayer.OnStartPlayResult += onStartMovie;
 		EasyMoviePlayer.m_bAutoPlay = playAfterLoad;
 		Debug.Log ("set playing true");
