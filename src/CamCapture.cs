@@ -263,9 +263,9 @@ public class CamCapture : MonoBehaviour {
                 if (offsetx != 0) {
                     for (int y = 0; y < WEB_CAM_TEX_HEIGHT; y++) {
                         for (int x = 0; x < 640 * 4; x++) {
-                            if (y - offsety < 0 || x - offsetx < 0)
+                            if (y - offsety < 0 || y - offsety >= texture.height || x - offsetx * 4 < 0 || x - offsetx * 4 >= texture.width * 4)
                                 continue;
-                            _texture_data [y * texture.requestedWidth * 4 + x] = brgb [(-offsety + y) * texture.width * 4 - offsetx + x];
+                            _texture_data [y * WEB_CAM_TEX_WIDTH * 4 + x] = brgb [(-offsety + y) * texture.width * 4 - offsetx * 4 + x];
                         }
 
                     }
