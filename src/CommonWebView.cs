@@ -85,12 +85,13 @@ public class CommonWebView : MonoBehaviourPanel {
 
         Canvas parentCanvas = rect.GetComponentInParent<Canvas>();
         Camera cam = parentCanvas.worldCamera;
-        // Corners go through the canvas camera's projection to get -1..1 coordinates, then are
+        // Corners go through the canvas camera's view and projection to get -1..1 coordinates, then are
         // mapped to 0..1 below; for example x of -1 becomes 0.
-        corners[0] = cam.projectionMatrix.MultiplyPoint(corners[0]);
-        corners[1] = cam.projectionMatrix.MultiplyPoint(corners[1]);
-        corners[2] = cam.projectionMatrix.MultiplyPoint(corners[2]);
-        corners[3] = cam.projectionMatrix.MultiplyPoint(corners[3]);
+        Matrix4x4 viewProj = cam.projectionMatrix * cam.worldToCameraMatrix;
+        corners[0] = viewProj.MultiplyPoint(corners[0]);
+        corners[1] = viewProj.MultiplyPoint(corners[1]);
+        corners[2] = viewProj.MultiplyPoint(corners[2]);
+        corners[3] = viewProj.MultiplyPoint(corners[3]);
 
 
         float leftMostPosition = corners[0].x * 0.5f + 0.5f;

@@ -53,6 +53,21 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>World to camera space, where the camera looks along -z as in OpenGL.</summary>
+        public Matrix4x4 worldToCameraMatrix
+        {
+            get
+            {
+                Quaternion inv = Quaternion.Inverse(transform.rotation);
+                Vector3 x = inv * Vector3.right, y = inv * Vector3.up, z = inv * Vector3.forward, t = inv * -transform.position;
+                Matrix4x4 m = Matrix4x4.identity;
+                m.m00 = x.x; m.m01 = y.x; m.m02 = z.x; m.m03 = t.x;
+                m.m10 = x.y; m.m11 = y.y; m.m12 = z.y; m.m13 = t.y;
+                m.m20 = -x.z; m.m21 = -y.z; m.m22 = -z.z; m.m23 = -t.z;
+                return m;
+            }
+        }
+
         /// <summary>Half the visible width and height at distance z in front of the camera.</summary>
         private Vector2 HalfExtents(float z)
         {
