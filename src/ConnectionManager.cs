@@ -597,7 +597,10 @@ public class ConnectionManager : MonoBehaviour , IMessageSender
             // append a error message to process queue
             JsonData req = JsonMapper.ToObject(rawMessageBody);
             JsonData resp = new JsonData();
-            resp["_rqid"] = req["_rqid"];
+            if (NeedResponse(req))
+            {
+                resp["_rqid"] = req["_rqid"];
+            }
             resp["func"] = req["func"];
 
             resp["error"] = "not_connected";
