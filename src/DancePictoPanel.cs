@@ -122,6 +122,7 @@ public class DancePictoPanel : MonoBehaviour {
 		LoadJsonData(songID);
 		currentPicto = 0;
 		currentAutoDance = 0;
+		forceUpdateDelegate = null;
 		BasicFunc.ClearChildren(pictoShow);
 
 		pictoView.SetActive(IsPictoShown());
