@@ -149,9 +149,11 @@ public class DancePlayerResult : MonoBehaviourPanel
 
     private void UpdateRoomController()
     {
-        // The cast is not checked. A room that is not a PartyModeRoom, or no room at all, leaves
-        // room null here.
+        // A room that is not a PartyModeRoom, or no room at all, leaves room null here; the
+        // buttons then stay as they are.
         TelsaNor.PartyModeRoom room = AlleRio.GameManager.GetInstance().GetRoom() as TelsaNor.PartyModeRoom;
+        if (room == null)
+            return;
         string controllerUUID = room.GetControllerID();
         string myUUID = Singleton<UserManager>.GetInstance().GetID();
         if (myUUID == controllerUUID)
