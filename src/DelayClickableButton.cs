@@ -13,6 +13,7 @@ public class DelayClickableButton : MonoBehaviourExtend {
     private string str = string.Empty;
     private float t;
     private bool active;
+    private bool shifted;
 
 	// Use this for initialization
 	void Awake() {
@@ -45,6 +46,10 @@ public class DelayClickableButton : MonoBehaviourExtend {
 
     void DisableButton() {
         active = false;
+        if (shifted) {
+            return;
+        }
+        shifted = true;
         Debug.LogWarning("TTT 1 " + gameObject.GetComponent<RectTransform>().localPosition);
         RectTransform r = gameObject.GetComponent<RectTransform>();
         // Hidden by a +20000 x shift; each one must be undone by exactly one -20000 shift in
@@ -55,6 +60,7 @@ public class DelayClickableButton : MonoBehaviourExtend {
 
     void EnableButton() {
         active = true;
+        shifted = false;
         Debug.LogWarning("TTT 3 " + gameObject.GetComponent<RectTransform>().localPosition);
         RectTransform r = gameObject.GetComponent<RectTransform>();
         r.localPosition = r.localPosition + new Vector3(-20000, 0, 0);
