@@ -144,7 +144,7 @@ public class EventManager : Singleton<EventManager>
         }
 
         var weakEventListeners = GetWeakEventListeners(signal);
-        var enumer = weakEventListeners.GetEnumerator();
+        var enumer = new List<KeyValuePair<int, WeakReference>>(weakEventListeners).GetEnumerator();
         // At most 10 dead weak entries are removed per send; the rest are pruned on later sends of
         // the same signal.
         int[] removeArr = new int[10];
