@@ -38,7 +38,7 @@ public static class FrameAnimationManager
         newprefab.m_bcycle = bcycle;
         BasicFunc.SetParent(temp, obj);
         // Draws the first frame at once, so the image shows before the first Update.
-        newprefab.DrawFrame(0);
+        newprefab.DrawFrame(iminframeindex);
         return newprefab;
     }
 
@@ -49,7 +49,7 @@ public static class FrameAnimationManager
         newprefab.SetFrameIndexRange(iminframeindex, imaxframeindex);
         newprefab.m_funccallback = funccallback;
         newprefab.m_bcycle = bcycle;
-        newprefab.DrawFrame(0);
+        newprefab.DrawFrame(iminframeindex);
         return newprefab;
     }
 
