@@ -157,8 +157,11 @@ public abstract class GameBase
             int score = scoreList[i].val1;
             SetScore(playerID, score);
             // SetScore has already re-ranked this player, and this repeats it with the same score.
-            // Ids with no player still get ranked here.
-            ChangeRankInfo(playerID, score);
+            // Ids with no player are not ranked here.
+            if (GetPlayer(playerID) != null)
+            {
+                ChangeRankInfo(playerID, score);
+            }
         }
         onlyHaveLeaderBoardPlayerInfo = false;
     }
