@@ -121,7 +121,8 @@ public abstract class GameManagerBase : ComponentObject
     }
     void RemovePlayer(string id)
     {
-        room.RemovePlayer(id);
+        if (room != null)
+            room.RemovePlayer(id);
         var game = GetLatestGame();
         if (game != null)
             game.RemovePlayer(id);
