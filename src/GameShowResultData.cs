@@ -98,9 +98,19 @@ public class GameShowResultData
         info.score = score;
         info.unknown = false;
 
+        // Take the player out of its current place; everyone after it moves up one rank.
+        int pos = order.IndexOf(id);
+        order.RemoveAt(pos);
+        for (int i = pos; i < order.Count; ++i)
+        {
+            if (result[order[i]].rank > 0)
+                --result[order[i]].rank;
+        }
+        order.Add(id);
+
         int index = 0;
-        // The player being set is assumed to sit at the end of order, as it does after a new
-        // GetPlayer. Each lower-scored player above it swaps down one step and drops one rank.
+        // The player being set now sits at the end of order. Each lower-scored player above it
+        // swaps down one step and drops one rank.
         index = order.Count - 2;
         for (; index >= 0; --index)
         {
