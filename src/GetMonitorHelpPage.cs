@@ -29,8 +29,10 @@ public class GetMonitorHelpPage : MonoBehaviourPanel
         // The saved no-prompt choice is read back so the toggle shows what the user picked last
         // time.
         noPromptButton.isOn = LocalInfo.GetBool("noPromptDownloadMonitor", "");
-        Texture2D qrcdeTexture = QRCodeHelper.Encode("C:/Program Files/JustDance");
-        qrcodeImage.texture = qrcdeTexture;
+        if (!string.IsNullOrEmpty(downloadAddress.text))
+        {
+            qrcodeImage.texture = QRCodeHelper.Encode(downloadAddress.text);
+        }
     }
 
     // Update is called once per frame
