@@ -304,8 +304,7 @@ public class JDAnimationRotateTo:BaseAnimation
     /// </summary>
     public JDAnimationRotateTo SetData(float fDegree)
     {
-        //传参是角度制 转成弧度制
-        m_fTargetRotation = fDegree / 360.0f * Mathf.PI;
+        m_fTargetRotation = fDegree;
         return this;
     }
 
