@@ -24,7 +24,7 @@ namespace JalveVia
             Desc = BasicFunc.readAsString(js, "Desc", string.Empty);
             Type = (ItemType)BasicFunc.readAsInt(js, "Type", 0);
             // Cost stays null when there is no price.
-            if (js["Price"] != null)
+            if (js.ContainsKey("Price") && js["Price"] != null)
             {
                 Cost = new CostData(js["Price"]);
             }
