@@ -1111,6 +1111,7 @@ namespace JalveVia
 							{
 								logout("ReconnectServerError_severClientRoomInconsist");
 								NotifyPanel.SendNotify(LoginManager.LOGIN_ERROR_RECONNECT_EXPIRED).AddOKButton();
+								return true;
 							}
 							if (new_room == null)
 							{
