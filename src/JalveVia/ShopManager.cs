@@ -100,8 +100,8 @@ namespace JalveVia{
                 setting.Desc = BasicFunc.readAsString(item, "Desc");
                 setting.GoodsID = BasicFunc.readAsString(item, "GoodsID");
                 // float.Parse throws on a missing or non-numeric price, which aborts loading the
-                // remaining items. Parsing follows the current culture's decimal separator.
-                setting.Price = float.Parse(BasicFunc.readAsString(item, "Price"));
+                // remaining items. Parsing uses the invariant culture's decimal separator.
+                setting.Price = float.Parse(BasicFunc.readAsString(item, "Price"), System.Globalization.CultureInfo.InvariantCulture);
                 setting.Tag = BasicFunc.readAsString(item, "Tag");
                 setting.containsData = BasicFunc.readJson(item, "Contains");
 
