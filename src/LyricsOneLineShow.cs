@@ -104,6 +104,7 @@ public class LyricsOneLineShow : MonoBehaviour
         // Removing animations on the root also cancels a pending delay or fade-out from an earlier
         // use of this object.
         AnimationManager.RemoveAllAnimations(gameObject);
+        isDisappearing = false;
 
         BasicFunc.SetAlpha(gameObject, 1f);
 
