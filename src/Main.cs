@@ -363,8 +363,12 @@ public class Main : MonoBehaviourPanel, ILoadingProgress
             else//使用存储分辨率
             {
                 iFullScreen = LocalInfo.GetInt("monitorFullScreen");
-                iDisplay = LocalInfo.GetInt("monitorDisplayIndex");
-                // The stored index is not range checked against the list.
+                int savedDisplay = LocalInfo.GetInt("monitorDisplayIndex");
+                // The stored index is used only when it falls within the list; otherwise the default stays.
+                if (savedDisplay >= 0 && savedDisplay < SolnoNor.SettingPanel.resolutions.Length)
+                {
+                    iDisplay = savedDisplay;
+                }
                 res = SolnoNor.SettingPanel.resolutions[iDisplay];
             }
             // A stored value of 0 means full screen.
