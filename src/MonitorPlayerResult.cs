@@ -60,6 +60,7 @@ public class MonitorPlayerResult : MonoBehaviourPanel
 
     List<GameObject> resultPrefabList;
     string m_bgmPath;
+    Coroutine m_refreshCoroutine;
     void Awake()
     {
         // Refreshes again whenever a dance game ends, so the list is rebuilt for each new result
@@ -85,6 +86,8 @@ public class MonitorPlayerResult : MonoBehaviourPanel
     {
         RefreshView();
         PartyModeRoom room = GameManager.GetInstance().GetRoom() as PartyModeRoom;
+        if (room == null)
+            return;
         SetSongInfo(room.GetSongID());
     }
 
@@ -160,7 +163,11 @@ public class MonitorPlayerResult : MonoBehaviourPanel
     private void RefreshView()
     {
         ClearPlayerList();
-        StartCoroutine(RefreshViewInternal());
+        if (m_refreshCoroutine != null)
+        {
+            StopCoroutine(m_refreshCoroutine);
+        }
+        m_refreshCoroutine = StartCoroutine(RefreshViewInternal());
     }
 
     IEnumerator RefreshViewInternal()
