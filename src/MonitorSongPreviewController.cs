@@ -85,7 +85,7 @@ public class MonitorSongPreviewController : Singleton<MonitorSongPreviewControll
         float loopStart = 0;
         JsonData songData = Singleton<SongData>.GetInstance().GetSongDataJson(songID);
         if(songData != null) {
-            JsonData audioPreview = songData["AudioPreview"];
+            JsonData audioPreview = songData.ContainsKey("AudioPreview") ? songData["AudioPreview"] : null;
             if(audioPreview != null) {
                 // Both fields must be present and parse as floats when AudioPreview exists, or
                 // Parse throws.
