@@ -259,7 +259,7 @@ public abstract class MonoBehaviourUICheckable : MonoBehaviourExtend
 		public MonoBehaviourUICheckable.UICheck hasComponent<T>(string compName = "")
 		{
 			// A destroyed or missing target skips this check and counts as passing.
-			if (this.gameObject && this.gameObject.GetComponent<T>() == null)
+			if (this.gameObject && this.gameObject.GetComponent(typeof(T)) == null)
 			{
 				this.reportFailed("must be " + compName + ":" + typeof(T).Name);
 			}
