@@ -61,8 +61,8 @@ public class PageController : Singleton<PageController>
 	private List<PageStackInfo> pageStack = new List<PageStackInfo>();
 
 	/// <summary>
-	/// Counts entries per page so IsInStack is a lookup; StackPush and StackPop keep it in step,
-	/// RemovePageFromStack does not.
+	/// Counts entries per page so IsInStack is a lookup; StackPush, StackPop and
+	/// RemovePageFromStack keep it in step.
 	/// </summary>
 	private Dictionary<PageEnum, int> pageCountInStack = new Dictionary<PageEnum, int>();
 
@@ -414,6 +414,10 @@ public class PageController : Singleton<PageController>
 		for (int index = 0; index < pages.Count; ++index)
 		{
 			PageEnum page = pages[index];
+			if (!IsPageRegistered(page))
+			{
+				continue;
+			}
 			// Only the last page, which becomes current, receives the argument.
 			StackPush(new PageStackInfo(page, index == (pages.Count - 1) ? argObj : null));
 		}
@@ -609,8 +613,8 @@ public class PageController : Singleton<PageController>
 		{
 			if (pageStack[i].page == page)
 			{
-				// Only the first match is removed; the count map is left unchanged, so IsInStack
-				// can still report it.
+				// Only the first match is removed; the count map is decremented to stay in step.
+				pageCountInStack[page]--;
 				pageStack.RemoveAt(i);
 				break;
 			}
@@ -681,12 +685,13 @@ public class PageController : Singleton<PageController>
 
 
         GameObject newPageObj = null;
+        PopUpPageInfo existingPopup = GetPopUpPageInfo(page);
         // Reusing an existing object means the popup is only re-sent its argument, not recreated
         // or re-listed.
-        if(pageObjects.ContainsKey(page))
+        if(existingPopup != null)
         {
             Debug.LogWarning("This page is already pop up");
-            newPageObj = pageObjects[page];
+            newPageObj = existingPopup.go;
         }
         else
         {
