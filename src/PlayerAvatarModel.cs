@@ -61,6 +61,7 @@ public class PlayerAvatarModel : MonoBehaviour
 		}
 		this.avatarName.text = string.Empty;
 		this.SetRoomMaster(false);
+		this.avatarBody.gameObject.SetActive(false);
 		this._isEmpty = true;
 	}
 
