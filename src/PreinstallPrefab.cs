@@ -268,7 +268,7 @@ public class PreinstallPrefab : MonoBehaviourUICheckable
         fonts = Resources.FindObjectsOfTypeAll<Font>();
         foreach (var entry in m_loadedPreinstallAssetBundles)
         {
-            entry.Value.Unload(false);
+            if (entry.Value != null) entry.Value.Unload(false);
         }
         m_loadedPreinstallAssetBundles.Clear();
         m_manifest = null;
