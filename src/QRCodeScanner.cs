@@ -165,6 +165,7 @@ public class QRCodeScanner : MonoBehaviourExtend
 		
 		if (webCam == null)
 		{
+			OnEnable();		//image state is reset for the new camera
 			webCam = new WebCamTexture();
 		}		
 		
