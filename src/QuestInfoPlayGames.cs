@@ -31,7 +31,9 @@ public class QuestInfoPlayGames : QuestInfo
             case QuestConfigInfoPlayGames.GameResult.NONE:
                 break;
             case QuestConfigInfoPlayGames.GameResult.WIN:
-                if (dgs.rank == 1)
+                if (dgs.rank != 1 && cfg.settlement != QuestConfigInfoPlayGames.Settlement.NONE)
+                    return;
+                if (dgs.rank == 1 && cfg.settlement == QuestConfigInfoPlayGames.Settlement.NONE)
                     AddProcess(1 * val);
                 break;
         }
