@@ -124,8 +124,8 @@ public class RedPointManager : Singleton<RedPointManager>
             // Anchored to the top-right corner. pos is an offset from that corner.
             rt.anchorMin = new Vector2(1, 1);
             rt.anchorMax = new Vector2(1, 1);
-            rt.localPosition = pos;
             BasicFunc.SetParent(go, obj);
+            rt.anchoredPosition = pos;
             redPoint = go.transform;
         }
         // Starts hidden until a checker decides its state.
