@@ -227,6 +227,16 @@ public class RobotConnection : IMessageSender
     {
         bool should_invoke_disconnect = false;
 
+        // The pending list is swapped out under the lock and failed outside it, because the events
+        // sent below go through another lock and could deadlock (see the comment below).
+        LinkedList<JsonData> messages;
+        lock (syncMsgNeedResponse)
+        {
+            messages = m_msgsNeedResponse;
+            m_msgsNeedResponse = new LinkedList<JsonData>();
+            //因为调用SendEvent被外部的lock(EventManager)，容易产生死锁，所以move下来 （参照checkTimeout）
+        }
+
         lock (syncStatus)
         {
             var ret = _syncToDisconnect();
@@ -239,16 +249,6 @@ public class RobotConnection : IMessageSender
             // This overwrites the flag set in the forceSendEvent branch, so the return value is
             // always what _syncToDisconnect returned.
             should_invoke_disconnect = ret;
-        }
-
-        // The pending list is swapped out under the lock and failed outside it, because the events
-        // sent below go through another lock and could deadlock (see the comment below).
-        LinkedList<JsonData> messages;
-        lock (syncMsgNeedResponse)
-        {
-            messages = m_msgsNeedResponse;
-            m_msgsNeedResponse = new LinkedList<JsonData>();
-            //因为调用SendEvent被外部的lock(EventManager)，容易产生死锁，所以move下来 （参照checkTimeout）
         }
 
         // Every request still awaiting a reply is answered locally with a "timeout" error, so
@@ -368,7 +368,10 @@ public class RobotConnection : IMessageSender
             setLastError("SendMsg But Not connected");
             JsonData request = JsonMapper.ToObject(rawMessageBody);
             JsonData responseData = new JsonData();
-            responseData["_rqid"] = request["_rqid"];
+            if (NeedResponse(request))
+            {
+                responseData["_rqid"] = request["_rqid"];
+            }
             responseData["func"] = request["func"];
             responseData["error"] = "not_connected";
             responseData["message"] = "You should send message after connected";
