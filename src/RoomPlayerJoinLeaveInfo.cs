@@ -56,14 +56,16 @@ public class RoomPlayerJoinLeaveInfo : MonoBehaviourExtend
     }
 
     /// <summary>
-    /// Destroying the showing item also drops its finish callback, but isShowing stays as it is.
+    /// Destroying the showing item also drops its finish callback, so isShowing is reset here.
     /// </summary>
     private void Clear()
     {
         if(showingObject != null)
         {
             Destroy(showingObject);
+            showingObject = null;
         }
+        isShowing = false;
         infoQueue.Clear();
     }
 
