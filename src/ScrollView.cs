@@ -766,7 +766,7 @@ public class ScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDr
         {
             return 0.0f;
         }
-        return GetHeadEmptyObjectLength() + (index + 0.5f) * GetSizeValue(itemSize) + index * GetContainerLayoutGroup().spacing;
+        return GetHeadEmptyObjectLength() + (addEmptyObject ? GetContainerLayoutGroup().spacing : 0) + (index + 0.5f) * GetSizeValue(itemSize) + index * GetContainerLayoutGroup().spacing;
     }
 
     bool CheckStateSwitchAvaliable(State ori, State cur)
@@ -1089,7 +1089,7 @@ public class ScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDr
     {
         for (int i = 0, count = container.transform.childCount; i < count; i++)
         {
-            if (container.transform.GetChild(i) == item)
+            if (container.transform.GetChild(i).gameObject == item)
             {
                 return i;
             }
@@ -1187,7 +1187,7 @@ public class ScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDr
 
     public int GetItemCount()
     {
-        return container.transform.childCount;
+        return items.Count;
     }
 
     const long SCROLL_END_DELAY_TIME = 100;
