@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -58,7 +59,7 @@ public class SearchInputField : MonoBehaviour
 
         // The list is rebuilt from scratch on each change, one entry per matching pair.
         BasicFunc.ClearChildren(container);
-        foreach (var kvp in stringDic)
+        foreach (var kvp in stringDic.OrderByDescending(p => GetMatchScore(p.Value, p.Key, text)))
         {
             var disp = kvp.Value;
             var key = kvp.Key;
@@ -90,7 +91,7 @@ public class SearchInputField : MonoBehaviour
         var obj = Instantiate(itemPrefab);
         obj.SetActive(true);
         BasicFunc.SetParent(obj, container);
-        // The index clamps to the last child, so entries are placed in score order: display-text
+        // The index clamps to the last child; OnTextChanged adds entries in score order: display-text
         // matches first.
         obj.transform.SetSiblingIndex(MAX_MATCH_SCORE - matchScore);
 
