@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.IO;
+using System.Collections;
 using Assets.Scripts.UI.Page;
 using LitJson;
 
@@ -70,6 +71,7 @@ public class SettingManager : Singleton<SettingManager>
                 }
                 catch
                 {
+                    ((IDictionary)m_settings).Remove(fileName);
                 }
             }
         }
