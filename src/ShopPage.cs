@@ -94,7 +94,7 @@ public class ShopPage : MonoBehaviourPanel
             // A tab whose Privilege is "ComingSoon" hides the goods grid; the grid is still filled
             // with its goods.
             bool isComingSoon = setting.Privilege == "ComingSoon";
-            m_compingSoon.gameObject.SetActive(false);
+            m_compingSoon.gameObject.SetActive(isComingSoon);
             m_itemGrid.gameObject.SetActive(!isComingSoon);
         }
     }
