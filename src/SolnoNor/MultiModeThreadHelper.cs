@@ -38,7 +38,6 @@ namespace SolnoNor {
                 mmRoom.SetSongID(songID);
 
                 int coach = int.Parse(data["coach"].ToString());
-                coach = 1;
                 mmRoom.SetForceCoach(coach);
             }
 
