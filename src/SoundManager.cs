@@ -59,7 +59,7 @@ public class SoundManager : MonoBehaviourExtend
     {
         while (true)
         {
-            yield return new WaitForSeconds(audio.clip.length - loopStart - 0.1f);
+            yield return new WaitForSeconds(audio.clip.length - audio.time - 0.1f);
             audio.time = loopStart;
         }
     }
