@@ -38,7 +38,7 @@ public class StaminaSetting
 
 /// <summary>
 /// Regenerates energy client-side with a one-second System.Timers.Timer. Its Elapsed handler runs
-/// on a thread-pool thread, not the Unity main thread.
+/// on a thread-pool thread, not the Unity main thread, and hands each tick to the main thread.
 /// </summary>
 public class StaminaManager : Singleton<StaminaManager>
 {
@@ -143,16 +143,25 @@ public class StaminaManager : Singleton<StaminaManager>
         }
 
         m_loopTimer = new Timer(1000);
+        var timer = m_loopTimer;
+        var dispatcher = UnityThreadHelper.Dispatcher;
         m_loopTimer.Elapsed += new ElapsedEventHandler((o, e) =>
         {
-            m_loopTimer.Enabled = false;
-            // When the countdown reaches 0, a tick adds DeltaAmount and resets to a full interval.
-            // Full state reports Int32.MaxValue through TimeToNextUpdate.
-            SetTimeToNextUpdate(--m_timeToNextUpdate);
-            if (m_state == State.Increasing)
+            timer.Enabled = false;
+            dispatcher.Dispatch(() =>
             {
-                Loop();
-            }
+                if (timer != m_loopTimer || m_state != State.Increasing)
+                {
+                    return;
+                }
+                // When the countdown reaches 0, a tick adds DeltaAmount and resets to a full interval.
+                // Full state reports Int32.MaxValue through TimeToNextUpdate.
+                SetTimeToNextUpdate(--m_timeToNextUpdate);
+                if (m_state == State.Increasing)
+                {
+                    Loop();
+                }
+            });
         });
 
         m_loopTimer.Enabled = true;
