@@ -258,6 +258,7 @@ public class AccountManagePanel : MonoBehaviourUICheckable {
 						//create
 						ToCreateNewAccount(zenvalor.sdkData.userProfileID, ELoginAccountType.SOCIAL_ACCOUNT_START);
 					}
+					yield break;
 				}
 			}
 		}
