@@ -170,6 +170,7 @@ namespace TelbeLia
 		{
 			m_binkwrapper.seekToTime(time);
 			NotesManager.getInstance().seekTime(time);
+			passedTime = time / 1000.0;
 		}
 
 		public void OnPauseGame(bool pause)
