@@ -444,6 +444,7 @@ namespace TelbeLia
                 strJs = asset.text;
             }
             this.m_notes = JsonUtility.FromJson<NoteInfo>(strJs);
+            this.allComboChecked = false;
             Singleton<GestureSamples>.GetInstance().clearSamples();
             Singleton<BeatsManager>.GetInstance().ReadBeats(NavigationController.GetInstance().SongID, this.m_notes.cuttime);
             this.dealWithJsonData(this.m_notes);
