@@ -145,6 +145,10 @@ namespace TelbeLia
                         {
                             item.Delete();
                         }
+                        else if (item.ItemState == SongManageItemTouch.State.Downloading || item.ItemState == SongManageItemTouch.State.Waiting)
+                        {
+                            item.SetState(SongManageItemTouch.State.ToDownload);
+                        }
                     }
                 });
                 nView.AddCancelButton();
