@@ -75,10 +75,11 @@ namespace TelbeLia
 
         /// <summary>
         /// Subscribes the progress handler before checking for the file, so a started download
-        /// reports to it. Each call adds another subscription; it is removed on end or error.
+        /// reports to it. Each call replaces any earlier subscription; it is removed on end or error.
         /// </summary>
         public void getReadyForSongData(string songID)
         {
+            Singleton<VideoDownloadHelper>.GetInstance().onDownloadDelegate -= new VideoDownloadHelper.VideoDownloadDelegate(this.videoDownloadStateDelegate);
             Singleton<VideoDownloadHelper>.GetInstance().onDownloadDelegate += new VideoDownloadHelper.VideoDownloadDelegate(this.videoDownloadStateDelegate);
             if (Singleton<VideoDownloadHelper>.GetInstance().DoesSongExist(songID, GameType.TOUCH))
             {
