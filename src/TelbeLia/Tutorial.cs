@@ -17,12 +17,12 @@ namespace TelbeLia
 
         void Start()
         {
-            // This check does not return, so the code below still loads a page after the move to
-            // the dance room.
+            // This check returns after the move to the dance room, so no page is loaded then.
             if(!TutorialManager.GetInstance().NeedShowTutorial())
             {
                 m_container.SetActive(false);
                 PageController.GetInstance().transferToNewPage(PageEnum.TOUCH_DANCEROOM);
+                return;
             }
             if(TutorialManager.GetInstance().TutorialGameHasStarted())
             {
