@@ -12,8 +12,8 @@ namespace TelsaNor
         public override void Update(BaseObject obj)
         {
             MoveInfo info = obj as MoveInfo;
-            // Each move replaces the score with that move's addScore.
-            score = info.addScore;
+            // Each move adds that move's addScore to the score.
+            score += info.addScore;
         }
 
         public override void GameEnd(BaseObject obj)
