@@ -36,9 +36,8 @@ namespace TelsaNor{
 				AddPlayer(playerInfo);
 			}
 
-			// The duration is looked up from the server songID, not from the fallback song chosen
-			// above.
-			SongDataInfo songData = Singleton<SongData>.GetInstance ().GetSong(songID);
+			// The duration is read from the song chosen above, which may be the fallback song.
+			SongDataInfo songData = song;
 			gameDuration = songData.songDuration;
 
 			Debug.Log("Game init success. "+roomPlayers.Count+" players");
