@@ -250,9 +250,12 @@ namespace TelsaNor {
 
 			songItems[songID] = songManageItem;
 
-			// SetInfo runs last, after the callbacks are set and the item is in the map, and it
-			// sets the first state.
+			// SetInfo runs after the callbacks are set and the item is in the map, and it sets the
+			// first state; the current page is applied after it.
 			songManageItem.SetInfo(songID, state);
+			if (curPage != Page.Unknown) {
+				songManageItem.SetPageState(curPage);
+			}
 		}
 
 		void RefreshSongDownloadedInfo() {
