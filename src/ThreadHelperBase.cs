@@ -106,7 +106,7 @@ public class ThreadHelperBase : Singleton<ThreadHelperBase>
     /// </summary>
     private ResponseRequestFunc getRequestResponse(JsonData send)
     {
-        if (send.Keys.Contains("_rqid"))
+        if (send.IsObject && send.Keys.Contains("_rqid"))
         {
             return getRequestResponse((int)send["_rqid"]);
         }
@@ -166,7 +166,10 @@ public class ThreadHelperBase : Singleton<ThreadHelperBase>
     public void Reset()
     {
         responseMap.Clear();
-        queuedEvents.Clear();
+        lock (queueLock)
+        {
+            queuedEvents.Clear();
+        }
     }
 
     bool IsClientNotify(string signal)
