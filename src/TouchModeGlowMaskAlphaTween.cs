@@ -35,7 +35,7 @@ public class TouchModeGlowMaskAlphaTween : MonoBehaviour {
         // Beats per second, for example 120 bpm gives 2.
         m_musicBps = NotesManager.getInstance().m_bpm / 60;
 
-        m_blinkStartTime = NotesManager.getInstance().m_firstBeat - ((int)(NotesManager.getInstance().m_firstBeat * 60000 / NotesManager.getInstance().m_bpm) * NotesManager.getInstance().m_bpm);
+        m_blinkStartTime = (NotesManager.getInstance().m_firstBeat - ((int)(NotesManager.getInstance().m_firstBeat * NotesManager.getInstance().m_bpm / 60000f) * 60000f / NotesManager.getInstance().m_bpm)) / 1000f;
 
         m_GameStartTrigger = false;
 
