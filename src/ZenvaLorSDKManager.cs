@@ -410,7 +410,7 @@ public class ZenvaLorSDKManager : MonoBaseManager
         if (m_accountTask != null)
         {
             ShieldTouch(false);
-            finishTask(ref m_accountTask, true, new ZenvaLorResult(new SwitchAccountResult()));
+            finishTask(ref m_accountTask, m_accountTask.taskType != ZenvaLorTaskType.LoginTask, new ZenvaLorResult(new SwitchAccountResult()));
         }
     }
     public void OnZenvaLorLogout()
