@@ -107,9 +107,8 @@ namespace AlleRio
             if (room != null)
             {
                 room.SetSongID(song);
-                // The coach the server sent is overwritten with 1 before it is applied.
+                // The coach the server sent is applied.
                 int coachID = System.Int32.Parse(data["coach"].ToString());
-                coachID = 1;
                 room.SetForceCoach(coachID);
             }
 
