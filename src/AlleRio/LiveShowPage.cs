@@ -201,12 +201,13 @@ namespace AlleRio
 			Canvas canvas = tf.GetComponentInParent<Canvas>();
 			Camera cam = canvas.worldCamera;
 
-			// The projection maps corners to clip space (-1..1); x*0.5+0.5 gives 0..1 of the
+			// The view and projection map corners to clip space (-1..1); x*0.5+0.5 gives 0..1 of the
 			// screen, e.g. x = -0.8 gives left = 0.1.
-			corners[0] = cam.projectionMatrix.MultiplyPoint(corners[0]);
-			corners[1] = cam.projectionMatrix.MultiplyPoint(corners[1]);
-			corners[2] = cam.projectionMatrix.MultiplyPoint(corners[2]);
-			corners[3] = cam.projectionMatrix.MultiplyPoint(corners[3]);
+			Matrix4x4 viewProj = cam.projectionMatrix * cam.worldToCameraMatrix;
+			corners[0] = viewProj.MultiplyPoint(corners[0]);
+			corners[1] = viewProj.MultiplyPoint(corners[1]);
+			corners[2] = viewProj.MultiplyPoint(corners[2]);
+			corners[3] = viewProj.MultiplyPoint(corners[3]);
 
 			var left = corners[0].x * 0.5f + 0.5f;
 			var bottom = corners[0].y * 0.5f + 0.5f;
