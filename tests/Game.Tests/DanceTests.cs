@@ -87,14 +87,8 @@ namespace Game.Tests
             using (Server server = GameRun.StartServer())
             using (Phone tv = new Phone(server, null))
             {
-                Task<string> phone = Task.Run(() => GameRun.Player(server, PhoneLogin + Link(tv.ConnectionId) + "click songItem(Clone)\nwait 1\nclick songItem(Clone)\n"
-                    + "until CHOOSE_COACH 20\nwait 5\nclick selectButton\nclick startButton\nuntil DANCE_PLAYER_RESULT 60\nwait 3\ntext vpText\nquit", 200));
-                // The TV's part: the song the phone confirms is chosen for the room and its video is there.
-                JsonObject nav;
-                do nav = tv.WaitFor("notifyNavigate", 150); while ((string)nav["key"] != "songSelect");
-                tv.Ask("selectSong", new JsonObject { ["song"] = (string)nav["val"] });
-                Thread.Sleep(3000);
-                tv.Ask("navigateInRoom", new JsonObject { ["key"] = "videoDownload", ["val"] = (string)nav["val"] });
+                Task<string> phone = Task.Run(() => GameRun.Player(server, PhoneLogin + Link(tv.ConnectionId) + ToDance + "wait 3\ntext vpText\nquit", 200));
+                ChooseThePhonesSong(tv);
                 string output = phone.Result;
                 int reward = (int)JsonNode.Parse(File.ReadAllText(Path.Combine(GameRun.Root(), "StreamingAssets", "Setting", "energy.json")))["DanceReward"];
                 Assert.True(output.Contains("> text vpText: " + reward), output);
@@ -105,6 +99,52 @@ namespace Game.Tests
                     Assert.Contains("play_dance", profile["Quests"]["Complete"].AsArray().Select(q => (string)q));
                 }
             }
+        }
+
+        /// <summary>The phone picks the first song and a coach and starts; its script then waits for the results.</summary>
+        private const string ToDance = "click songItem(Clone)\nwait 1\nclick songItem(Clone)\n"
+            + "until CHOOSE_COACH 20\nwait 5\nclick selectButton\nclick startButton\nuntil DANCE_PLAYER_RESULT 60\n";
+
+        /// <summary>The TV's part: the song the phone confirms is chosen for the room and its video is there.</summary>
+        private static void ChooseThePhonesSong(Phone tv)
+        {
+            JsonObject nav;
+            do nav = tv.WaitFor("notifyNavigate", 150); while ((string)nav["key"] != "songSelect");
+            tv.Ask("selectSong", new JsonObject { ["song"] = (string)nav["val"] });
+            Thread.Sleep(3000);
+            tv.Ask("navigateInRoom", new JsonObject { ["key"] = "videoDownload", ["val"] = (string)nav["val"] });
+        }
+
+        [Fact]
+        public void AfterTheTvContinuesTheNextDanceEndsOnItsResultsToo()
+        {
+            using (Server server = GameRun.StartServer())
+            using (Phone tv = new Phone(server, null))
+            {
+                Task<string> phone = Task.Run(() => GameRun.Player(server, PhoneLogin + Link(tv.ConnectionId) + ToDance
+                    + "until MOBILE_AUTO_DANCE 60\nuntil PLAYING 60\nuntil DANCE_PLAYER_RESULT 60\nquit", 300));
+                ChooseThePhonesSong(tv);
+                Assert.NotNull(tv.WaitFor("notifyDanceEnd", 150));
+                Thread.Sleep(3000);
+                tv.Ask("navigateInRoom", new JsonObject { ["key"] = "event", ["val"] = "ContinuePlay:true" });
+                Thread.Sleep(3000);
+                tv.Ask("startDance");
+                string output = phone.Result;
+                Assert.Contains("> reached MOBILE_AUTO_DANCE", output);
+                Assert.Equal(2, output.Split("> reached DANCE_PLAYER_RESULT").Length - 1);
+            }
+        }
+
+        [Fact]
+        public void AResultsRankFollowsTheScoresWhateverOrderThePlayersJoinedIn()
+        {
+            GameShowResultData result = new GameShowResultData();
+            result.GetPlayer("first");
+            result.GetPlayer("second");
+            result.SetPlayer("first", 500);
+            result.SetPlayer("second", 300);
+            Assert.Equal(1, result.GetPlayer("first").rank);
+            Assert.Equal(2, result.GetPlayer("second").rank);
         }
 
         /// <summary>Waits until a room of the server has this status (0 avatars, 1 coaches, 2 dancing).</summary>
