@@ -76,10 +76,10 @@ public class ChooseSongMobileTouch : ChooseSongMobile
         {
             return;
         }
-        string tmpCatalog = string.Empty;
         string tmpSongId = string.Empty;
-        TelbeLia.TouchSongData.GetInstance().getDefaultCatalog(out tmpCatalog, out tmpSongId);
-        SongNavRest(tmpCatalog, tmpSongId, false);
+        string tmpCatalog = string.Empty;
+        TelbeLia.TouchSongData.GetInstance().getDefaultCatalog(out tmpSongId, out tmpCatalog);
+        SongNavRest(tmpSongId, tmpCatalog, false);
     }
 
     protected override void OnSongClick(string songID, string catalog, ChooseSong.State state)

@@ -60,12 +60,12 @@ namespace TelbeLia
             Singleton<VideoDownloadHelper>.GetInstance().onDownloadDelegate -= new VideoDownloadHelper.VideoDownloadDelegate(this.videoDownloadStateDelegate);
         }
 
-        public void getDefaultCatalog(out string songId, out string songName)
+        public void getDefaultCatalog(out string songId, out string catalog)
         {
             // The default song ID is fixed; its catalog name is empty if that song is in no
             // catalog.
             songId = "StadiumFlow";
-            songName = this.GetSongCatalog(songId);
+            catalog = this.GetSongCatalog(songId);
         }
 
         public List<SongCatalogInfo> getCatalogInfo()
