@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue 3: the connection, login, reconnect, announcements and ping against the stand-in,
+    // The connection, login, reconnect, announcements and ping against the stand-in,
     // through the Player; then the framing, the timeout reply, the unknown account and no server.
     public class ConnectionTests
     {

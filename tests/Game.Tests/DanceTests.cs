@@ -13,11 +13,11 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The phone's party dance (issue 4): linking to the TV, song and coach, the dance with its
+    // The phone's party dance: linking to the TV, song and coach, the dance with its
     // motion scoring, the results; then the rules these rest on.
     public class DanceTests
     {
-        /// <summary>From the start to the phone's home page as a new player (login, issue 3).</summary>
+        /// <summary>From the start to the phone's home page as a new player (login).</summary>
         private static string PhoneLogin
         {
             get

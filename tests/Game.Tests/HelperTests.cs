@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Threads, the range coder, the order and ban-list helpers (issue 9, jobs 2, 3, 4, 6).
+    // Threads, the range coder, the order and ban-list helpers.
     public class HelperTests
     {
         private static bool WaitFor(Func<bool> done, int ms = 3000)
@@ -82,7 +82,7 @@ namespace Game.Tests
         }
     }
 
-    // Helpers that live on GameObjects (issue 9, jobs 5 and 7).
+    // Helpers that live on GameObjects.
     [Collection("Engine")]
     public class PanelHelperTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The meta layer (issue 7): agreements, energy, shop, quests, mail, avatars, buffs, cash
+    /// <summary>The meta layer: agreements, energy, shop, quests, mail, avatars, buffs, cash
     /// goods, each from the start through the Player against the server stand-in; then its rules.</summary>
     public class MetaTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The TV screen (issue 5): the start screen, the room number, rooms and players, the coach room,
+    // The TV screen: the start screen, the room number, rooms and players, the coach room,
     // the playing page with live scores, the results, the song videos; then the rules they rest on.
     // A TV Player runs against the in-process stand-in; the phone beside it speaks the protocol.
     public class MonitorTests

@@ -65,7 +65,7 @@ namespace Game.Tests
         }
     }
 
-    // The touch rhythm game (issue 6): each job through the Player, then the rules of its scoring,
+    // The touch rhythm game: each job through the Player, then the rules of its scoring,
     // boosters and grade.
     public class TouchTests : IClassFixture<TouchRun>
     {
