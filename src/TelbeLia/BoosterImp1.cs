@@ -17,16 +17,15 @@ namespace TelbeLia
 		/// </summary>
 		protected override bool Excute(object obj)
 		{
-			object obj2;
+			ScoringParams scoringParams;
 			try
 			{
-				obj2 = (ScoringParams)obj;
+				scoringParams = (ScoringParams)obj;
 			}
 			catch (Exception ex)
 			{
 				return false;
 			}
-			ScoringParams scoringParams = (ScoringParams)obj2;
 			// This stacks each time it runs. With Addition 0.5 and a starting value of 1, two runs
 			// give 2.
 			scoringParams.BaseScoreMultiply += this.addition;

@@ -14,16 +14,15 @@ namespace TelbeLia
 
 		protected override bool Excute(object obj)
 		{
-			object obj2;
+			ScoringParams scoringParams;
 			try
 			{
-				obj2 = (ScoringParams)obj;
+				scoringParams = (ScoringParams)obj;
 			}
 			catch (Exception ex)
 			{
 				return false;
 			}
-			ScoringParams scoringParams = (ScoringParams)obj2;
 			// Adds to the maximum HP multiplier, stacking with every run.
 			scoringParams.MaxHpMultiply += this.addition;
 			return true;

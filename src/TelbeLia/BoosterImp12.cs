@@ -14,16 +14,15 @@ namespace TelbeLia
 
 		protected override bool Excute(object obj)
 		{
-			object obj2;
+			ScoringParams scoringParams;
 			try
 			{
-				obj2 = (ScoringParams)obj;
+				scoringParams = (ScoringParams)obj;
 			}
 			catch (Exception ex)
 			{
 				return false;
 			}
-			ScoringParams scoringParams = (ScoringParams)obj2;
 			// Adds Percent to the HP gain multiplier on every run.
 			scoringParams.HpAddMultiply += this.percent;
 			return true;

@@ -26,16 +26,15 @@ namespace TelbeLia
 		/// </summary>
 		protected override bool Excute(object obj)
 		{
-			object obj2;
+			HpInfo hpInfo;
 			try
 			{
-				obj2 = (HpInfo)obj;
+				hpInfo = (HpInfo)obj;
 			}
 			catch (Exception ex)
 			{
 				return false;
 			}
-			HpInfo hpInfo = (HpInfo)obj2;
 			if (this.lockState)
 			{
 				hpInfo.hp = this.triggerBorder;

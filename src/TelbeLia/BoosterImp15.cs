@@ -27,16 +27,15 @@ namespace TelbeLia
 		/// </summary>
 		protected override bool Excute(object obj)
 		{
-			object obj2;
+			ScoringParams scoringParams;
 			try
 			{
-				obj2 = (ScoringParams)obj;
+				scoringParams = (ScoringParams)obj;
 			}
 			catch (Exception ex)
 			{
 				return false;
 			}
-			ScoringParams scoringParams = (ScoringParams)obj2;
 			scoringParams.GestureWeight = this.gestureWeight;
 			scoringParams.GestureBase = this.gestureBase;
 			scoringParams.GestureMultiply = this.gestureMultiply;

@@ -13,16 +13,15 @@ namespace TelbeLia
 
 		protected override bool Excute(object obj)
 		{
-			object obj2;
+			ScoringParams scoringParams;
 			try
 			{
-				obj2 = (ScoringParams)obj;
+				scoringParams = (ScoringParams)obj;
 			}
 			catch (Exception ex)
 			{
 				return false;
 			}
-			ScoringParams scoringParams = (ScoringParams)obj2;
 			// Sets both timing-window multipliers to 1 plus addition. With addition 0.2, both
 			// become 1.2. It replaces the value and does not stack. The JSON key is the lowercase
 			// "addition".

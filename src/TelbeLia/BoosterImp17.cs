@@ -13,16 +13,15 @@ namespace TelbeLia
 
 		protected override bool Excute(object obj)
 		{
-			object obj2;
+			ScoringParams scoringParams;
 			try
 			{
-				obj2 = (ScoringParams)obj;
+				scoringParams = (ScoringParams)obj;
 			}
 			catch (Exception ex)
 			{
 				return false;
 			}
-			ScoringParams scoringParams = (ScoringParams)obj2;
 			// Replaces the swipe angle range with the configured angle from the lowercase "angle"
 			// key.
 			scoringParams.SwipeAngleRange = this.angle;

@@ -26,16 +26,15 @@ namespace TelbeLia
 		/// </summary>
 		protected override bool Excute(object obj)
 		{
-			object obj2;
+			RebornInfo rebornInfo;
 			try
 			{
-				obj2 = (RebornInfo)obj;
+				rebornInfo = (RebornInfo)obj;
 			}
 			catch (Exception ex)
 			{
 				return false;
 			}
-			RebornInfo rebornInfo = (RebornInfo)obj2;
 			rebornInfo.reborn = true;
 			return true;
 		}

@@ -15,16 +15,15 @@ namespace TelbeLia
 		/// </summary>
 		protected override bool Excute(object obj)
 		{
-			object obj2;
+			RatingInfo ratingInfo;
 			try
 			{
-				obj2 = (RatingInfo)obj;
+				ratingInfo = (RatingInfo)obj;
 			}
 			catch (Exception ex)
 			{
 				return false;
 			}
-			RatingInfo ratingInfo = (RatingInfo)obj2;
 			if (ratingInfo.rating == 4)
 			{
 				ratingInfo.rating = 2;
@@ -39,16 +38,15 @@ namespace TelbeLia
 
 		protected virtual bool WillTrigger(object obj)
 		{
-			object obj2;
+			RatingInfo ratingInfo;
 			try
 			{
-				obj2 = (RatingInfo)obj;
+				ratingInfo = (RatingInfo)obj;
 			}
 			catch (Exception ex)
 			{
 				return false;
 			}
-			RatingInfo ratingInfo = (RatingInfo)obj2;
 			return ratingInfo.rating == 4;
 		}
 	}

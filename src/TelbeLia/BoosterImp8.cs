@@ -14,16 +14,15 @@ namespace TelbeLia
 
 		protected override bool Excute(object obj)
 		{
-			object obj2;
+			ScoringParams scoringParams;
 			try
 			{
-				obj2 = (ScoringParams)obj;
+				scoringParams = (ScoringParams)obj;
 			}
 			catch (Exception ex)
 			{
 				return false;
 			}
-			ScoringParams scoringParams = (ScoringParams)obj2;
 			// Replaces FeverTimeAddition with the AddTime value. It does not stack.
 			scoringParams.FeverTimeAddition = this.additionTime;
 			return true;
