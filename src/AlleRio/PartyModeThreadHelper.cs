@@ -49,16 +49,16 @@ namespace AlleRio
 		/// </summary>
 		private void OnResponseSelectSong(JsonData data, JsonData send)
 		{
-			string text = data["status"].ToString();
-			if (text == "OK")
+			string status = data["status"].ToString();
+			if (status == "OK")
 			{
-				string text2 = send["song"].ToString();
-				if (text2 == string.Empty)
+				string song = send["song"].ToString();
+				if (song == string.Empty)
 				{
 					Debug.Log("unselect song");
 					return;
 				}
-				GameManager.GetInstance().SelectSong(text2);
+				GameManager.GetInstance().SelectSong(song);
 				TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().GetRoom() as TelsaNor.PartyModeRoom;
 				// Status 1 is used as "song selected". Status 2 is set once dance starts.
 				// Creating, joining and linking also check for status 2 to rebuild a dance already
@@ -74,10 +74,10 @@ namespace AlleRio
 		/// </summary>
 		private void OnResponseCreateRoom(JsonData data, JsonData send)
 		{
-			int num = int.Parse(data["_id"].ToString());
+			int roomID = int.Parse(data["_id"].ToString());
 			// This handler and the link and join reply handlers share the same steps. A change to
 			// one should be made in all three.
-			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().OpenRoom(num) as TelsaNor.PartyModeRoom;
+			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().OpenRoom(roomID) as TelsaNor.PartyModeRoom;
 			partyModeRoom.updateRoomInfosByJson(data);
 			int status = partyModeRoom.status;
 			if (status == 2)
@@ -91,8 +91,8 @@ namespace AlleRio
 
 		private void onResponseCloseRoom(JsonData data, JsonData send)
 		{
-			string text = data["status"].ToString();
-			if (text == "OK")
+			string status = data["status"].ToString();
+			if (status == "OK")
 			{
 				GameManager.GetInstance().CloseRoom();
 				DanceGlobal.GetInstance().TransferPageWhenLeavingRoom();
@@ -101,14 +101,14 @@ namespace AlleRio
 
 		private void OnResponseSetCoach(JsonData data, JsonData send)
 		{
-			string text = data["status"].ToString();
-			if (text == "OK")
+			string status = data["status"].ToString();
+			if (status == "OK")
 			{
-				int num = int.Parse(send["coach"].ToString());
+				int coach = int.Parse(send["coach"].ToString());
 				TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().GetRoom() as TelsaNor.PartyModeRoom;
 				if (partyModeRoom != null)
 				{
-					partyModeRoom.SetPlayerCoach(Singleton<UserManager>.GetInstance().GetID(), num);
+					partyModeRoom.SetPlayerCoach(Singleton<UserManager>.GetInstance().GetID(), coach);
 				}
 			}
 		}
@@ -122,8 +122,8 @@ namespace AlleRio
 			string errorType = ThreadHelperBase.GetErrorType(data);
 			if (errorType == "invalid.connection_id")
 			{
-				string text = BasicFunc.readAsString(send, "connectionID", string.Empty);
-				NotifyPanel.SendNotify("房间[" + text + "]不存在", -1f, null).AddOKButton(delegate
+				string connectionID = BasicFunc.readAsString(send, "connectionID", string.Empty);
+				NotifyPanel.SendNotify("房间[" + connectionID + "]不存在", -1f, null).AddOKButton(delegate
 				{
 					Singleton<EventManager>.GetInstance().SendEvent(EventSignal.QRScanLinkError, null, false);
 				});
@@ -132,8 +132,8 @@ namespace AlleRio
 
 		private void OnResponseLinkScreen(JsonData data, JsonData send)
 		{
-			int num = int.Parse(data["_id"].ToString());
-			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().OpenRoom(num) as TelsaNor.PartyModeRoom;
+			int roomID = int.Parse(data["_id"].ToString());
+			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().OpenRoom(roomID) as TelsaNor.PartyModeRoom;
 			partyModeRoom.updateRoomInfosByJson(data);
 			int status = partyModeRoom.status;
 			if (status == 2)
@@ -147,8 +147,8 @@ namespace AlleRio
 
 		private void OnResponseJoinRoom(JsonData data, JsonData send)
 		{
-			int num = int.Parse(data["_id"].ToString());
-			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().OpenRoom(num) as TelsaNor.PartyModeRoom;
+			int roomID = int.Parse(data["_id"].ToString());
+			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().OpenRoom(roomID) as TelsaNor.PartyModeRoom;
 			partyModeRoom.updateRoomInfosByJson(data);
 			int status = partyModeRoom.status;
 			if (status == 2)
@@ -162,8 +162,8 @@ namespace AlleRio
 
 		private void OnResponseLeaveRoom(JsonData data, JsonData send)
 		{
-			string text = data["status"].ToString();
-			if (text == "OK")
+			string status = data["status"].ToString();
+			if (status == "OK")
 			{
 				GameManager.GetInstance().CloseRoom();
 				DanceGlobal.GetInstance().TransferPageWhenLeavingRoom();
@@ -186,15 +186,15 @@ namespace AlleRio
 				Debug.LogWarning("no room");
 				return;
 			}
-			bool flag = false;
+			bool unlockedSongsGiven = false;
 			// Unlocked songs are only replaced when the notice carries them, and the player list
-			// likewise. flag, num and hashSet are computed but not used here.
+			// likewise. unlockedSongsGiven, dancerCount and hashSet are computed but not used here.
 			if (data.Keys.Contains("unlockedSongs"))
 			{
 				partyModeRoom.SetRoomUnlockedSongs(BasicFunc.readJson(data, "unlockedSongs"));
-				flag = true;
+				unlockedSongsGiven = true;
 			}
-			int num = int.Parse(BasicFunc.readAsString(data, "dancerCount", "0"));
+			int dancerCount = int.Parse(BasicFunc.readAsString(data, "dancerCount", "0"));
 			if (data.Keys.Contains("players"))
 			{
 				HashSet<string> hashSet = new HashSet<string>();
@@ -207,7 +207,7 @@ namespace AlleRio
 		{
 			// The room ID is parsed but not compared with the open room, so any close notice
 			// closes whatever room is open.
-			int num = int.Parse(data["roomID"].ToString());
+			int roomID = int.Parse(data["roomID"].ToString());
 			GameManager.GetInstance().CloseRoom();
 			DanceGlobal.GetInstance().TransferPageWhenLeavingRoom();
 		}
@@ -216,16 +216,16 @@ namespace AlleRio
 		{
 			// If the leaver is the local user, the whole room is closed. Otherwise only that
 			// player is removed.
-			string text = data["sender"].ToString();
+			string sender = data["sender"].ToString();
 			JsonData unlockedSongs = BasicFunc.readJson(data, "unlockedSongs");
-			if (text == Singleton<UserManager>.GetInstance().GetID())
+			if (sender == Singleton<UserManager>.GetInstance().GetID())
 			{
 				GameManager.GetInstance().CloseRoom();
 				DanceGlobal.GetInstance().TransferPageWhenLeavingRoom();
 			}
 			else
 			{
-				GameManager.GetInstance().PlayerLeft(text);
+				GameManager.GetInstance().PlayerLeft(sender);
 			}
 			// The room is fetched again after the leave step. After the local user leaves it may
 			// be gone, and then the unlocked songs are not applied.
@@ -238,41 +238,41 @@ namespace AlleRio
 
 		private void OnNotifyOwner(JsonData data, JsonData send)
 		{
-			string text = data["roomOwner"].ToString();
+			string roomOwner = data["roomOwner"].ToString();
 			JsonData unlockedSongs = BasicFunc.readJson(data, "unlockedSongs");
 			// The server time is parsed but not used. A missing "_serverTime" still throws.
-			float num = float.Parse(data["_serverTime"].ToString());
+			float serverTime = float.Parse(data["_serverTime"].ToString());
 			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().GetRoom() as TelsaNor.PartyModeRoom;
 			// No null check is done here, so an owner notice that arrives with no party room open
 			// throws.
-			partyModeRoom.SetControllerID(text);
+			partyModeRoom.SetControllerID(roomOwner);
 			partyModeRoom.SetRoomUnlockedSongs(unlockedSongs);
 		}
 
 		private void OnNotifySelectSong(JsonData data, JsonData send)
 		{
-			string text = data["song"].ToString();
-			if (text == string.Empty)
+			string song = data["song"].ToString();
+			if (song == string.Empty)
 			{
 				Debug.Log("unselect song");
 				return;
 			}
 			// The coach falls back to 1 when the notice does not include it.
-			int num = BasicFunc.readAsInt(data, "coach", 1);
-			GameManager.GetInstance().SelectSong(text);
+			int coach = BasicFunc.readAsInt(data, "coach", 1);
+			GameManager.GetInstance().SelectSong(song);
 			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().GetRoom() as TelsaNor.PartyModeRoom;
-			partyModeRoom.InitPlayerCoachByServer(Singleton<UserManager>.GetInstance().GetID(), text, num);
+			partyModeRoom.InitPlayerCoachByServer(Singleton<UserManager>.GetInstance().GetID(), song, coach);
 			partyModeRoom.AdvanceStatusTo(1);
 		}
 
 		private void OnNotifyStartDance(JsonData data, JsonData send)
 		{
-			long num = long.Parse(data["startTime"].ToString());
-			string text = data["song"].ToString();
+			long startTime = long.Parse(data["startTime"].ToString());
+			string song = data["song"].ToString();
 			TelsaNor.PartyModeGame partyModeGame = new TelsaNor.PartyModeGame();
 			// The game is built and made ready before the status becomes 2, so code reacting to
 			// the status change can already find the game.
-			partyModeGame.Init(num, text, GameManager.GetInstance().GetRoom());
+			partyModeGame.Init(startTime, song, GameManager.GetInstance().GetRoom());
 			GameManager.GetInstance().GameReady(partyModeGame);
 			TelsaNor.PartyModeRoom partyModeRoom = GameManager.GetInstance().GetRoom() as TelsaNor.PartyModeRoom;
 			partyModeRoom.AdvanceStatusTo(2);
@@ -285,33 +285,33 @@ namespace AlleRio
 			// This assumes the latest game is a PartyModeGame started by notifyStartDance. Any
 			// other game type makes the cast null and AddResult throws.
 			TelsaNor.PartyModeGame partyModeGame = instance.GetLatestGame() as TelsaNor.PartyModeGame;
-			string text = Singleton<UserManager>.GetInstance().GetID();
-			int num5 = -1;
+			string localID = Singleton<UserManager>.GetInstance().GetID();
+			int rank = -1;
 			// The rank is the 1-based position in the server's leaderboard order. The list is not
-			// sorted here. If the local player is third, num5 is 3. If the player is absent, the
+			// sorted here. If the local player is third, rank is 3. If the player is absent, the
 			// rank stays -1.
 			for (int i = 0; i < jsonData.Count; i++)
 			{
-				string text2 = BasicFunc.readString(jsonData[i], "playerID", string.Empty);
-				int num6 = BasicFunc.readAsInt(jsonData[i], "totalScore", 0);
-				if (text2 == text)
+				string playerID = BasicFunc.readString(jsonData[i], "playerID", string.Empty);
+				int totalScore = BasicFunc.readAsInt(jsonData[i], "totalScore", 0);
+				if (playerID == localID)
 				{
-					num5 = i + 1;
+					rank = i + 1;
 				}
-				partyModeGame.AddResult(text2, num6);
+				partyModeGame.AddResult(playerID, totalScore);
 				// The same total is passed as both score values of GameEndScoreInfo.
-				instance.PlayerGameEnd(text2, new GameEndScoreInfo(num6, num6));
+				instance.PlayerGameEnd(playerID, new GameEndScoreInfo(totalScore, totalScore));
 			}
-			int num7 = BasicFunc.readAsInt(data, "rewardCoin", 0);
-			// num8 and num9 are read but not used anywhere in this method.
-			int num8 = BasicFunc.readAsInt(data, "Energy", 0);
-			int num9 = BasicFunc.readAsInt(data, "EnergyDanceReward", 0);
-			int num10 = BasicFunc.readAsInt(data, "EnergyAdded", 0);
+			int rewardCoin = BasicFunc.readAsInt(data, "rewardCoin", 0);
+			// energy and energyDanceReward are read but not used anywhere in this method.
+			int energy = BasicFunc.readAsInt(data, "Energy", 0);
+			int energyDanceReward = BasicFunc.readAsInt(data, "EnergyDanceReward", 0);
+			int energyAdded = BasicFunc.readAsInt(data, "EnergyAdded", 0);
 			// Only the coin reward is added to the local currency here. Energy is only recorded as
 			// a reward result, and the stamina state is reloaded from the same notice at the end.
-			Singleton<UserManager>.GetInstance().CurrentUserPlayer.AddCurrency(CurrencyType.Coin, num7);
-			partyModeGame.AddRewardResult(text, ItemType.Currency, num7, CurrencyType.Coin);
-			partyModeGame.AddRewardResult(text, ItemType.Energy, num10, CurrencyType.NULL);
+			Singleton<UserManager>.GetInstance().CurrentUserPlayer.AddCurrency(CurrencyType.Coin, rewardCoin);
+			partyModeGame.AddRewardResult(localID, ItemType.Currency, rewardCoin, CurrencyType.Coin);
+			partyModeGame.AddRewardResult(localID, ItemType.Energy, energyAdded, CurrencyType.NULL);
 			DanceGameStatistic gameStatistic = instance.GetGameStatistic();
 			if (gameStatistic == null)
 			{
@@ -319,7 +319,7 @@ namespace AlleRio
 			}
 			else
 			{
-				gameStatistic.rank = num5;
+				gameStatistic.rank = rank;
 			}
 			// The event is sent even when the statistic is missing, in which case it carries null.
 			Singleton<EventManager>.GetInstance().SendEvent(EventSignal.DanceGameStatistic, instance.GetGameStatistic(), false);
