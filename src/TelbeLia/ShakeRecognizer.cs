@@ -25,13 +25,13 @@ namespace TelbeLia
 
 		public void addSample(float newX, float newY, float newZ)
 		{
-			float num = Mathf.Abs(newX - this.oldX);
-			float num2 = Mathf.Abs(newY - this.oldY);
-			float num3 = Mathf.Abs(newZ - this.oldZ);
-			float num4 = Mathf.Max(Mathf.Max(num, num2), num3);
-			if (this.maxDelta < num4)
+			float deltaX = Mathf.Abs(newX - this.oldX);
+			float deltaY = Mathf.Abs(newY - this.oldY);
+			float deltaZ = Mathf.Abs(newZ - this.oldZ);
+			float delta = Mathf.Max(Mathf.Max(deltaX, deltaY), deltaZ);
+			if (this.maxDelta < delta)
 			{
-				this.maxDelta = num4;
+				this.maxDelta = delta;
 			}
 			this.oldX = newX;
 			this.oldY = newY;
