@@ -417,12 +417,12 @@ namespace TelbeLia
                 string str = move.position[i];
                 if (!str.StartsWith("("))
                 {
-                    int num5 = 1 - Mathf.CeilToInt((float) (320f / ((float) getInstance().m_grid)));
-                    int num6 = 1 - Mathf.CeilToInt((float) (180f / ((float) getInstance().m_grid)));
-                    int num7 = int.Parse(str);
-                    int num8 = (num7 / 10) + num5;
-                    int num9 = (num7 % 10) + num6;
-                    move.position[i] = "(" + (num8 * this.m_grid) + "," + (num9 * this.m_grid) + ")";
+                    int columnShift = 1 - Mathf.CeilToInt(320f / getInstance().m_grid);
+                    int rowShift = 1 - Mathf.CeilToInt(180f / getInstance().m_grid);
+                    int cell = int.Parse(str);
+                    int column = (cell / 10) + columnShift;
+                    int row = (cell % 10) + rowShift;
+                    move.position[i] = "(" + (column * this.m_grid) + "," + (row * this.m_grid) + ")";
                 }
             }
         }
