@@ -80,9 +80,9 @@ internal class AlleRioManager : ComponentObject
 		float y = Input.acceleration.y;
 		float z = Input.acceleration.z;
 		// Game time is in milliseconds; the scorer takes seconds, e.g. 12500 becomes 12.5.
-		float num = GameManager.GetInstance().GetCurrentGameTime() / 1000f;
-		bool flag = GALVONEXScoringManager.GetInstance().addAccSample(num, x, y, z);
-		if (flag)
+		float gameTime = GameManager.GetInstance().GetCurrentGameTime() / 1000f;
+		bool scored = GALVONEXScoringManager.GetInstance().addAccSample(gameTime, x, y, z);
+		if (scored)
 		{
 			this.updateScore(GALVONEXScoringManager.GetInstance().LastScore);
 		}
@@ -207,12 +207,12 @@ internal class AlleRioManager : ComponentObject
 	public DanceGameStatistic DanceEnd()
 	{
 		this.stopPlay();
-		int num = this.m_lastTotalScore;
+		int totalScore = this.m_lastTotalScore;
 		if (this.danceEndFunc != null)
 		{
-			this.danceEndFunc(num);
+			this.danceEndFunc(totalScore);
 		}
-		this.finalScore = num;
+		this.finalScore = totalScore;
 		this.danceEnd = true;
 		return this.danceGameStatistic;
 	}

@@ -46,16 +46,16 @@ public class GALVONEXScoringWrapper
 		// loaded afterwards.
 		if (textAsset == null)
 		{
-			string text = "Move file [" + moveName + "] of song [" + songName + "] doesn't exist";
-			Debug.LogError(text);
-			NotifyView notify = NotifyPanel.SendTestNotify(text, -1f, null);
+			string message = "Move file [" + moveName + "] of song [" + songName + "] doesn't exist";
+			Debug.LogError(message);
+			NotifyView notify = NotifyPanel.SendTestNotify(message, -1f, null);
 			notify.AddOKButton(null);
 			return;
 		}
 		byte[] bytes = textAsset.bytes;
-		bool flag = GALVONEXScoringWrapper.loadClassifier(moveName, bytes, bytes.Length);
+		bool loaded = GALVONEXScoringWrapper.loadClassifier(moveName, bytes, bytes.Length);
 		// A false result from the native load is only logged.
-		Debug.Log("read result = " + flag + " length = " + bytes.Length);
+		Debug.Log("read result = " + loaded + " length = " + bytes.Length);
 	}
 
 	public void loadMoveWrapper(string moveName, int start, int duration, bool isGold, bool isLastOne)

@@ -97,8 +97,8 @@ public class MailPage : MonoBehaviourPopupPanel
             NotifyPanel.SendNotify("\u6ca1\u6709\u672a\u9886\u53d6\u7684\u5956\u52b1", 3f, null).AddOKButton(null);
             return;
         }
-        string text = MessageHelper.GetInstance().createReadMailsObject(list);
-        Singleton<ThreadHelperBase>.GetInstance().RequestResponse(text, OnReadAll, null);
+        string request = MessageHelper.GetInstance().createReadMailsObject(list);
+        Singleton<ThreadHelperBase>.GetInstance().RequestResponse(request, OnReadAll, null);
     }
 
     /// <summary>
@@ -140,16 +140,16 @@ public class MailPage : MonoBehaviourPopupPanel
         for (int i = 0; i < mailList.Count; i++)
         {
             MailInfo mailInfo = mailList[i];
-            bool flag = mailInfo.items != null && mailInfo.items.Length > 0 && mailInfo.read == 0;
-            if (flag)
+            bool rewardUnclaimed = mailInfo.items != null && mailInfo.items.Length > 0 && mailInfo.read == 0;
+            if (rewardUnclaimed)
             {
                 NotifyPanel.SendNotify("\u8fd8\u6709\u5956\u52b1\u672a\u9886\u53d6", 3f, null).AddOKButton(null);
                 return;
             }
             list.Add(mailInfo._id);
         }
-        string text = MessageHelper.GetInstance().createDeleteMailsObject(list);
-        Singleton<ThreadHelperBase>.GetInstance().RequestResponse(text, OnDeleteAll, null);
+        string request = MessageHelper.GetInstance().createDeleteMailsObject(list);
+        Singleton<ThreadHelperBase>.GetInstance().RequestResponse(request, OnDeleteAll, null);
     }
 
     private bool OnDeleteAll(bool success, JsonData result, JsonData sendData)
