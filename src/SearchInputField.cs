@@ -59,14 +59,12 @@ public class SearchInputField : MonoBehaviour
 
         // The list is rebuilt from scratch on each change, one entry per matching pair.
         BasicFunc.ClearChildren(container);
-        foreach (var kvp in stringDic.OrderByDescending(p => GetMatchScore(p.Value, p.Key, text)))
+        var matches = stringDic.Select(kvp => new { key = kvp.Key, disp = kvp.Value, matchScore = GetMatchScore(kvp.Value, kvp.Key, text) });
+        foreach (var match in matches.OrderByDescending(m => m.matchScore))
         {
-            var disp = kvp.Value;
-            var key = kvp.Key;
-            var matchScore = GetMatchScore(disp, key, text);
-            if (matchScore > 0)
+            if (match.matchScore > 0)
             {
-                AddString(key, disp, matchScore);
+                AddString(match.key, match.disp, match.matchScore);
             }
         }
     }
