@@ -27,6 +27,8 @@ public class AgreementsPanel : MonoBehaviourPopupPanel {
 
 	string agreementID;
 
+	bool quitOnDecline;
+
 	protected override MonoBehaviourUICheckable.UICheck checkUIValidation(MonoBehaviourUICheckable.UICheck uiCheck)
 	{
 		return base.checkUIValidation(uiCheck).contains("ButtonAccept", m_buttonAceept)
@@ -75,6 +77,7 @@ public class AgreementsPanel : MonoBehaviourPopupPanel {
 		// the popup can always be left.
 		baseBackButton.gameObject.SetActive(info.hasClose);
 		agreementID = info.agreementID;
+		quitOnDecline = info.quitOnDecline;
 		
 		if (info.accept == false && info.decline == false)
 		{
@@ -87,10 +90,17 @@ public class AgreementsPanel : MonoBehaviourPopupPanel {
 
 	void onDecline()
 	{
-		// Declining clears any stored acceptance before quitting, so the agreement is asked again
-		// next launch.
+		// Declining clears any stored acceptance, so the agreement is asked again next launch; it
+		// quits only where the agreement says so, and otherwise closes the popup.
 		LocalInfo.DeleteKey(agreementID);
-		Application.Quit();
+		if (quitOnDecline)
+		{
+			Application.Quit();
+		}
+		else
+		{
+			this.Close();
+		}
 	}
 
 	void onAccept()

@@ -250,7 +250,7 @@ public class AppModeManager : Singleton<AppModeManager>
                     {
                         // A failed connect still goes on to the scene change without downloading
                         // in two cases: Entry (on first start too, when curMode is NULL), and App
-                        // once its slot has been filled. In the App case, m_validModes is never null here
+                        // while its slot is still empty. In the App case, m_validModes is never null here
                         // because isModeDataValid has just filled it.
                         if (nextMode == AppMode.Entry)
                         {
@@ -267,7 +267,7 @@ public class AppModeManager : Singleton<AppModeManager>
                         else if (nextMode == AppMode.App)
                         {
                             // 没有登陆成功，也可以进入App模式，使UnlockOne和UKBox可以正常工作
-                            if (!string.IsNullOrEmpty(m_validModes[(int)nextMode]))
+                            if (string.IsNullOrEmpty(m_validModes[(int)nextMode]))
                             {
                                 goto fail;
                             }

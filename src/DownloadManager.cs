@@ -145,6 +145,8 @@ public class DownloadManager : Singleton<DownloadManager> {
 			downloadPath = DownloadPathPrefix + "/id" + id + "/Download/";
 			downloadContentPath = DownloadPathPrefix + "/id" + id + "/DLC/";
 		}
+		FileManager.CreateDirectory(downloadPath);
+		FileManager.CreateDirectory(downloadContentPath);
 		
 		Singleton<AssetBundleDownloadHelper>.GetInstance().assetBundleAbsolutePath();
 	}
@@ -393,19 +395,29 @@ public class DownloadManager : Singleton<DownloadManager> {
                     string url = fileData.url;
                     if (IsZipFile(url))
                     {
-                        string zipPath = downloadPath + "/" + fileData.downloadMark + ".zip"; 
-                        
-                        FileManager.MoveFile(s, zipPath);
-                        fileData.Call(new DownloadStateData(fileData, DownloadState.UnzipStart, 0));
-                        
-                        string unzipPath = downloadContentPath + fileData.targetPath;
-                        FileManager.ClearDirectory(unzipPath);
-                        string unzipResult = string.Empty;
-                        unzipResult = GALVONEXZlibWrapper.GetInstance().UnzipFile(zipPath, unzipPath);
-                        FileManager.DeleteFile(zipPath);
-                        if (unzipResult != string.Empty)
+                        try
                         {
-                            Debug.LogError("[Unzip Error] " + unzipResult);
+                            string zipPath = downloadPath + "/" + fileData.downloadMark + ".zip"; 
+                            
+                            FileManager.MoveFile(s, zipPath);
+                            fileData.Call(new DownloadStateData(fileData, DownloadState.UnzipStart, 0));
+                            
+                            string unzipPath = downloadContentPath + fileData.targetPath;
+                            FileManager.ClearDirectory(unzipPath);
+                            string unzipResult = string.Empty;
+                            unzipResult = GALVONEXZlibWrapper.GetInstance().UnzipFile(zipPath, unzipPath);
+                            FileManager.DeleteFile(zipPath);
+                            if (unzipResult != string.Empty)
+                            {
+                                throw new IOException("[Unzip Error] " + unzipResult);
+                            }
+                        }
+                        catch (Exception e)
+                        {
+                            Debug.LogException(e);
+                            fileData.Call(new DownloadStateData(fileData, DownloadState.Error, 0, e.Message));
+                            RemoveDownLoadingFile(downloading);
+                            return;
                         }
                     }
                     else
@@ -425,6 +437,7 @@ public class DownloadManager : Singleton<DownloadManager> {
                             Debug.LogException(e);
                             DownloadStateData errorData = new DownloadStateData(fileData, DownloadState.Error, 0, e.Message);
                             fileData.Call(errorData);
+                            RemoveDownLoadingFile(downloading);
                             return;
                         }
                         finally
@@ -529,7 +542,7 @@ public class DownloadManager : Singleton<DownloadManager> {
                     FileManager.DeleteFile(zipPath);
                     if (unzipResult != string.Empty)
                     {
-                        Debug.LogError("[Unzip Error] " + unzipResult);
+                        throw new IOException("[Unzip Error] " + unzipResult);
                     }
                 } else
                 {

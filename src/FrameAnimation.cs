@@ -93,6 +93,7 @@ public class FrameAnimation : MonoBehaviour
     private int m_icurrentFrame;
     private Image m_rawImage;
     private bool m_bstop = true;
+    private bool m_bpause;
     private float m_fRealFrame;
     private float m_fElapsed;
 
@@ -139,11 +140,12 @@ public class FrameAnimation : MonoBehaviour
     public void Play()
     {
         m_bstop = false;
+        m_bpause = false;
     }
 
     public void Pause()
     {
-        m_bstop = true;
+        m_bpause = true;
     }
 
     public void SetFrameIndexRange(int iMin, int iMax)
@@ -220,7 +222,7 @@ public class FrameAnimation : MonoBehaviour
 
     private void Update()
     {
-        if (m_bstop)
+        if (m_bstop || m_bpause)
         {
             m_rawImage.enabled = false;
             return;

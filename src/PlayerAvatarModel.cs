@@ -85,12 +85,11 @@ public class PlayerAvatarModel : MonoBehaviour
 		{
 			this.arrowImage.gameObject.SetActive(false);
 		}
-		UserPlayer currentUserPlayer = Singleton<UserManager>.GetInstance().CurrentUserPlayer;
 		AvatarBodyPanel component = this.avatarBody.GetComponent<AvatarBodyPanel>();
 		BasicFunc.SetScale(component.gameObject, 0.7f);
-		// The skin comes from the current user's avatar, not from the playerInfo that was passed
-		// in.
-		component.SetCurrentSkin(currentUserPlayer.CurrentAvatar.CurrentSkin);
+		// The body is shown again, then takes the avatar and skin of the playerInfo passed in.
+		component.SetCurrentSkin(null);
+		component.SetAnimPathForAvatarSkin(this._playerInfo.avatar, this._playerInfo.avatarSkin);
 		this._isEmpty = false;
 	}
 

@@ -6,6 +6,7 @@ using UnityEngine;
 public class RobotConnectionThreadManager : Singleton<RobotConnectionThreadManager>
 {
     private Thread receiveThread = null;
+    private volatile bool stopRequested = false;
     private List<RobotConnection> rcms = new List<RobotConnection>();
 
     public int GetCount()
@@ -23,13 +24,15 @@ public class RobotConnectionThreadManager : Singleton<RobotConnectionThreadManag
         Debug.Log("stop thread");
         if (receiveThread!= null)
         {
-            if (receiveThread.IsAlive)
+            // The loop ends on this request; the receive thread itself, stopping after an
+            // exception, does not wait for its own end.
+            stopRequested = true;
+            if (receiveThread.IsAlive && receiveThread != Thread.CurrentThread)
             {
-                // Join waits for a loop that never exits on its own, so it returns only after the
-                // thread has already died.
                 receiveThread.Join();
             }
             receiveThread = null;
+            stopRequested = false;
         }
     }
 
@@ -52,7 +55,7 @@ public class RobotConnectionThreadManager : Singleton<RobotConnectionThreadManag
         }
         Debug.Log("Create thread");
         receiveThread = new Thread(ReceiveDataThread);
-        // The loop never ends on its own, so it must not keep the program alive after quitting.
+        // The loop ends only when stopped, so it must not keep the program alive after quitting.
         receiveThread.IsBackground = true;
         receiveThread.Start();
     }
@@ -66,7 +69,7 @@ public class RobotConnectionThreadManager : Singleton<RobotConnectionThreadManag
         {
             int i = 0;
             bool has_received = false;
-            while (true)
+            while (!stopRequested)
             {
                 if (!has_received)
                 {

@@ -1349,10 +1349,13 @@ public class ScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDr
         PointerEventData eventData = data;
         if (moveDirection == Direction.HORIZONTAL)
         {
-            // A horizontal list forwards every wheel event to its parent, so parentTouchGameObject
-            // must be set before any scroll reaches a horizontal list.
-            parentTouchGameObject.GetComponent<ScrollRect>().OnScroll(eventData);
-            parentTouchGameObject.GetComponent<ScrollView>().OnScroll(eventData);
+            // A horizontal list forwards every wheel event to its parent; without a parent set,
+            // the wheel does nothing here.
+            if (parentTouchGameObject)
+            {
+                parentTouchGameObject.GetComponent<ScrollRect>().OnScroll(eventData);
+                parentTouchGameObject.GetComponent<ScrollView>().OnScroll(eventData);
+            }
         }
         else
         {

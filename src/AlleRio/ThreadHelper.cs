@@ -306,9 +306,9 @@ namespace AlleRio
                 return;
             }
 
-            // Marks the local player ready, using the player ID from the user manager rather than
-            // from the message.
-            room.PlayerReady(PlayerId, true);
+            // Marks the local player ready or not, as the request asked, using the player ID from
+            // the user manager rather than from the message.
+            room.PlayerReady(PlayerId, BasicFunc.readAsBoolean(send, "ready", true));
         }
 
         private void OnResponseSendNavigateError(JsonData data, JsonData send)

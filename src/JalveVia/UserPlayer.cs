@@ -113,14 +113,14 @@ namespace JalveVia
                     m_dummyAvatar.UpdateByJson(avatarNode);
                 }
             }
-            // This runs before the null check below. If the current avatar is neither owned nor in
-            // the unlocked list, CurrentAvatar is still null here.
-            m_playerInfo.avatarSkin = this.CurrentAvatar.CurrentSkinID;
-
+            // The dummy is made first, so a current avatar that is neither owned nor in the unlocked
+            // list still gives CurrentAvatar a value here.
             if (m_dummyAvatar == null)
             {
                 m_dummyAvatar = new PlayerAvatar(0);
             }
+
+            m_playerInfo.avatarSkin = this.CurrentAvatar.CurrentSkinID;
 
             this.CurrentAvatar.IsInUse = true;
 

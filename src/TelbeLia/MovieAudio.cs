@@ -28,12 +28,11 @@ namespace TelbeLia
             if (m_audio)
             {
                 // Every 30th frame, once the audio has started, a drift of more than 100 ms from
-                // the movie moves the audio to the movie time. The movie ms are divided by 1000 to
-                // give seconds.
+                // the movie moves the audio to the movie time, in seconds as the clip takes it.
                 if (m_audio.time > 0 && m_movieSlider && (Time.frameCount % 30) == 0 &&
-                   Mathf.Abs(getAudioTime() - m_movieSlider.getMovieTime()) > 100)
+                   Mathf.Abs(getAudioTime() - m_movieSlider.getMovieTimeInt()) > 100)
                 {
-                    SeekAudio(m_movieSlider.getMovieTime() / 1000);
+                    SeekAudio(m_movieSlider.getMovieTime());
                 }
             }
         }

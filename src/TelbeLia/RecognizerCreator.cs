@@ -55,8 +55,8 @@ namespace TelbeLia
                     int maxEndTime = 0;
                     for (int i = 0; i < MoveCount; i++)
 				    {
-                        // GetPeakMove always returns the same front entry because nothing is
-                        // dequeued. So every pass scores and reads that one move.
+                        // Each addScore is rated by Scores, which dequeues the move it rates, so
+                        // every pass reads the next queued move.
                         MoveHintInfo moveInfo = ce.GetPeakMove().data;
                         recognizer.addScore(1f, moveInfo.moveId);
                         // The move's start time, not its end, is the seek target. Entries starting

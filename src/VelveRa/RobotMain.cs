@@ -470,12 +470,14 @@ namespace VelveRa {
 		}
 
 
+		// Notifies come on the receive thread; dancingPlayers is changed on the main thread, where
+		// Update reads it.
 		private void OnNotifyDanceStart(JsonData data,JsonData send,int index){
-			AddDancingPlayer(index);
+			AddDelayFunc(AddDancingPlayer,index);
 		}
 
 		private void OnNotifyCancelDance(JsonData data,JsonData send,int index){
-			RemoveDancingPlayer(index);
+			AddDelayFunc(RemoveDancingPlayer,index);
 		}
 
 		private void OnNotifySelectSong(JsonData data,JsonData send,int index){

@@ -168,15 +168,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NoServerEndsInFailureNotice()
+        public void NoServerEndsInFailureNoticeButTheAppHomeStillOpens()
         {
             int port;
             using (Server probe = GameRun.StartServer()) port = probe.PhonePort;   // a port nobody listens on now
-            string output = GameRun.Player(null, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnDanceButtonClick\nwait 6\npages\ntext txtInfo\nquit",
-                phonePort: port, screenPort: port);
+            string output = GameRun.Player(null, "until GAME_MODE_SELECT\nwait 1\ncall Entry.OnDanceButtonClick\nwait 6\npages\ntext txtInfo\n"
+                + "call Entry.OnAppButtonClick\nwait 6\npages\nquit", phonePort: port, screenPort: port);
             Has(output, "Connect failed");
             Has(output, "> text txtInfo: 连接服务器失败！");
             Has(output, "> current page GAME_MODE_SELECT");
+            Has(output, "> scene JDC_App");
+            Has(output, "> current page HOME");
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Game.Tests
             return GameRun.StartServer(s => s.FilesFolder = files);
         }
 
-        private static void Boot()
+        internal static void Boot()
         {
             if (GlobalBehaviour.GetInstance() == null)
             {
@@ -102,6 +102,42 @@ namespace Game.Tests
 
                 Assert.Equal(new[] { DownloadState.UnzipStart, DownloadState.End }, states.FindAll(st => st != DownloadState.Downloading));
                 Assert.Equal("packed", File.ReadAllText(DownloadManager.GetInstance().GetAbsolutePath("Packs/pack/sub/a.txt")));
+
+                // A test id's folders are made when it is set, so the zip lands there too.
+                DownloadManager.GetInstance().SetDownloadPath("7");
+                try
+                {
+                    List<DownloadState> underId = new List<DownloadState>();
+                    DownloadManager.GetInstance().Download(server.HttpBase + "/pack.zip", "pack", "Packs/pack", d => underId.Add(d.state), true);
+                    Assert.True(Frames(() => underId.Contains(DownloadState.End) || underId.Contains(DownloadState.Error)));
+                    Assert.Equal(DownloadState.End, underId[underId.Count - 1]);
+                    Assert.Contains("/id7/DLC/", DownloadManager.GetInstance().GetAbsolutePath(""));
+                    Assert.Equal("packed", File.ReadAllText(DownloadManager.GetInstance().GetAbsolutePath("Packs/pack/sub/a.txt")));
+                }
+                finally
+                {
+                    DownloadManager.GetInstance().SetDownloadPath(null);
+                }
+            }
+        }
+
+        [Fact]
+        public void AZipThatCannotBeUnpackedEndsInAnErrorOnBothPaths()
+        {
+            Boot();
+            byte[] video;
+            using (Server server = StartServer(out video))
+            {
+                File.WriteAllBytes(Path.Combine(server.FilesFolder, "broken.zip"), video);
+                List<DownloadState> whole = new List<DownloadState>();
+                DownloadManager.GetInstance().Download(server.HttpBase + "/broken.zip", "broken", "Packs/broken", d => whole.Add(d.state), true);
+                List<DownloadState> resumed = new List<DownloadState>();
+                DownloadManager.GetInstance().Download(server.HttpBase + "/broken.zip", "broken-bp", Target + "broken", d => resumed.Add(d.state), true);
+                Assert.True(Frames(() => (whole.Contains(DownloadState.End) || whole.Contains(DownloadState.Error))
+                    && (resumed.Contains(DownloadState.End) || resumed.Contains(DownloadState.Error))));
+
+                Assert.Equal(new[] { DownloadState.UnzipStart, DownloadState.Error }, whole.FindAll(st => st != DownloadState.Downloading));
+                Assert.Equal(new[] { DownloadState.UnzipStart, DownloadState.Error }, resumed.FindAll(st => st != DownloadState.Downloading));
             }
         }
 

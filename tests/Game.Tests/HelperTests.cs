@@ -80,6 +80,36 @@ namespace Game.Tests
             Assert.True(BanListManager.isBan("我是管理员"));
             Assert.False(BanListManager.isBan("dancer"));
         }
+
+        [Fact]
+        public void TheRobotsReceiveThreadEndsWhenStoppedAndAfterAFailedRead()
+        {
+            int over = 0;
+            Application.LogCallback count = (condition, stack, type) => { if (condition == "thread over") Interlocked.Increment(ref over); };
+            Application.logMessageReceived += count;
+            try
+            {
+                RobotConnectionThreadManager manager = Singleton<RobotConnectionThreadManager>.GetInstance();
+                RobotConnection idle = new RobotConnection();
+                manager.AddRobot(idle);
+                Assert.True(System.Threading.Tasks.Task.Run(() => manager.StopThread()).Wait(5000));
+                Assert.Equal(1, over);
+                manager.RemoveRobot(idle);
+
+                // A robot whose read throws: the thread stops itself, and the next robot gets a new one.
+                manager.AddRobot(null);
+                Assert.True(WaitFor(() => over == 2));
+                manager.RemoveRobot(null);
+                manager.AddRobot(idle);
+                Assert.True(System.Threading.Tasks.Task.Run(() => manager.StopThread()).Wait(5000));
+                Assert.Equal(3, over);
+                manager.RemoveRobot(idle);
+            }
+            finally
+            {
+                Application.logMessageReceived -= count;
+            }
+        }
     }
 
     // Helpers that live on GameObjects.
@@ -104,6 +134,29 @@ namespace Game.Tests
                 toggleObject.GetComponent<Toggle>().isOn = false;
                 UnityEngine.Object.DestroyImmediate(panel);
             }
+        }
+
+        [Fact]
+        public void APausedFrameAnimationStillEndsOnceWhenRemoved()
+        {
+            GameObject parent = new GameObject("frames");
+            int ended = 0;
+            FrameAnimation anim = parent.AddFrameAnimation("frames/f{0}", 0, 3, () => ended++);
+            anim.Pause();
+            parent.RemoveFrameAnimation();
+            parent.RemoveFrameAnimation();
+            Assert.Equal(1, ended);
+            UnityEngine.Object.DestroyImmediate(parent);
+        }
+
+        [Fact]
+        public void AHorizontalListWithoutAParentTakesTheWheelWithoutFailing()
+        {
+            GameObject list = new GameObject("list", typeof(RectTransform));
+            list.AddComponent<ScrollRect>().vertical = false;
+            ScrollView view = list.AddComponent<ScrollView>();
+            view.OnScroll(new UnityEngine.EventSystems.PointerEventData(null));
+            UnityEngine.Object.DestroyImmediate(list);
         }
 
         [Fact]

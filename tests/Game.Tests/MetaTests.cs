@@ -7,6 +7,7 @@ using Game.Tests.Support;
 using GameServer;
 using JalveVia;
 using LitJson;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -285,6 +286,38 @@ namespace Game.Tests
 
             Assert.Equal(new[] { "new-unread", "old-unread", "new-read", "old-read" }, Singleton<MailManager>.GetInstance().MailList.Select(m => m._id).ToArray());
             Assert.True(Singleton<MailManager>.GetInstance().HasUnReadMail());
+        }
+
+        [Fact]
+        public void DecliningAnAgreementThatNeedNotQuitClosesItsPopup()
+        {
+            GameObject panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/Meta/AgreementsPanel"));
+            panel.GetComponent<AgreementsPanel>().SendArg(new SimpleObject<AgreementInfo>(new AgreementInfo
+            {
+                title = "t", content = "", accept = true, decline = true, agreementID = "agreement_test_1", quitOnDecline = false
+            }));
+            LocalInfo.SetBool("agreement_test_1", true);
+            panel.transform.Find("m_buttonDecline").GetComponent<UnityEngine.UI.Button>().Press();
+            Engine.Frame(0.1f);
+
+            Assert.False(Engine.QuitRequested);
+            Assert.True(panel == null);
+            Assert.False(LocalInfo.HasKey("agreement_test_1"));
+        }
+
+        [Fact]
+        public void AProfileWhoseCurrentAvatarIsNeitherOwnedNorUnlockedLoads()
+        {
+            DownloadTests.Boot();
+            string settings = Path.Combine(GameRun.Root(), "StreamingAssets", "Setting");
+            Singleton<BuffManager>.GetInstance().Init(JsonMapper.ToObject(File.ReadAllText(Path.Combine(settings, "buffs.json"))));
+            GlobalBehaviour.AvatarManager.initSettings(JsonMapper.ToObject(File.ReadAllText(Path.Combine(settings, "avatars.json"))));
+            UserPlayer player = new UserPlayer();
+            player.InitByJson(JsonMapper.ToObject("{\"_id\":\"p1\",\"name\":\"P\",\"profile\":{\"CurAvatar\":99,\"UnlockedAvatars\":{},"
+                + "\"UnlockedDanceSongs\":[],\"UnlockedTouchSongs\":[],\"Items\":{}}}"));
+
+            Assert.NotNull(player.CurrentAvatar);
+            Assert.True(player.CurrentAvatar.IsInUse);
         }
     }
 }
